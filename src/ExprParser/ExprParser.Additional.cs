@@ -1,0 +1,30 @@
+namespace ExprParser
+{
+	/// <summary>
+	/// Optimised expression: variable fixing, simplification, and compiling into a sequence of
+	/// actions.
+	/// </summary>
+	public interface IOptExpr
+	{
+		object GetRes();
+		
+		System.Type GetResType();
+		
+		System.Collections.Generic.IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no);
+		
+		/// <summary>
+		/// The s arrays hold values and the n arrays names, split by number, string and object.
+		/// </summary>
+		IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no);
+		
+		IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no);
+		
+		IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no);
+		
+		IOptExpr Openup();
+		
+		IOptExpr Optimize();
+		
+		System.Collections.Generic.IEnumerable<System.Action> GetCalc();
+	}
+}

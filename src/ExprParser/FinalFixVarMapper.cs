@@ -1,0 +1,47 @@
+namespace ExprParser
+{
+    /// <summary>
+    /// Same inputs as FixVarMapper, but calls FinalFixVarExprs, the last binding pass.
+    /// </summary>
+    public class FinalFixVarMapper
+    {
+        public double[] SourceNums;
+        public string[] SourceStrings;
+        public object[] SourceObjects;
+        public string[] VarNames;
+        public string[] SymbolNames;
+        public string[] ObjectNames;
+
+        public void Init()
+        {
+        }
+
+        public FinalFixVarMapper(double[] sourceNums, string[] sourceStrings, object[] sourceObjects, string[] varNames, string[] symbolNames, string[] objectNames)
+        {
+            Init();
+            SourceNums = sourceNums;
+            SourceStrings = sourceStrings;
+            SourceObjects = sourceObjects;
+            VarNames = varNames;
+            SymbolNames = symbolNames;
+            ObjectNames = objectNames;
+            return;
+        } // end constructor
+
+        protected internal FinalFixVarMapper()
+        {
+            Init();
+        }
+
+        /// <summary>
+        /// Returns the result of the call, which may be a new node; callers must store it in place
+        /// of expr.
+        /// </summary>
+        public IOptExpr FinalFixOperand(IOptExpr expr)
+        {
+            var b = expr;
+            return b.FinalFixVarExprs(SourceNums, SourceStrings, SourceObjects, VarNames, SymbolNames, ObjectNames);
+        } // end FinalFixOperand
+
+    } // end FinalFixVarMapper
+}

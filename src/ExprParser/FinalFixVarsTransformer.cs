@@ -1,0 +1,46 @@
+using System.Numerics;
+using PABCSystem_implementation______;
+
+namespace ExprParser
+{
+    /// <summary>
+    /// Binds the value arrays and the name arrays, so FinalFixVarExprs can be passed as a
+    /// one-argument delegate over sub-expressions.
+    /// </summary>
+    public class FinalFixVarsTransformer
+    {
+        public double[] NumValues;
+        public string[] StrValues;
+        public object[] ObjValues;
+        public string[] VarNames;
+        public string[] VarSubNames;
+        public string[] VarOtherNames;
+        
+        public void Init() { }
+        
+        public FinalFixVarsTransformer(double[] numValues, string[] strValues, object[] objValues, string[] varNames, string[] varSubNames, string[] varOtherNames) : this()
+        {
+            NumValues = numValues;
+            StrValues = strValues;
+            ObjValues = objValues;
+            VarNames = varNames;
+            VarSubNames = varSubNames;
+            VarOtherNames = varOtherNames;
+        }
+        
+        /// <summary>
+        /// Returns the node FinalFixVarExprs gives back. The caller should store this result rather
+        /// than assume a is changed in place.
+        /// </summary>
+        public IOptExpr FinalFixVarExpr(IOptExpr a)
+        {
+            IOptExpr expr = a;
+            return expr.FinalFixVarExprs(NumValues, StrValues, ObjValues, VarNames, VarSubNames, VarOtherNames);
+        }
+        
+        /// <summary>
+        /// Used only by the public constructor, which then sets all six arrays.
+        /// </summary>
+        protected internal FinalFixVarsTransformer() { Init(); }
+    }
+}

@@ -1,0 +1,153 @@
+using PABCSystem;
+namespace ExprParser
+{
+  /// <summary>
+  /// Carries the three variable-name arrays so that a method group can gather names from each
+  /// operand.
+  /// </summary>
+  public class OPowVarNames
+  {
+    public string[] VarNames;
+    public string[] VarScopes;
+    public string[] VarOwners;
+    
+    public void InitVarNameScope()
+    {
+    }
+    
+    public OPowVarNames(string[] _nn, string[] _ns, string[] _no)
+    {
+      InitVarNameScope();
+      VarNames = _nn;
+      VarScopes = _ns;
+      VarOwners = _no;
+    }
+    
+    public System.Collections.Generic.IEnumerable<string> GetVarNamesOf(OptExprBase a)
+    {
+      OptExprBase x = a;
+      return x.GetVarNames(VarNames, VarScopes, VarOwners);
+    }
+    
+    protected internal OPowVarNames()
+    {
+      InitVarNameScope();
+    }
+    
+  }
+  
+  /// <summary>
+  /// Captures the binding arrays so FixVarExprs can be applied to each operand of a chain through a
+  /// single-argument delegate.
+  /// </summary>
+  public class OPowFixMapper
+  {
+    public double[] Numbers;
+    public string[] Strings;
+    public object[] Objects;
+    public string[] VarNames;
+    public string[] VarScopes;
+    public string[] VarOwners;
+    
+    public void InitFixState()
+    {
+    }
+    
+    public OPowFixMapper(double[] _sn, string[] _ss, object[] _so, string[] _nn, string[] _ns, string[] _no)
+    {
+      InitFixState();
+      Numbers = _sn;
+      Strings = _ss;
+      Objects = _so;
+      VarNames = _nn;
+      VarScopes = _ns;
+      VarOwners = _no;
+    }
+    
+    public IOptExpr FixSubExpr(IOptExpr a)
+    {
+      IOptExpr x = a;
+      return x.FixVarExprs(Numbers, Strings, Objects, VarNames, VarScopes, VarOwners);
+    }
+    
+    protected internal OPowFixMapper()
+    {
+      InitFixState();
+    }
+    
+  }
+  
+  /// <summary>
+  /// Same pattern as the mapper above, for UnFixVarExprs, which needs only the name arrays.
+  /// </summary>
+  public class OPowUnFixMapper
+  {
+    public string[] VarNames;
+    public string[] VarScopes;
+    public string[] VarOwners;
+    
+    public void InitUnFixState()
+    {
+    }
+    
+    public OPowUnFixMapper(string[] _nn, string[] _ns, string[] _no)
+    {
+      InitUnFixState();
+      VarNames = _nn;
+      VarScopes = _ns;
+      VarOwners = _no;
+    }
+    
+    public IOptExpr UnFixSubExpr(IOptExpr a)
+    {
+      IOptExpr x = a;
+      return x.UnFixVarExprs(VarNames, VarScopes, VarOwners);
+    }
+    
+    protected internal OPowUnFixMapper()
+    {
+      InitUnFixState();
+    }
+    
+  }
+  
+  /// <summary>
+  /// Same pattern as the mapper above, for FinalFixVarExprs, which passes all six arrays on.
+  /// </summary>
+  public class OPowFinalFixMapper
+  {
+    public double[] Numbers;
+    public string[] Strings;
+    public object[] Objects;
+    public string[] VarNames;
+    public string[] VarScopes;
+    public string[] VarOwners;
+    
+    public void InitFinalFixState()
+    {
+    }
+    
+    public OPowFinalFixMapper(double[] _sn, string[] _ss, object[] _so, string[] _nn, string[] _ns, string[] _no)
+    {
+      InitFinalFixState();
+      Numbers = _sn;
+      Strings = _ss;
+      Objects = _so;
+      VarNames = _nn;
+      VarScopes = _ns;
+      VarOwners = _no;
+    }
+    
+    public IOptExpr FinalFixSubExpr(IOptExpr a)
+    {
+      IOptExpr x = a;
+      return x.FinalFixVarExprs(Numbers, Strings, Objects, VarNames, VarScopes, VarOwners);
+    }
+    
+    protected internal OPowFinalFixMapper()
+    {
+      InitFinalFixState();
+    }
+    
+  }
+}

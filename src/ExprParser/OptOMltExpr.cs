@@ -1,0 +1,415 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using System.Numerics;
+using System.Text;
+using PABCSystem_implementation______;
+using System.IO;
+
+namespace ExprParser
+{
+    /// <summary>
+    /// A product of mixed-type factors: the value is the product of Positive divided by the product
+    /// of Negative. Once Optimize runs, it returns a more specific node whenever all factors are
+    /// numeric or exactly one is a string.
+    /// </summary>
+    public class OptOMltExpr : OptOExprBase, IOptMltExpr
+    {
+        public List<OptExprBase> Positive;
+        public List<OptExprBase> Negative;
+        
+        public void ResetLists() { Positive = new List<OptExprBase>(); Negative = new List<OptExprBase>(); }
+        
+        /// <summary>
+        /// Reads the layout that Save writes, minus the two leading tag bytes, which the caller is
+        /// expected to have consumed: a count and that many Positive factors, then a count and that
+        /// many Negative factors.
+        /// </summary>
+        public OptOMltExpr(BinaryReader br, double[] nvn, string[] svn, object[] ovn) : this()
+        {
+            var cnt = br.ReadInt32();
+            for (int i=1;i<=cnt;i++)
+            Positive.Add(Load(br,nvn,svn,ovn));
+            var cnt1 = br.ReadInt32();
+            for (int i=1;i<=cnt1;i++)
+            Negative.Add(Load(br,nvn,svn,ovn));
+        }
+        
+        protected internal OptOMltExpr() { Positive = new List<OptExprBase>(); Negative = new List<OptExprBase>(); }
+        
+        public bool AnyNegative() => Negative.Any();
+        
+        public IEnumerable<OptExprBase> GetPositive() => Positive;
+        
+        public IEnumerable<OptExprBase> GetNegative() => Negative;
+        
+        public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no) => Positive.SelectMany(new Func<OptExprBase, IEnumerable<string>>((e) => e.GetVarNames(nn, ns, no))).Concat(Negative.SelectMany(new Func<OptExprBase, IEnumerable<string>>((e) => e.GetVarNames(nn, ns, no))));
+        
+        /// <summary>
+        /// Replaces each factor in place with f's result and returns this same node. A result that
+        /// is not an OptExprBase is stored as null.
+        /// </summary>
+        internal IOptExpr TransformAllSubExprs(Func<IOptExpr, IOptExpr> f)
+        {
+            for (int i = 0; i <= Positive.Count - 1; i += 1)
+            Positive[i] = f(Positive[i]) as OptExprBase;
+            for (int i = 0; i <= Negative.Count - 1; i += 1)
+            Negative[i] = f(Negative[i]) as OptExprBase;
+            return this;
+        }
+        
+        public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no) => TransformAllSubExprs(new Func<IOptExpr, IOptExpr>((e) => e.FixVarExprs(sn, ss, so, nn, ns, no)));
+        
+        public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no) => TransformAllSubExprs(new Func<IOptExpr, IOptExpr>((e) => e.UnFixVarExprs(nn, ns, no)));
+        
+        public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no) => TransformAllSubExprs(new Func<IOptExpr, IOptExpr>((e) => e.FinalFixVarExprs(sn, ss, so, nn, ns, no)));
+        
+        protected internal IOptExpr OpenupSubExpr(IOptExpr a)
+        {
+            IOptExpr expr = a;
+            return expr.Openup();
+        }
+        
+        protected internal bool IsMultiplyExpr(OptExprBase a)
+        {
+            OptExprBase expr = a;
+            return expr is IOptMltExpr;
+        }
+        
+        /// <summary>
+        /// Flattens nested products one level. A nested product's Negative factors go to the
+        /// opposite side of its own Positive factors, so a/(b/c) becomes a*c/b.
+        /// </summary>
+        public override IOptExpr Openup()
+        {
+            var q = this;
+            // Sub-products are opened first, so the single-level merge below is enough to flatten
+            // any depth.
+            q.TransformAllSubExprs(new Func<IOptExpr, IOptExpr>(OpenupSubExpr));
+            if (Positive.Concat(Negative).Any(new Func<OptExprBase, bool>(IsMultiplyExpr)))
+            {
+                var res = new OptOMltExpr();
+                foreach (OptExprBase e in Positive)
+                {
+                    if (e is IOptMltExpr i1_)
+                    {
+                        res.Positive.AddRange(i1_.GetPositive());
+                        res.Negative.AddRange(i1_.GetNegative());
+                    }
+                    else
+                    res.Positive.Add(e);
+                }
+                foreach (OptExprBase e in Negative)
+                {
+                    if (e is IOptMltExpr i1_)
+                    {
+                        res.Negative.AddRange(i1_.GetPositive());
+                        res.Positive.AddRange(i1_.GetNegative());
+                    }
+                    else
+                    res.Negative.Add(e);
+                }
+                return res;
+            }
+            return this;
+        }
+        
+        /// <summary>
+        /// Optimizing again after Openup lets factors that flattening brought together be folded.
+        /// </summary>
+        protected internal IOptExpr OptimizeOpenupSubExpr(IOptExpr a)
+        {
+            IOptExpr expr = a;
+            return expr.Optimize().Openup().Optimize();
+        }
+        
+        /// <summary>
+        /// Only a non-string literal whose value is exactly 1 counts as a unit factor and can be
+        /// dropped.
+        /// </summary>
+        protected internal bool IsUnitPositive(OptExprBase a)
+        {
+            OptExprBase expr = a;
+            return expr is OptSExprBase == false && expr is IOptLiteralExpr && ObjToNumUnsafe(expr.GetRes()) == 1;
+        }
+        
+        protected internal bool IsUnitNegative(OptExprBase a)
+        {
+            OptExprBase expr = a;
+            return expr is OptSExprBase == false && expr is IOptLiteralExpr && ObjToNumUnsafe(expr.GetRes()) == 1;
+        }
+        
+        protected internal bool IsStringExpr(OptExprBase a)
+        {
+            OptExprBase expr = a;
+            return expr is OptSExprBase;
+        }
+        
+        protected internal bool IsStringExprForError(OptExprBase a)
+        {
+            OptExprBase expr = a;
+            return expr is OptSExprBase;
+        }
+        
+        protected internal bool IsNumericExpr(OptExprBase a)
+        {
+            OptExprBase expr = a;
+            return expr is OptNExprBase;
+        }
+        
+        protected internal OptNExprBase AsNumericExpr(OptExprBase a)
+        {
+            OptExprBase expr = a;
+            return expr as OptNExprBase;
+        }
+        
+        protected internal OptNExprBase AsNumericExprNegative(OptExprBase a)
+        {
+            OptExprBase expr = a;
+            return expr as OptNExprBase;
+        }
+        
+        protected internal bool IsLiteralExpr(OptExprBase a)
+        {
+            OptExprBase expr = a;
+            return expr is IOptLiteralExpr;
+        }
+        
+        /// <summary>
+        /// Simplifies in a set order: optimize the children, drop factors of one, then choose a
+        /// specialised node for string or all-numeric products, and finally fold the numeric
+        /// literals of a mixed product into one.
+        /// </summary>
+        public override IOptExpr Optimize()
+        {
+            var zet0 = this;
+            zet0.TransformAllSubExprs(new Func<IOptExpr, IOptExpr>(OptimizeOpenupSubExpr));
+            Positive.RemoveAll(new Predicate<OptExprBase>(IsUnitPositive));
+            Negative.RemoveAll(new Predicate<OptExprBase>(IsUnitNegative));
+            // With one factor left and no divisors, the product is that factor itself.
+            if (Positive.Count == 1 && Negative.Count == 0)
+            {
+                return Positive[0];
+            }
+            // This sequence is lazy, so the counts below see the lists as they stand after the
+            // unit factors were removed.
+            var all = Positive.Concat(Negative);
+            {
+                var zp0 = all.Count(new Func<OptExprBase, bool>(IsStringExpr));
+                // A product can repeat only one string, so two or more string factors are an
+                // error.
+                if (zp0 > 1) throw new CannotMltALotStringsException(this, all.Where(new Func<OptExprBase, bool>(IsStringExprForError)));
+                if (zp0 == 1)
+                {
+                    if (Negative.Any()) throw new CannotDivStringExprException(this, Positive, Negative);
+                    // A single string factor becomes the Base of a string-repeat node, and the
+                    // remaining factors become its repeat count.
+                    var lit = new OptSOMltExpr();
+                    var po = new OptOMltExpr();
+                    foreach (OptExprBase e in Positive)
+                    {
+                        if (e is OptSExprBase i1_)
+                        {
+                            lit.Base = i1_;
+                        }
+                        else
+                        po.Positive.Add(e);
+                    }
+                    lit.Positive = po;
+                    return lit.Optimize();
+                }
+            }
+            if (all.All(new Func<OptExprBase, bool>(IsNumericExpr)))
+            {
+                var res = new OptNNMltExpr();
+                res.Positive = Positive.ConvertAll<OptNExprBase>(new Converter<OptExprBase, OptNExprBase>(AsNumericExpr));
+                res.Negative = Negative.ConvertAll<OptNExprBase>(new Converter<OptExprBase, OptNExprBase>(AsNumericExprNegative));
+                return res.Optimize();
+            }
+            // With fewer than two literals there is nothing to fold together.
+            if (all.Count(new Func<OptExprBase, bool>(IsLiteralExpr)) < 2) return this;
+            var pos = new OptOMltExpr();
+            double num = 1;
+            foreach (OptExprBase e in Positive)
+            {
+                if (e is OptNLiteralExpr i1_)
+                {
+                    num *= (i1_).res;
+                }
+                else
+                if (e is OptNullLiteralExpr)
+                {
+                    // A null literal acts as zero. As a divisor, dividing by it gives an infinity
+                    // or NaN, following double rules.
+                    num *= 0;
+                }
+                else
+                pos.Positive.Add(e);
+            }
+            foreach (OptExprBase e in Negative)
+            {
+                if (e is OptNLiteralExpr i1_)
+                {
+                    num /= (i1_).res;
+                }
+                else
+                if (e is OptNullLiteralExpr)
+                {
+                    num /= 0;
+                }
+                else
+                pos.Negative.Add(e);
+            }
+            // Folding 2*x*3 gives a num of 6, appended as one literal, so the result is x*6. A
+            // folded value of 1 adds no factor.
+            if (num != 1)
+            {
+                // A NaN product, such as 0/0, makes the whole node NaN.
+                if (double.IsNaN(num))
+                {
+                    return new OptNLiteralExpr(double.NaN);
+                }
+                pos.Positive.Add(new OptNLiteralExpr(num));
+            }
+            return pos;
+        }
+        
+        public override IEnumerable<Action> GetCalc() => new ConcatExprCalcEnumerator { rr = this };
+        
+        public override void Save(BinaryWriter bw)
+        {
+            // These two tag bytes come first and mark this node type when the data is loaded back.
+            bw.Write((byte)3);
+            bw.Write((byte)4);
+            bw.Write(Positive.Count);
+            foreach (OptExprBase e in Positive)
+            e.Save(bw);
+            bw.Write(Negative.Count);
+            foreach (OptExprBase e in Negative)
+            e.Save(bw);
+        }
+        
+        protected internal string FormatDivisor(OptExprBase a)
+        {
+            var res = "";
+            OptExprBase g = a;
+            res = "/" + g.ToString();
+            return res;
+        }
+        
+        protected internal string FormatDivisorEmpty(OptExprBase a)
+        {
+            var res = "";
+            OptExprBase g = a;
+            res = "/" + g.ToString();
+            return res;
+        }
+        
+        public override string ToString()
+        {
+            var res = "";
+            // With no Positive factors it prints as (1/b/c). Otherwise it prints like (a*b/c).
+            res = !Positive.Any() ? string.Format("(1{0})", Negative.Select(new Func<OptExprBase, string>(FormatDivisorEmpty)).JoinIntoString<string>("")) : string.Format("({0}{1})", Positive.JoinIntoString("*"), Negative.Select(new Func<OptExprBase, string>(FormatDivisor)).JoinIntoString<string>(""));
+
+            return res;
+        }
+        
+        protected internal bool IsStringResult(OptExprBase a)
+        {
+            OptExprBase expr = a;
+            return expr.GetRes() is string;
+        }
+        
+        protected internal object GetResultObject(OptExprBase a)
+        {
+            OptExprBase expr = a;
+            return expr.GetRes();
+        }
+        
+        protected internal bool IsStringValue(object a)
+        {
+            object value = a;
+            return value is string;
+        }
+        
+        /// <summary>
+        /// Evaluates into res. A string factor is repeated by the product of the numeric factors,
+        /// rounded; otherwise the result is the numeric quotient.
+        /// </summary>
+        internal void Calc()
+        {
+            if (Positive.Concat(Negative).Any(new Func<OptExprBase, bool>(IsStringResult)))
+            {
+                if (Negative.Any()) throw new CannotDivStringExprException(this, Positive, Negative);
+                var num = 1.0;
+                string str = null;
+                for (int i = 0, loopTo = Positive.Count - 1; i <= loopTo; i += 1)
+                {
+                    var ress = Positive[i].GetRes();
+                    if (ress is string s_)
+                    {
+                        if (str == null)
+                        {
+                            str = (string)(s_);
+                        }
+                        else
+                        {
+                            throw new CannotMltALotStringsException(this, Positive.Select(new Func<OptExprBase, object>(GetResultObject)).Where(new Func<object, bool>(IsStringValue)));
+                        }
+                    }
+                    else
+                    if (ress is null)
+                    {
+                        // A null factor makes the repeat count zero, so the result is the empty
+                        // string.
+                        res = "";
+                        return;
+                    }
+                    else
+                    num *= (double)(ress);
+                }
+                if (double.IsNaN(num) || double.IsInfinity(num)) throw new CannotConvertToIntException(this, num);
+                // Adding 0.5 before truncating rounds half up: 2.5 gives 3 repeats, and 2.4 gives
+                // 2.
+                var cnt = new BigInteger(num + 0.5);
+                if (cnt < 0) throw new CanNotMltNegStringException(this, cnt);
+                var len = cnt * str.Length;
+                // The length is checked as a BigInteger before the int-sized StringBuilder
+                // capacity is allocated.
+                if (len > int.MaxValue) throw new TooBigStringException(this, len);
+                var sb = new StringBuilder((int)len);
+                for (int i = 1, loopTo1 = (int)cnt; i <= loopTo1; i += 1)
+                sb.Append(str);
+
+                res = sb.ToString();
+            }
+            else
+            {
+                double num = 1;
+                for (int i = 0, loopTo = Positive.Count - 1; i <= loopTo; i += 1)
+                {
+                    var ress = Positive[i].GetRes();
+                    if (ress is null)
+                    {
+                        // A null factor counts as 0 in the numeric product, and a null divisor
+                        // divides by 0.
+                        num *= 0;
+                        continue;
+                    }
+                    num *= (double)(ress);
+                }
+                for (int i = 0, loopTo1 = Negative.Count - 1; i <= loopTo1; i += 1)
+                {
+                    var ress = Negative[i].GetRes();
+                    if (ress is null)
+                    {
+                        num /= 0;
+                        continue;
+                    }
+                    num /= (double)(ress);
+                }
+                res = num;
+            }
+        }
+    }
+}

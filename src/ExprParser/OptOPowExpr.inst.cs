@@ -1,0 +1,153 @@
+using PABCSystem;
+namespace ExprParser
+{
+  /// <summary>
+  /// Holds the variable-name arrays for a per-operand delegate. GetVarNamesFor forwards them
+  /// unchanged.
+  /// </summary>
+  public class NPowVarNamesHolder
+  {
+    public string[] VarNames;
+    public string[] VarScopes;
+    public string[] VarOwners;
+    
+    public void InitVarNamesHolder()
+    {
+    }
+    
+    public NPowVarNamesHolder(string[] _nn, string[] _ns, string[] _no)
+    {
+      InitVarNamesHolder();
+      VarNames = _nn;
+      VarScopes = _ns;
+      VarOwners = _no;
+    }
+    
+    public System.Collections.Generic.IEnumerable<string> GetVarNamesFor(OptExprBase a)
+    {
+      OptExprBase x = a;
+      return x.GetVarNames(VarNames, VarScopes, VarOwners);
+    }
+    
+    protected internal NPowVarNamesHolder()
+    {
+      InitVarNamesHolder();
+    }
+    
+  }
+  
+  /// <summary>
+  /// Binds values into each operand through FixVarExprs, keeping the six arrays for a
+  /// single-argument delegate.
+  /// </summary>
+  public class NPowFixMapper
+  {
+    public double[] Numbers;
+    public string[] Strings;
+    public object[] Objects;
+    public string[] VarNames;
+    public string[] VarScopes;
+    public string[] VarOwners;
+    
+    public void InitFixVarState()
+    {
+    }
+    
+    public NPowFixMapper(double[] _sn, string[] _ss, object[] _so, string[] _nn, string[] _ns, string[] _no)
+    {
+      InitFixVarState();
+      Numbers = _sn;
+      Strings = _ss;
+      Objects = _so;
+      VarNames = _nn;
+      VarScopes = _ns;
+      VarOwners = _no;
+    }
+    
+    public IOptExpr FixSubExpr(IOptExpr a)
+    {
+      IOptExpr x = a;
+      return x.FixVarExprs(Numbers, Strings, Objects, VarNames, VarScopes, VarOwners);
+    }
+    
+    protected internal NPowFixMapper()
+    {
+      InitFixVarState();
+    }
+    
+  }
+  
+  /// <summary>
+  /// Forwards the name arrays to each operand's UnFixVarExprs.
+  /// </summary>
+  public class NPowUnFixMapper
+  {
+    public string[] VarNames;
+    public string[] VarScopes;
+    public string[] VarOwners;
+    
+    public void InitUnFixVarState()
+    {
+    }
+    
+    public NPowUnFixMapper(string[] _nn, string[] _ns, string[] _no)
+    {
+      InitUnFixVarState();
+      VarNames = _nn;
+      VarScopes = _ns;
+      VarOwners = _no;
+    }
+    
+    public IOptExpr UnFixSubExpr(IOptExpr a)
+    {
+      IOptExpr x = a;
+      return x.UnFixVarExprs(VarNames, VarScopes, VarOwners);
+    }
+    
+    protected internal NPowUnFixMapper()
+    {
+      InitUnFixVarState();
+    }
+    
+  }
+  
+  /// <summary>
+  /// Forwards all six arrays to each operand's FinalFixVarExprs.
+  /// </summary>
+  public class NPowFinalFixMapper
+  {
+    public double[] Numbers;
+    public string[] Strings;
+    public object[] Objects;
+    public string[] VarNames;
+    public string[] VarScopes;
+    public string[] VarOwners;
+    
+    public void InitFinalFixVarState()
+    {
+    }
+    
+    public NPowFinalFixMapper(double[] _sn, string[] _ss, object[] _so, string[] _nn, string[] _ns, string[] _no)
+    {
+      InitFinalFixVarState();
+      Numbers = _sn;
+      Strings = _ss;
+      Objects = _so;
+      VarNames = _nn;
+      VarScopes = _ns;
+      VarOwners = _no;
+    }
+    
+    public IOptExpr FinalFixSubExpr(IOptExpr a)
+    {
+      IOptExpr x = a;
+      return x.FinalFixVarExprs(Numbers, Strings, Objects, VarNames, VarScopes, VarOwners);
+    }
+    
+    protected internal NPowFinalFixMapper()
+    {
+      InitFinalFixVarState();
+    }
+    
+  }
+}

@@ -1,0 +1,96 @@
+namespace StmParser_implementation______
+{
+	[StmParserHelperAttribute]
+	public class StmParser_implementation______
+	{
+		/// <summary>
+		/// Appends statements from bl and its next chain to stm_lst, following constant calls
+		/// inline; returns false when a cycle or jump ends the chain.
+		/// </summary>
+		public static bool GetBlockChain(StmParser.StmBlock bl, System.Collections.Generic.List<StmParser.StmBlock> bl_lst, System.Collections.Generic.List<StmParser.StmBase> stm_lst, System.Collections.Generic.List<int> ind_lst)
+		{
+			var b = true;
+			var cur_bl = bl;
+			var var_names_buf = new System.Collections.Generic.List<string>();
+			var load_names_buf = new System.Collections.Generic.List<string>();
+			while (cur_bl != null)
+			{
+				// A block already in bl_lst means the chain loops back.
+				var j = bl_lst.IndexOf(cur_bl);
+				if (j != -1)
+				{
+					//Обнаружена бесконечная рекурсия
+					if (j != 0)
+					{
+						// Links back to the repeated block and drops statements and blocks
+						// gathered after it, so the loop is expressed once.
+						bl.next = bl_lst[j];
+						var k = ind_lst[j - 1];
+						stm_lst.RemoveRange(k, stm_lst.Count - k);
+						bl_lst.RemoveRange(j, bl_lst.Count - j);
+					}
+					b = false;
+					break;
+				}
+				else
+					bl_lst.Add(cur_bl);
+				
+				foreach (StmParser.StmBase stm in cur_bl.Statements)
+				{
+					var to_add = stm.Optimize(var_names_buf, load_names_buf);
+					if (to_add != null)
+						stm_lst.Add(to_add);
+				}
+				
+				// Assumes the block added at least one statement; an empty stm_lst here would
+				// throw.
+				var residual_stm = stm_lst[stm_lst.Count - 1];
+				if (residual_stm is StmParser.OperConstCall oc_res)
+				{
+					PABCSystem_implementation______.PABCSystem_implementation______.RemoveLast(stm_lst);
+					// ind_lst records where each block's statements end in stm_lst.
+					ind_lst.Add(stm_lst.Count);
+					if (!GetBlockChain(oc_res.CalledBlock, bl_lst, stm_lst, ind_lst))
+					{
+						b = false;
+						break;
+					}
+				}
+				else
+					ind_lst.Add(stm_lst.Count);
+				
+				if (stm_lst[stm_lst.Count - 1] is StmParser.IJumpCallOper) //continue, break, goback
+				{
+					// After continue, break or goback the following blocks are unreachable.
+					bl.next = null;
+					b = false;
+					break;
+				}
+				
+				cur_bl = cur_bl.next;
+			}
+			return b;
+		}
+		
+		/// <summary>
+		/// A loading failure is printed, then waits for a line of input instead of stopping the
+		/// program.
+		/// </summary>
+		public static void LoadParsingLocale()
+		{
+			try
+			{
+				LocaleData.LocaleData.LoadLocale("#Parsing");
+			}
+			catch (System.Exception e)
+			{
+				PABCSystem.PABCSystem.Writeln(e);
+				PABCSystem.PABCSystem.Readln();
+			}
+		}
+	}
+	
+	public class StmParserHelperAttribute : System.Attribute
+	{
+	}
+}
