@@ -28,3 +28,41 @@ namespace ExprParser
 		System.Collections.Generic.IEnumerable<System.Action> GetCalc();
 	}
 }
+namespace ExprParser
+{
+	/// <summary>
+	/// Literal: its result is known without calculation.
+	/// </summary>
+	public interface IOptLiteralExpr: IOptExpr
+	{
+	}
+	
+	/// <summary>
+	/// Variable: its result is read from the slot it is fixed to.
+	/// </summary>
+	public interface IOptVarExpr: IOptExpr
+	{
+	}
+	
+	/// <summary>
+	/// All calc steps of an expression combined.
+	/// </summary>
+	public delegate void MainCalcDelegate();
+	
+	/// <summary>
+	/// Kind byte that opens a saved expression node.
+	/// </summary>
+	public enum ExprTreeKind
+	{
+		SExpr = 2
+	}
+	
+	/// <summary>
+	/// Variant byte of a saved sum node.
+	/// </summary>
+	public enum SimpleExprKind
+	{
+		OPlusExpr = 3,
+		NPlusExpr = 4
+	}
+}

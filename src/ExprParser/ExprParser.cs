@@ -258,7 +258,7 @@ namespace ExprParser
             return Expr.FromString(tt);
         }
 
-        internal FuncExpr(string name, string[] par)
+        internal FuncExpr(string name, params string[] par)
         {
             this.name = name;
             // Each argument string is parsed fully as its own expression, so a bad argument raises

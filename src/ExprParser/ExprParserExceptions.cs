@@ -6,6 +6,26 @@ namespace ExprParser
     #region Parsing Excs
 
     /// <summary>
+    /// Ошибка при разборе выражения.
+    /// </summary>
+    public abstract class ExprParsingException : Exception
+    {
+        public ExprParsingException(string text)
+            : base("Parsing exception: " + text) { }
+
+        protected internal ExprParsingException() { }
+    }
+
+    /// <summary>
+    /// Вызывается если разбор вышел за границы выражения
+    /// </summary>
+    public class ReadingOutOfRangeException : ExprParsingException
+    {
+        public ReadingOutOfRangeException(string text, int pos)
+            : base(string.Format("reading past the end at position {0} in \"{1}\"", pos, text)) { }
+    }
+
+    /// <summary>
     /// Вызывается если не найден парный символ (закрывающая скобка или кавычка)
     /// </summary>
     public class CorrespondingCharNotFoundException : ExprParsingException
@@ -15,6 +35,8 @@ namespace ExprParser
         /// expression's range.
         /// </summary>
         protected internal CorrespondingCharNotFoundException() { }
+        public CorrespondingCharNotFoundException(string text, char ch, int from)
+            : base(string.Format("no closing '{0}' found from position {1} in \"{2}\"", ch, from, text)) { }
     }
 
     /// <summary>
@@ -27,6 +49,8 @@ namespace ExprParser
         /// one.
         /// </summary>
         protected internal InvalidCharException() { }
+        public InvalidCharException(string text, int pos)
+            : base(string.Format("invalid character '{0}' at position {1} in \"{2}\"", text[pos - 1], pos, text)) { }
     }
 
     /// <summary>
@@ -35,6 +59,8 @@ namespace ExprParser
     public class ExtraCharsException : ExprParsingException
     {
         protected internal ExtraCharsException() { }
+        public ExtraCharsException(string text, int i1, int i2, int pos)
+            : base(string.Format("extra characters after position {0} in \"{1}\" (part {2}..{3})", pos, text, i1, i2)) { }
     }
 
     /// <summary>
@@ -46,6 +72,8 @@ namespace ExprParser
         /// This is raised when the range to parse is empty, including the whole of an empty string.
         /// </summary>
         protected internal EmptyExprException() { }
+        public EmptyExprException(string text, int pos)
+            : base(string.Format("empty expression at position {0} in \"{1}\"", pos, text)) { }
     }
 
     /// <summary>
@@ -54,6 +82,8 @@ namespace ExprParser
     public class CanNotParseException : ExprParsingException
     {
         protected internal CanNotParseException() { }
+        public CanNotParseException(string text)
+            : base(string.Format("can not parse \"{0}\"", text)) { }
     }
 
     /// <summary>
@@ -62,6 +92,8 @@ namespace ExprParser
     public class InvalidUseOfStrCut : ExprParsingException
     {
         protected internal InvalidUseOfStrCut() { }
+        public InvalidUseOfStrCut(string text)
+            : base(string.Format("a cut needs [from..to] in \"{0}\"", text)) { }
     }
 
     /// <summary>
@@ -70,6 +102,8 @@ namespace ExprParser
     public class InvalidVarException : ExprParsingException
     {
         protected internal InvalidVarException() { }
+        public InvalidVarException(string name, string why)
+            : base(string.Format("invalid variable \"{0}\": {1}", name, why)) { }
     }
 
     #endregion
@@ -116,6 +150,8 @@ namespace ExprParser
         /// This is reported when a function name cannot be resolved while compiling.
         /// </summary>
         protected internal UnknownFunctionNameException() { }
+        public UnknownFunctionNameException(object Sender, string name)
+            : base(Sender, string.Format("unknown function \"{0}\"", name)) { }
     }
 
     /// <summary>
@@ -124,6 +160,8 @@ namespace ExprParser
     public class InvalidFuncParamCountException : ExprCompilingException
     {
         protected internal InvalidFuncParamCountException() { }
+        public InvalidFuncParamCountException(object Sender, string name, int expected, int got)
+            : base(Sender, string.Format("function {0} takes {1} parameter(s), got {2}", name, expected, got)) { }
     }
 
     /// <summary>
@@ -132,6 +170,8 @@ namespace ExprParser
     public class InvalidFuncParamTypesException : ExprCompilingException
     {
         protected internal InvalidFuncParamTypesException() { }
+        public InvalidFuncParamTypesException(object Sender, string name, int index, Type expected, Type got)
+            : base(Sender, string.Format("parameter {0} of function {1} must be {2}, got {3}", index, name, expected, got?.ToString() ?? "null")) { }
     }
 
     /// <summary>
@@ -140,6 +180,8 @@ namespace ExprParser
     public class CannotSubStringExprException : ExprCompilingException
     {
         protected internal CannotSubStringExprException() { }
+        public CannotSubStringExprException(object Sender, IEnumerable<OptExprBase> negative)
+            : base(Sender, string.Format("can not subtract strings: {0}", negative == null ? "" : string.Join(", ", negative))) { }
     }
 
     /// <summary>
@@ -148,6 +190,8 @@ namespace ExprParser
     public class CannotDivStringExprException : ExprCompilingException
     {
         protected internal CannotDivStringExprException() { }
+        public CannotDivStringExprException(object Sender, IEnumerable<OptExprBase> positive, IEnumerable<OptExprBase> negative)
+            : base(Sender, string.Format("can not divide strings: {0} / {1}", positive == null ? "" : string.Join(", ", positive), negative == null ? "" : string.Join(", ", negative))) { }
     }
 
     /// <summary>
@@ -156,6 +200,8 @@ namespace ExprParser
     public class CannotMltALotStringsException : ExprCompilingException
     {
         protected internal CannotMltALotStringsException() { }
+        public CannotMltALotStringsException(object Sender, params object[] strings)
+            : base(Sender, string.Format("can not multiply a string by a string: {0}", strings == null ? "" : string.Join(", ", strings))) { }
     }
 
     /// <summary>
@@ -164,6 +210,8 @@ namespace ExprParser
     public class CannotPowStringException : ExprCompilingException
     {
         protected internal CannotPowStringException() { }
+        public CannotPowStringException(object Sender)
+            : base(Sender, "can not raise a string to a power") { }
     }
 
     /// <summary>
@@ -172,6 +220,8 @@ namespace ExprParser
     public class TooBigStringException : ExprCompilingException
     {
         protected internal TooBigStringException() { }
+        public TooBigStringException(object Sender, System.Numerics.BigInteger length)
+            : base(Sender, string.Format("string of length {0} is too big", length)) { }
     }
 
     /// <summary>
@@ -180,6 +230,8 @@ namespace ExprParser
     public class CanNotMltNegStringException : ExprCompilingException
     {
         protected internal CanNotMltNegStringException() { }
+        public CanNotMltNegStringException(object Sender, System.Numerics.BigInteger count)
+            : base(Sender, string.Format("can not repeat a string {0} times", count)) { }
     }
 
     /// <summary>
@@ -188,6 +240,8 @@ namespace ExprParser
     public class ExpectedNumValueException : ExprCompilingException
     {
         protected internal ExpectedNumValueException() { }
+        public ExpectedNumValueException(object Sender)
+            : base(Sender, "expected a number, got a string") { }
     }
 
     /// <summary>
@@ -199,6 +253,11 @@ namespace ExprParser
         /// This is reported when a double cannot be used where an integer is required.
         /// </summary>
         protected internal CannotConvertToIntException() { }
+        public CannotConvertToIntException(object Sender, double value)
+            : base(Sender, string.Format("can not convert {0} to an integer", value.ToString(System.Globalization.CultureInfo.InvariantCulture))) { }
+
+        public CannotConvertToIntException(object Sender, System.Numerics.BigInteger value)
+            : base(Sender, string.Format("can not convert {0} to an integer", value)) { }
     }
 
     /// <summary>
@@ -210,6 +269,35 @@ namespace ExprParser
         /// This is reported when a substring would start or end outside the source string.
         /// </summary>
         protected internal CutOutOfRangeException() { }
+        public CutOutOfRangeException(object Sender, string text, System.Numerics.BigInteger from, System.Numerics.BigInteger to)
+            : base(Sender, string.Format("cut {0}..{1} is out of range of \"{2}\" (length {3})", from, to, text, text.Length)) { }
+    }
+
+    /// <summary>
+    /// Вызывается если узел не умеет сохраняться
+    /// </summary>
+    public class SaveNotImplementedException : ExprCompilingException
+    {
+        public SaveNotImplementedException(object Sender)
+            : base(Sender, string.Format("{0} can not be saved", Sender?.GetType())) { }
+    }
+
+    /// <summary>
+    /// Вызывается если в степени встретилось деление
+    /// </summary>
+    public class UnexpectedNegativePow : ExprCompilingException
+    {
+        public UnexpectedNegativePow(PowExpr e)
+            : base(e, "a power can not hold divided parts") { }
+    }
+
+    /// <summary>
+    /// Вызывается если встретилось выражение неизвестного типа
+    /// </summary>
+    public class UnexpectedExprTypeException : ExprCompilingException
+    {
+        public UnexpectedExprTypeException(Expr e, Type t)
+            : base(e, string.Format("unexpected expression type {0}", t?.ToString() ?? "null")) { }
     }
 
     #endregion
@@ -219,7 +307,7 @@ namespace ExprParser
     /// <summary>
     /// Ошибка при загрузке exprt
     /// </summary>
-    public abstract class LoadException : InnerException
+    public abstract class LoadException : ExprCompilingException
     {
         public LoadException(string text, params KeyValuePair<string, object>[] d)
             : base(null, string.Format("LoadException: {0}", text), d) { }
@@ -241,6 +329,8 @@ namespace ExprParser
         /// known kind, is not recognised. Both bytes are passed along.
         /// </summary>
         protected internal InvalidExprTException() { }
+        public InvalidExprTException(byte a, byte b)
+            : base(string.Format("invalid expression type {0}/{1}", a, b)) { }
     }
 
     /// <summary>
@@ -253,6 +343,8 @@ namespace ExprParser
         /// function kind tag.
         /// </summary>
         protected internal InvalidFuncTException() { }
+        public InvalidFuncTException(byte t)
+            : base(string.Format("invalid function type {0}", t)) { }
     }
 
     #endregion

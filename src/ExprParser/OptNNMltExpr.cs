@@ -77,11 +77,11 @@ namespace ExprParser
 			string[] nn, string[] ns, string[] no
 			)
 		{
-			NumVarNameCollector clz = new NumVarNameCollector(nn, ns, no);
+			VarNameSet clz = new VarNameSet(nn, ns, no);
 			
 				// Variable names from Positive factors come first, then those from Negative
 				// factors.
-				return Positive.SelectMany(clz.NumVarNamesOfPositive).Concat(Negative.SelectMany(clz.NumVarNamesOfNegative));
+				return Positive.SelectMany(clz.GetNumExprVarNames).Concat(Negative.SelectMany(clz.GetNumExprVarNamesCopy));
 			
 		}
 		

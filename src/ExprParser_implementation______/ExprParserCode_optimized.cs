@@ -213,6 +213,8 @@ namespace ExprParser_implementation______
       res.s_vars=new string[0];
       res.o_vars=ArrFill<object>(res.o_vars_names.Length,null);
       a=a.FixVarExprs(res.n_vars,res.s_vars,res.o_vars,res.n_vars_names,res.s_vars_names,res.o_vars_names);
+      // A lone variable is replaced by its fixed form, so the wrapper must hold that one.
+      if(res is OptOExprWrapper ow)ow.Main=a as OptExprBase;
       
       // All calculation steps are chained into one delegate in order; with no steps the combined
       // delegate is null, and so is MainCalcProc.

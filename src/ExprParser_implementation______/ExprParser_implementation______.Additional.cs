@@ -13,3 +13,12 @@ namespace ExprParser_implementation______
 		pow
 	}
 }
+namespace ExprParser_implementation______
+{
+	public delegate void ActionHandler();
+	
+	/// <summary>
+	/// Receives each operator met while an expression is scanned.
+	/// </summary>
+	public delegate void OpAccumulator(ArithOp op);
+}

@@ -142,6 +142,7 @@ namespace ExprParser_implementation______ {
     }
     
     public override IEnumerable<Action> GetCalc() {
+      foreach (var a in BaseGetCalc()) yield return a;
       yield return Calc;
     }
     
@@ -206,6 +207,7 @@ namespace ExprParser_implementation______ {
     }
     
     public override IEnumerable<Action> GetCalc() {
+      foreach (var a in BaseGetCalc()) yield return a;
       yield return Calc;
     }
     
@@ -266,6 +268,7 @@ namespace ExprParser_implementation______ {
     }
     
     public override IEnumerable<Action> GetCalc() {
+      foreach (var a in BaseGetCalc()) yield return a;
       yield return Calc;
     }
     
@@ -346,6 +349,7 @@ namespace ExprParser_implementation______ {
     }
     
     public override IEnumerable<Action> GetCalc() {
+      foreach (var a in BaseGetCalc()) yield return a;
       yield return Calc;
     }
     
@@ -408,6 +412,7 @@ namespace ExprParser_implementation______ {
     }
     
     public override IEnumerable<Action> GetCalc() {
+      foreach (var a in BaseGetCalc()) yield return a;
       yield return Calc;
     }
     

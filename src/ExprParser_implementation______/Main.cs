@@ -3,7 +3,7 @@ using System.Linq;
 namespace ExprParser_implementation______
 {
 	[ExprParserHelperAttribute]
-	public class ExprParser_implementation______
+	public static class ExprParser_implementation______
 	{
 		/// <summary>
 		/// Maps a one-byte function tag to its loader; any tag outside 1..6 throws
@@ -33,7 +33,7 @@ namespace ExprParser_implementation______
 		/// Splits on str but skips quoted text and parenthesised groups; c is the maximum number of
 		/// parts, -1 meaning no limit.
 		/// </summary>
-		public static string[] SmartSplit(string self, string str = " ", int c = -1)
+		public static string[] SmartSplit(this string self, string str = " ", int c = -1)
 		{
 			// Empty input or c of 0 yields one empty part, never an empty array.
 			if (self == "" || c == 0)
@@ -112,7 +112,7 @@ namespace ExprParser_implementation______
 		{
 			// Each entry pairs a term with the operator before it; the first term usually carries
 			// none.
-			var res_lst = new System.Collections.Generic.LinkedList<System.Tuple<ArithOp, ExprParser.Expr>>(cl.Select(ec => System.Tuple.Create(ec.op, GetSimpleExpr(text, ec))));
+			var res_lst = new System.Collections.Generic.LinkedList<System.Tuple<ArithOp, ExprParser.Expr>>(cl.Select(ec => System.Tuple.Create(ec.Op, GetSimpleExpr(text, ec))));
 			var b = false;
 			var buf_lst1 = new System.Collections.Generic.List<System.Tuple<ArithOp, ExprParser.Expr>>();
 			// Starts at the second node because an operator joins a term to the one before it.

@@ -327,7 +327,7 @@ namespace ScriptExecutor
 				exfrm.Height = Output.Bottom + 48;
 				
 				// Anything after '#' in the entry point is not part of the file path.
-				exfrm.Text = Path.GetFullPath(entry_point.Split('#')[0]);
+				exfrm.Text = Path.GetFullPath(entry_point.Split('#')[0]).Replace('/', '\\');
 				
 				// Inside a lib folder the title keeps the path from "lib" onward; otherwise only
 				// the file name is shown.

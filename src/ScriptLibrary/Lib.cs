@@ -154,9 +154,9 @@ string dir2="";
 foreach (var sdir in Directory.EnumerateDirectories(dir))
 {
 dir2=sdir;
-// A folder holding Main.sac is a script. Any other folder is loaded recursively as a sub-library,
+// A folder holding main.sac is a script. Any other folder is loaded recursively as a sub-library,
 // so the whole tree is read here.
-if (File.Exists(dir2+"\\Main.sac"))
+if (File.Exists(dir2+"\\main.sac"))
 Scripts.Add(new ScriptFile(dir2));
 else SubLibs.Add(new Lib(dir2,this));
 }

@@ -53,7 +53,7 @@ namespace StmParser
 		public override StmBase Optimize(List<string> nvn, List<string> svn)
 		{
 			foreach(var s in FileNames)
-				scr.ReadFileBatch(null, s);
+				scr.ReadFileBatch(null, Script.CombinePaths(Path.GetDirectoryName(OwnerBlock.fname) + @"\", s.Split(new[] {'#'}, 2)[0]));
 			
 			return null;
 		}

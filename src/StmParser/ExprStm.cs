@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using ExprParser;
+using ExprParser_implementation______;
 using System.IO;
 
 namespace StmParser

@@ -5,6 +5,7 @@ using System.Text;
 using System.IO;
 
 using ExprParser;
+using ExprParser_implementation______;
 using PABCSystem;
 using System.Collections;
 using System.Globalization;
@@ -235,6 +236,7 @@ namespace StmParser
                 current_bl.lbl = bl_lbl_fn.Remove(0, bl_lbl_fn.IndexOf('#'));
                 current_bl.Seal();
                 Blocks.Add(bl_lbl_fn, current_bl);
+                add_files.AddRange(Blocks.Values.Where(b => b.fname == block_lbl));
             }
         }
 
@@ -256,7 +258,7 @@ namespace StmParser
                     foreach(var r in bl.GetAllFRefs())
                         if (r is StaticStmBlockRef sr)
                         {
-                            var fn = StmBase.ObjToStr(sr.GetBlock(null));
+                            var fn = sr.lbl;
                             if (fn == "")
                                 continue;
                             // Only the file part, before '#', of a static reference is loaded. The
@@ -295,7 +297,7 @@ namespace StmParser
                     var my_res = new List<StmBase>();
                     // When GetBlockChain returns true, the block's statements have already taken
                     // in what follows, so the next link is dropped.
-                    if (StmParser.GetBlockChain(b, new List<StmBlock>(), my_res, new List<int>())) b.next = null;
+                    if (StmParser_implementation______.StmParser_implementation______.GetBlockChain(b, new List<StmBlock>(), my_res, new List<int>())) b.next = null;
                     gl_res = gl_res && res && b.Statements.SequenceEqual(my_res);
                     b.Statements = my_res;
                 }

@@ -1,5 +1,6 @@
 using ExprParser;
 using PABCSystem_implementation______;
+using ExprParser_implementation______;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -163,7 +164,7 @@ namespace StmParser
     
     public IEnumerable<StmBlockRef>GetAllFRefs()
     {
-      yield break;
+      return new StmParser_implementation______.StmBlockRefEnumerator{Block=this};
     }
     
     public void SaveId(BinaryWriter bw)
@@ -187,6 +188,363 @@ namespace StmParser
     protected internal StmBlock():this(null)
     {
       
+    }
+  }
+  
+  public abstract class OperStmBase:StmBase
+  {
+    public override void Save(BinaryWriter bw)
+    {
+      bw.Write((byte)1);
+    }
+    
+    /// <summary>
+    /// Reads the group and kind bytes that each operator's Save writes after the statement tag; a
+    /// constant form's kind is 128 + the kind of its dynamic form.
+    /// </summary>
+    public static new OperStmBase Load(BinaryReader br,StmBlock[]sbs)
+    {
+      var l_a=br.ReadByte();
+      var l_b=br.ReadByte();
+      switch(l_a*256+l_b)
+      {
+      case 3*256+1:return OperMousePos.Load(br);
+      case 3*256+2:return OperGetKey.Load(br);
+      case 3*256+3:return OperGetKeyTrigger.Load(br);
+      case 3*256+4:return OperGetMousePos.Load(br);
+      case 3*256+129:return OperConstMousePos.Load(br);
+      case 3*256+130:return OperConstGetKey.Load(br);
+      case 3*256+131:return OperConstGetKeyTrigger.Load(br);
+      case 4*256+1:return OperJump.Load(br,sbs);
+      case 4*256+2:return OperJumpIf.Load(br,sbs);
+      case 4*256+3:return OperCall.Load(br,sbs);
+      case 4*256+4:return OperCallIf.Load(br,sbs);
+      case 4*256+131:return OperConstCall.Load(br,sbs);
+      case 5*256+1:return new OperSusp();
+      case 5*256+2:return new OperReturn();
+      case 5*256+3:return new OperHalt();
+      case 6*256+1:return OperSleep.Load(br);
+      case 6*256+2:return OperRandom.Load(br);
+      case 6*256+3:return OperOutput.Load(br);
+      case 6*256+129:return OperConstSleep.Load(br);
+      case 6*256+131:return OperConstOutput.Load(br);
+      default:throw new InvalidOperTException(l_a,l_b);
+      }
+    }
+    
+    /// <summary>
+    /// par[0] is the operator name, matched without regard to case.
+    /// </summary>
+    public static OperStmBase FromString(StmBlock sb,string[]par)
+    {
+      switch(par[0].ToLower())
+      {
+      case "sleep":return new OperSleep(sb,par);
+      case "random":return new OperRandom(sb,par);
+      case "output":return new OperOutput(sb,par);
+      case "jump":return new OperJump(sb,par);
+      case "jumpif":return new OperJumpIf(sb,par);
+      case "call":return new OperCall(sb,par);
+      case "callif":return new OperCallIf(sb,par);
+      case "return":return new OperReturn(sb);
+      case "halt":return new OperHalt(sb);
+      case "susp":return new OperSusp(sb);
+      case "mousepos":return new OperMousePos(sb,par);
+      case "getkey":return new OperGetKey(sb,par);
+      case "getkeytrigger":return new OperGetKeyTrigger(sb,par);
+      case "getmousepos":return new OperGetMousePos(sb,par);
+      default:throw new UndefinedOperNameException(sb,par[0]);
+      }
+    }
+  }
+  
+  public abstract class DrctStmBase:StmBase
+  {
+    public override void Save(BinaryWriter bw)
+    {
+      bw.Write((byte)2);
+    }
+    
+    /// <summary>
+    /// Directives only act while the script is read and optimized; nothing runs for them.
+    /// </summary>
+    public override IEnumerable<Action<ExecutingContext>>GetCalc()
+    {
+      yield break;
+    }
+    
+    public static new DrctStmBase Load(BinaryReader br,StmBlock[]sbs)
+    {
+      var l_a=br.ReadByte();
+      var l_b=br.ReadByte();
+      if(l_a==1&&l_b==1)return DrctFRef.Load(br);
+      throw new InvalidDrctTException(l_a,l_b);
+    }
+    
+    /// <summary>
+    /// s is the first word of the line: "!Name=arg,arg".
+    /// </summary>
+    public static DrctStmBase FromString(StmBlock sb,string s)
+    {
+      var arr=s.Substring(1).SmartSplit("=",2);
+      switch(arr[0])
+      {
+      case "FRef":return new DrctFRef(arr.Length>1?arr[1].SmartSplit(","):new string[0]);
+      default:throw new UndefinedDirectiveNameException(sb,arr[0]);
+      }
+    }
+  }
+  
+  /// <summary>
+  /// Numeric value of a statement: constant, or computed by an expression before the statement
+  /// runs.
+  /// </summary>
+  public abstract class InputNValue
+  {
+    public double res;
+    
+    public static InputNValue Load(BinaryReader br)
+    {
+      var l_a=br.ReadByte();
+      switch(l_a)
+      {
+      case 1:return new SInputNValue(br.ReadDouble());
+      case 2:return new DInputNValue(OptExprWrapper.Load(br));
+      default:throw new InvalidInpTException(l_a);
+      }
+    }
+    
+    public virtual InputNValue Optimize(List<string>nvn,List<string>svn)
+    {
+      return this;
+    }
+    
+    public virtual Action<ExecutingContext>GetCalc()
+    {
+      return null;
+    }
+    
+    public abstract void Save(BinaryWriter bw);
+  }
+  
+  public class SInputNValue:InputNValue
+  {
+    public SInputNValue(double res)
+    {
+      this.res=res;
+    }
+    
+    public override void Save(BinaryWriter bw)
+    {
+      bw.Write((byte)1);
+      bw.Write(res);
+    }
+  }
+  
+  public class DInputNValue:InputNValue
+  {
+    public OptExprWrapper Expression;
+    
+    public DInputNValue(OptExprWrapper Expression)
+    {
+      this.Expression=Expression;
+    }
+    
+    public DInputNValue(string text,StmBlock sb):this(OptExprWrapper.FromExpr(Expr.FromString(text),e=>OptExprBase.AsDefinitelyNumExpr(e,null)))
+    {
+    }
+    
+    public override InputNValue Optimize(List<string>nvn,List<string>svn)
+    {
+      Expression.Optimize(nvn,svn);
+      if(Expression.GetMain()is IOptLiteralExpr)return new SInputNValue(OptExprBase.ObjToNum(Expression.GetMain().GetRes()));
+      return this;
+    }
+    
+    internal void Calc(ExecutingContext ec)
+    {
+      res=OptExprBase.ObjToNum(Expression.Calc(ec.NumberVars,ec.StringVars));
+    }
+    
+    public override Action<ExecutingContext>GetCalc()
+    {
+      return Calc;
+    }
+    
+    public override void Save(BinaryWriter bw)
+    {
+      bw.Write((byte)2);
+      Expression.Save(bw);
+    }
+  }
+  
+  /// <summary>
+  /// Text value of a statement: constant, or computed by an expression before the statement runs.
+  /// </summary>
+  public abstract class InputSValue
+  {
+    public string res="";
+    
+    public static InputSValue Load(BinaryReader br)
+    {
+      var l_a=br.ReadByte();
+      switch(l_a)
+      {
+      case 1:return new SInputSValue(br.ReadString());
+      case 2:return new DInputSValue(OptExprWrapper.Load(br));
+      default:throw new InvalidInpTException(l_a);
+      }
+    }
+    
+    public virtual InputSValue Optimize(List<string>nvn,List<string>svn)
+    {
+      return this;
+    }
+    
+    public virtual Action<ExecutingContext>GetCalc()
+    {
+      return null;
+    }
+    
+    public abstract void Save(BinaryWriter bw);
+  }
+  
+  public class SInputSValue:InputSValue
+  {
+    public SInputSValue(string res)
+    {
+      this.res=res;
+    }
+    
+    public override void Save(BinaryWriter bw)
+    {
+      bw.Write((byte)1);
+      bw.Write(res);
+    }
+  }
+  
+  public class DInputSValue:InputSValue
+  {
+    public OptExprWrapper Expression;
+    
+    public DInputSValue(OptExprWrapper Expression)
+    {
+      this.Expression=Expression;
+    }
+    
+    public DInputSValue(string text,StmBlock sb):this(OptExprWrapper.FromExpr(Expr.FromString(text),OptExprBase.AsStrExpr))
+    {
+    }
+    
+    public override InputSValue Optimize(List<string>nvn,List<string>svn)
+    {
+      Expression.Optimize(nvn,svn);
+      if(Expression.GetMain()is IOptLiteralExpr)return new SInputSValue(OptExprBase.ObjToStr(Expression.GetMain().GetRes()));
+      return this;
+    }
+    
+    internal void Calc(ExecutingContext ec)
+    {
+      res=OptExprBase.ObjToStr(Expression.Calc(ec.NumberVars,ec.StringVars));
+    }
+    
+    public override Action<ExecutingContext>GetCalc()
+    {
+      return Calc;
+    }
+    
+    public override void Save(BinaryWriter bw)
+    {
+      bw.Write((byte)2);
+      Expression.Save(bw);
+    }
+  }
+  
+  public class StaticStmBlockRef:StmBlockRef
+  {
+    public StmBlock bl;
+    /// <summary>
+    /// Text of a reference made before its file was read; a reference made from a block has none.
+    /// </summary>
+    public string lbl="";
+    
+    public StaticStmBlockRef()
+    {
+    }
+    
+    public StaticStmBlockRef(StmBlock bl)
+    {
+      this.bl=bl;
+    }
+    
+    public override StmBlock GetBlock(StmBlock curr)
+    {
+      return bl;
+    }
+    
+    public override void Save(BinaryWriter bw)
+    {
+      bw.Write((byte)1);
+      if(bl==null)
+        bw.Write(-1);
+      else
+        bl.SaveId(bw);
+    }
+  }
+  
+  public class DynamicStmBlockRef:StmBlockRef
+  {
+    public InputSValue Value;
+    
+    public DynamicStmBlockRef(InputSValue Value)
+    {
+      this.Value=Value;
+    }
+    
+    public override Action<ExecutingContext>GetCalc()
+    {
+      return Value.GetCalc();
+    }
+    
+    /// <summary>
+    /// "#lbl" is a label of curr's own file; "file#lbl" or "file" (its first block) is in the file
+    /// named relative to curr's folder, keyed the way Script.ReadFile keys blocks.
+    /// </summary>
+    public static StmBlock FindBlock(StmBlock curr,string t)
+    {
+      var arr=t.Split(new[]{'#'},2);
+      var fname=arr[0]==""?curr.fname:new FileInfo(Script.CombinePaths(Path.GetDirectoryName(curr.fname)+@"\",arr[0])).FullName;
+      var key=fname+"#"+(arr.Length>1?arr[1]:"");
+      if(!curr.OwnerScript.Blocks.TryGetValue(key,out var res))throw new LabelNotFoundException(curr,t);
+      return res;
+    }
+    
+    public override StmBlock GetBlock(StmBlock curr)
+    {
+      return FindBlock(curr,Value.res);
+    }
+    
+    public override StmBlockRef Optimize(StmBlock bl,List<string>nvn,List<string>svn)
+    {
+      Value=Value.Optimize(nvn,svn);
+      if(Value is SInputSValue)return new StaticStmBlockRef(GetBlock(bl));
+      return this;
+    }
+    
+    /// <summary>
+    /// Used while the script is read, before the file it names is read: a constant reference
+    /// keeps its text for Script.ReadFileBatch.
+    /// </summary>
+    public StmBlockRef Optimize(StmBlock bl)
+    {
+      if(Value is SInputSValue)return new StaticStmBlockRef{lbl=Value.res};
+      return this;
+    }
+    
+    public override void Save(BinaryWriter bw)
+    {
+      bw.Write((byte)2);
+      Value.Save(bw);
     }
   }
 }

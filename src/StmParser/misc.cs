@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.IO;
-using StmParser.ExprParser;
+using ExprParser;
 
 using static PABCSystem.PABCSystem;
 using static MiscData;
@@ -276,6 +276,145 @@ namespace StmParser
     /// <summary>
     /// Calc is declared in the other part of this partial class.
     /// </summary>
+    public override IEnumerable<Action<ExecutingContext>> GetCalc()
+    {
+      yield return Calc;
+    }
+    #endregion PreCompile
+  }
+  
+  public partial class OperGetMousePos
+  {
+    internal unsafe void Calc(ExecutingContext ec)
+    {
+      var p = new Point();
+      GetCursorPos(&p);
+      ec.SetVar(x,(double)p.x);
+      ec.SetVar(y,(double)p.y);
+    }
+  }
+  
+  /// <summary>
+  /// MousePos with both coordinates known in advance.
+  /// </summary>
+  public class OperConstMousePos: OperStmBase
+  {
+    public int x,y;
+    
+    #region PreCompile
+    protected internal OperConstMousePos() { }
+    public static OperStmBase Load(BinaryReader br)
+    {
+      var res = new OperConstMousePos();
+      res.x = br.ReadInt32();
+      res.y = br.ReadInt32();
+      return res;
+    }
+    
+    public OperConstMousePos(int x, int y): this()
+    {
+      this.x = x;
+      this.y = y;
+    }
+    
+    public override void Save(BinaryWriter bw)
+    {
+      base.Save(bw);
+      bw.Write((byte)3);
+      bw.Write((byte)129);
+      bw.Write(x);
+      bw.Write(y);
+    }
+    internal void Calc(ExecutingContext ec)
+    {
+      OperMousePos.SetCursorPos(x,y);
+    }
+    public override IEnumerable<Action<ExecutingContext>> GetCalc()
+    {
+      yield return Calc;
+    }
+    #endregion PreCompile
+  }
+  
+  /// <summary>
+  /// GetKey with a key code known in advance.
+  /// </summary>
+  public class OperConstGetKey: OperStmBase
+  {
+    public byte KeyCode;
+    public string vname = "";
+    
+    #region PreCompile
+    protected internal OperConstGetKey() { }
+    public static OperStmBase Load(BinaryReader br)
+    {
+      var res = new OperConstGetKey();
+      res.KeyCode = br.ReadByte();
+      res.vname = br.ReadString();
+      return res;
+    }
+    
+    public OperConstGetKey(byte KeyCode, string vname): this()
+    {
+      this.KeyCode = KeyCode;
+      this.vname = vname;
+    }
+    
+    public override void Save(BinaryWriter bw)
+    {
+      base.Save(bw);
+      bw.Write((byte)3);
+      bw.Write((byte)130);
+      bw.Write(KeyCode);
+      bw.Write(vname);
+    }
+    internal void Calc(ExecutingContext ec)
+    {
+      ec.SetVar(vname,(OperGetKey.GetKeyState(KeyCode)&128)==128?1d:0d);
+    }
+    public override IEnumerable<Action<ExecutingContext>> GetCalc()
+    {
+      yield return Calc;
+    }
+    #endregion PreCompile
+  }
+  
+  /// <summary>
+  /// GetKeyTrigger with a key code known in advance.
+  /// </summary>
+  public class OperConstGetKeyTrigger: OperStmBase
+  {
+    public byte KeyCode;
+    public string vname = "";
+    
+    #region PreCompile
+    protected internal OperConstGetKeyTrigger() { }
+    public static OperStmBase Load(BinaryReader br)
+    {
+      var res = new OperConstGetKeyTrigger();
+      res.KeyCode = br.ReadByte();
+      res.vname = br.ReadString();
+      return res;
+    }
+    
+    public OperConstGetKeyTrigger(byte KeyCode, string vname): this()
+    {
+      this.KeyCode = KeyCode;
+      this.vname = vname;
+    }
+    
+    public override void Save(BinaryWriter bw)
+    {
+      base.Save(bw);
+      bw.Write((byte)3);
+      bw.Write((byte)131);
+      bw.Write(KeyCode);
+      bw.Write(vname);
+    }
+    internal void Calc(ExecutingContext ec)
+    {
+      ec.SetVar(vname,(OperGetKeyTrigger.GetKeyState(KeyCode)&1)==1?1d:0d);
+    }
     public override IEnumerable<Action<ExecutingContext>> GetCalc()
     {
       yield return Calc;

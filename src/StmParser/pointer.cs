@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using StmParser.ExprParser;
+using ExprParser;
 
 using static PABCSystem.PABCSystem;
 

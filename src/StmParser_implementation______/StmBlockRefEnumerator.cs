@@ -14,6 +14,7 @@ namespace StmParser_implementation______
     private StmBlockRef current;
     private IEnumerator stmEnumerator;
     private IEnumerator<StmBlockRef> refEnumerator;
+    public StmBlock Block;
     
     public void Initialize()
     {
@@ -34,7 +35,7 @@ namespace StmParser_implementation______
       // statement continues before the next statement is fetched.
       bool resuming = state != 0;
       if (!resuming)
-        stmEnumerator = Block.stms.GetEnumerator();
+        stmEnumerator = Block.Statements.GetEnumerator();
       
       while (resuming || stmEnumerator.MoveNext())
       {

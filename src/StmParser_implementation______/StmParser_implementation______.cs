@@ -42,9 +42,9 @@ namespace StmParser_implementation______
 						stm_lst.Add(to_add);
 				}
 				
-				// Assumes the block added at least one statement; an empty stm_lst here would
-				// throw.
-				var residual_stm = stm_lst[stm_lst.Count - 1];
+				// A block may add no statement (two labels in a row, a call on the last line), so
+				// stm_lst can still be empty here.
+				var residual_stm = stm_lst.Count > 0 ? stm_lst[stm_lst.Count - 1] : null;
 				if (residual_stm is StmParser.OperConstCall oc_res)
 				{
 					PABCSystem_implementation______.PABCSystem_implementation______.RemoveLast(stm_lst);
@@ -59,10 +59,12 @@ namespace StmParser_implementation______
 				else
 					ind_lst.Add(stm_lst.Count);
 				
-				if (stm_lst[stm_lst.Count - 1] is StmParser.IJumpCallOper) //continue, break, goback
+				if (stm_lst.Count > 0 && stm_lst[stm_lst.Count - 1] is StmParser.IJumpCallOper) //continue, break, goback
 				{
-					// After continue, break or goback the following blocks are unreachable.
-					bl.next = null;
+					// After continue, break or goback the following blocks are unreachable; a call
+					// still returns to its owner block's next.
+					if (!(stm_lst[stm_lst.Count - 1] is StmParser.ICallOper))
+						bl.next = null;
 					b = false;
 					break;
 				}

@@ -1,0 +1,26 @@
+using System;
+
+/// <summary>
+/// Start of the program: clears old logs, loads the texts and shows the library browser.
+/// </summary>
+public static class Program
+{
+	/// <summary>
+	/// Width and height of the console window, read at start.
+	/// </summary>
+	public static int WW, WH;
+	
+	[STAThread]
+	public static void Main()
+	{
+		WW = Console.WindowWidth;
+		WH = Console.WindowHeight;
+		ScriptExecutor_implementation______.ScriptExecutor_implementation______.DeleteLogFiles();
+		StmParser_implementation______.StmParser_implementation______.LoadParsingLocale();
+		// Mono maps "\\" in a file name only when the path is rooted, so the library is named by its full path.
+		object a = new ScriptLibrary.Lib(System.IO.Path.GetFullPath("lib"), null);
+		while (a is ScriptLibrary.Lib l)
+			a = l.AskUser();
+		(a as ScriptLibrary.ScriptFile).Start();
+	}
+}
