@@ -103,7 +103,7 @@ namespace StmParser
             var nn = br.ReadString();
             var fname = main_path;
             var cfname = fname
-                .Split(new char[] { '\\' })
+                .Split(new char[] { '\\', '/' })
                 .Last();
             main_path = Path.GetDirectoryName(main_path);
             int file_count = br.ReadInt32();
@@ -410,8 +410,8 @@ namespace StmParser
         internal static string GetRelativePath(string p1, string p2)
         {
             string res = "";
-            var np1 = p1.Split(new[] { '\\' });
-            var p2n = p2.Split(new[] { '\\' });
+            var np1 = p1.Split(new[] { '\\', '/' });
+            var p2n = p2.Split(new[] { '\\', '/' });
             // This counts the positions where both paths have the same segment. p2n is indexed by
             // p1's positions, so p2 must have at least as many segments as p1.
             var p2c = np1.Numerate(0).Count(a => p2n[a.Item1] == np1[a.Item1]);
@@ -439,10 +439,10 @@ namespace StmParser
             sr.Flush();
             BinaryWriter bw = new BinaryWriter(str);
             var m_dir = read_start_lbl_name.Split(new[] { '#' })[0];
-            var np1 = m_dir.Split(new[] { '\\' }).SkipLast(1).JoinIntoString("\\");
+            var np1 = m_dir.Split(new[] { '\\', '/' }).SkipLast(1).JoinIntoString("\\");
             // This name is the one Load compares with when it maps the main file to its current
             // name.
-            bw.Write(m_dir.Split(new[] { '\\' }).Last());
+            bw.Write(m_dir.Split(new[] { '\\', '/' }).Last());
             var fsm = Blocks
                 .Select(SplitLabelKey)
                 .GroupBy(GetFilePart, GetLabelPart)

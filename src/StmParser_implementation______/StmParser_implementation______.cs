@@ -62,9 +62,9 @@ namespace StmParser_implementation______
 				if (stm_lst.Count > 0 && stm_lst[stm_lst.Count - 1] is StmParser.IJumpCallOper) //continue, break, goback
 				{
 					// After continue, break or goback the following blocks are unreachable; a call
-					// still returns to its owner block's next.
-					if (!(stm_lst[stm_lst.Count - 1] is StmParser.ICallOper))
-						bl.next = null;
+					// returns to its owner block's next, which this block then leads to as well.
+					var last_stm = stm_lst[stm_lst.Count - 1];
+					bl.next = last_stm is StmParser.ICallOper ? last_stm.OwnerBlock.next : null;
 					b = false;
 					break;
 				}

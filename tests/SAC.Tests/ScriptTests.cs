@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using StmParser;
 using Xunit;
 
 public class ScriptTests
@@ -8,5 +10,60 @@ public class ScriptTests
     {
         var lines = Files.Run("i=0\n#loop\ni=i+1\nOutput \"n\"+Str(i)\nJumpIf i < 3 \"#loop\" \"#end\"\n#end\nOutput \"done\"\n");
         Assert.Equal(new[] { "n1", "n2", "n3", "done", "<end>" }, lines);
+    }
+
+    [Fact]
+    public void CallsReturnAfterTheCall()
+    {
+        // A constant target is joined into the caller; a computed one and CallIf run at run time.
+        var lines = Files.Run("Call \"#f\"\nOutput \"a\"\nt=\"#f\"\nCall t\nOutput \"b\"\nx=2\nCallIf x = 2 \"#f\" \"#g\"\nOutput \"c\"\nCallIf x > 5 \"#f\" \"#g\"\nOutput \"d\"\nJump \"#e\"\n#f\nOutput \"f\"\nReturn\n#g\nOutput \"g\"\nReturn\n#e\n");
+        Assert.Equal(new[] { "f", "a", "f", "b", "f", "c", "g", "d", "<end>" }, lines);
+    }
+
+    [Fact]
+    public void ComputedJumpTargetPicksTheLabel()
+    {
+        var lines = Files.Run("i=0\n#l0\ni=i+1\nJump \"#l\"+Str(i)\n#l1\nOutput \"one\"\nJump \"#l0\"\n#l2\nOutput \"two\"\n");
+        Assert.Equal(new[] { "one", "two", "<end>" }, lines);
+    }
+
+    [Fact]
+    public void RandomSleepAndSuspRun()
+    {
+        var lines = Files.Run("Random r\nJumpIf r < 0 \"#bad\" \"#low\"\n#low\nJumpIf r < 1 \"#ok\" \"#bad\"\n#bad\nOutput \"bad\"\n#ok\nSleep 1\nd=2\nSleep d*2\nSusp\nOutput \"ok\"\n");
+        Assert.Equal(new[] { "<susp>", "ok", "<end>" }, lines);
+    }
+
+    [Fact]
+    public void SecondFileIsReadByFRefAndCalled()
+    {
+        var lines = Files.Run("!FRef=sub\\other.sac\nOutput \"m\"\nCall \"sub\\other.sac#g\"\nOutput \"m2\"\n",
+            "sub/other.sac", "Output \"first\"\n#g\nOutput \"in g\"\nReturn\n");
+        Assert.Equal(new[] { "m", "in g", "m2", "<end>" }, lines);
+    }
+
+    [Fact]
+    public void EmptyBlocksDoNotStopTheChain()
+    {
+        Assert.Equal(new[] { "a", "y", "<end>" }, Files.Run("Output \"a\"\n#x\n#y\nOutput \"y\"\n"));
+        Assert.Equal(new[] { "a", "f", "<end>" }, Files.Run("Output \"a\"\nCall \"#f\"\n#f\nOutput \"f\"\n"));
+    }
+
+    [Theory]
+    [InlineData("Foo 1\n", typeof(UndefinedOperNameException), "Foo")]
+    [InlineData("!Bar=1\n", typeof(UndefinedDirectiveNameException), "Bar")]
+    [InlineData("Sleep\n", typeof(InsufficientOperParamCount), "Sleep")]
+    [InlineData("JumpIf 1 <= 2 \"#a\" \"#a\"\n#a\n", typeof(InvalidCompNameException), "<=")]
+    [InlineData("#a%b\n", typeof(InvalidLabelCharactersException), "#a%b")]
+    [InlineData("!FRef=nope.sac\n", typeof(RefFileNotFound), "nope.sac")]
+    [InlineData("Jump \"#nope\"\n", typeof(LabelNotFoundException), "#nope")]
+    [InlineData("Sleep 0-5\n", typeof(InvalidSleepLengthException), "-5")]
+    [InlineData("x=0-5\nSleep x\n", typeof(InvalidSleepLengthException), "-5")]
+    [InlineData("#f\nt=\"#f\"\nCall t\n", typeof(RecursionTooBig), "10000")]
+    public void MistakesRaiseTheirOwnError(string main, Type error, string named)
+    {
+        var e = Record.Exception(() => Files.Run(main));
+        Assert.IsType(error, e);
+        Assert.Contains(named, e.Message);
     }
 }
