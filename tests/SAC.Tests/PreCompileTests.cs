@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Linq;
+using ExprParser;
+using StmParser;
+using Xunit;
+
+public class PreCompileTests
+{
+    [Fact]
+    public void SavedScriptLoadsAndRunsTheSame()
+    {
+        var main = string.Join("\n", new[] {
+            "Sleep 1", "d=1", "Sleep d", "Output \"const\"", "x=3", "s=\"ab\"", "Output s+Str(x)",
+            "MousePos 10 20", "MousePos x x", "GetMousePos mx my", "Output Str(mx)+\",\"+Str(my)",
+            "GetKey 65 k1", "GetKey x+62 k2", "GetKeyTrigger 20 k3", "GetKeyTrigger x+17 k4", "Output Str(k1+k2+k3+k4)",
+            "Random r", "JumpIf r < 1 \"#a\" \"#b\"", "#a", "Call \"#f\"", "Output \"back\"",
+            "CallIf x = 3 \"#f\" \"#g\"", "CallIf x > 3 \"#f\" \"#g\"",
+            "m=s*x+Str(x^2)+Str(2^x)+Str(Length(s))+Str(Num(\"4\"))+Str(Ord(\"A\"))+Str(DeflyNum(x))+CutStr(\"hello\",1,2)+s[0..0]+Str(x*2-1/2)+Str(x-1)",
+            "Output m", "Output Str(x*x/3)+null", "Jump \"#l\"+Str(x)", "#l3", "Susp", "Output \"end\"", "Jump \"#b\"",
+            "#f", "Output \"f\"", "Return", "#g", "Output \"g\"", "Return", "#b", "" });
+        var text = new Script(Path.Combine(Files.Folder("main.sac", main), "main.sac"));
+        var saved = Path.Combine(Files.Folder(), "main.sac");
+        text.Save(File.Create(saved));
+
+        Assert.StartsWith("!PreComp=", File.ReadAllText(saved));
+        var expected = new[] { "const", "ab3", "3,3", "0", "f", "back", "f", "g", "ababab9824653ela5.52", "3", "<susp>", "end", "<end>" };
+        Assert.Equal(expected, Files.Run(text));
+        Assert.Equal(expected, Files.Run(new Script(saved)));
+    }
+
+    // One block holding one statement whose bytes are given in hex.
+    static Exception LoadError(string statement, string next = "FFFFFFFF")
+    {
+        var path = Path.Combine(Files.Folder(), "main.sac");
+        using (var bw = new BinaryWriter(File.Create(path)))
+        {
+            bw.Write("!PreComp=".ToCharArray());
+            bw.Write("main.sac");
+            bw.Write(1);
+            bw.Write("main.sac");
+            bw.Write(1);
+            bw.Write("");
+            bw.Write(false);
+            bw.Write(1);
+            for (int i = 0; i < statement.Length; i += 2) bw.Write(Convert.ToByte(statement.Substring(i, 2), 16));
+            for (int i = 0; i < next.Length; i += 2) bw.Write(Convert.ToByte(next.Substring(i, 2), 16));
+        }
+        return Record.Exception(() => new Script(path));
+    }
+
+    [Theory]
+    [InlineData("09", typeof(InvalidStmTException))]
+    [InlineData("010909", typeof(InvalidOperTException))]
+    [InlineData("020102", typeof(InvalidDrctTException))]
+    [InlineData("010601" + "09", typeof(InvalidInpTException))]
+    [InlineData("010401" + "09", typeof(InvalidBlRefTException))]
+    [InlineData("010401" + "0105000000", typeof(InvalidStmBlIdException))]
+    [InlineData("010402" + "000000000000000000000000" + "0103" + "09", typeof(InvalidComprTException))]
+    [InlineData("00" + "0178" + "000000000000000000000000" + "0909", typeof(InvalidExprTException))]
+    [InlineData("00" + "0178" + "000000000000000000000000" + "0509", typeof(InvalidFuncTException))]
+    public void BadTagRaisesItsLoadError(string statement, Type error)
+    {
+        Assert.IsType(error, LoadError(statement));
+    }
+
+    [Fact]
+    public void BadNextBlockRaisesItsLoadError()
+    {
+        Assert.IsType<InvalidStmBlIdException>(LoadError("010501", "07000000"));
+    }
+}
