@@ -28,13 +28,29 @@ public class WindowTests
         return p;
     }
 
+    // Held a while: the window looks at the keys from time to time, not at each event.
+    static void Press(string key)
+    {
+        X("keydown " + key);
+        Thread.Sleep(300);
+        X("keyup " + key);
+    }
+
     // The pointer is read while the script sleeps: when the last client leaves, Xvfb resets.
     static void Ends(Process p, string pointer)
     {
-        Thread.Sleep(700);
-        Assert.StartsWith(pointer, X("getmouselocation"));
-        Assert.True(p.WaitForExit(20000));
-        Assert.Equal(0, p.ExitCode);
+        try
+        {
+            var at = X("getmouselocation");
+            for (int i = 0; i < 200 && !at.StartsWith(pointer); i++, at = X("getmouselocation")) Thread.Sleep(50);
+            Assert.StartsWith(pointer, at);
+            Assert.True(p.WaitForExit(20000));
+            Assert.Equal(0, p.ExitCode);
+        }
+        finally
+        {
+            if (!p.HasExited) p.Kill();
+        }
     }
 
     [Fact]
@@ -45,7 +61,7 @@ public class WindowTests
         Thread.Sleep(1000);
         Assert.False(p.HasExited);
         Assert.Equal("x:1 y:1", X("getmouselocation").Substring(0, 7));
-        X("key grave");
+        Press("grave");
         Ends(p, "x:123 y:45 ");
     }
 
@@ -54,11 +70,11 @@ public class WindowTests
     {
         var p = Open("Output \"a\"\nSusp\nMousePos 50 60\nSleep 1500\n");
         X("mousemove --sync 1 1");
-        X("key grave");
+        Press("grave");
         Thread.Sleep(2000);
         Assert.False(p.HasExited);
         Assert.StartsWith("x:1 y:1 ", X("getmouselocation"));
-        X("key grave");
+        Press("grave");
         Ends(p, "x:50 y:60 ");
     }
 
@@ -69,14 +85,12 @@ public class WindowTests
         var w = X("search --name \"SAC: lib\"");
         X("mousemove --window " + w + " 620 21 click 1");
         Thread.Sleep(500);
-        X("keydown q");
-        Thread.Sleep(300);
-        X("keyup q");
+        Press("q");
         Thread.Sleep(500);
-        X("key grave");
+        Press("grave");
         Thread.Sleep(1500);
         Assert.False(p.HasExited);
-        X("key q");
+        Press("q");
         Ends(p, "x:70 y:80 ");
     }
 
