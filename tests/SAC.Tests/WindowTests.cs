@@ -54,9 +54,9 @@ public class WindowTests
     }
 
     [Fact]
-    public void PauseKeyRunsTheScriptToItsEnd()
+    public void PauseKeyRunsTheScriptUntilHalt()
     {
-        var p = Open("Output \"moving\"\nMousePos 123 45\nSleep 1500\n");
+        var p = Open("Output \"moving\"\nMousePos 123 45\nSleep 1500\nHalt\nSleep 100000\n");
         X("mousemove --sync 1 1");
         Thread.Sleep(1000);
         Assert.False(p.HasExited);
@@ -94,4 +94,20 @@ public class WindowTests
         Ends(p, "x:70 y:80 ");
     }
 
+    [Fact]
+    public void ScriptStatementsActOnTheDisplay()
+    {
+        // The stand-in's own display connection keeps Xvfb from resetting when xdotool leaves.
+        Files.Run("MousePos 1 1\n");
+        X("keydown a key Caps_Lock");
+        try
+        {
+            var lines = Files.Run("MousePos 33 44\nGetMousePos x y\nGetKey 65 k\nGetKeyTrigger 20 t\nGetKey 66 n\nOutput Str(x)+\",\"+Str(y)+\" \"+Str(k)+Str(t)+Str(n)\n");
+            Assert.Equal("33,44 110", lines[0]);
+        }
+        finally
+        {
+            X("keyup a key Caps_Lock");
+        }
+    }
 }
