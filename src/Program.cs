@@ -17,7 +17,7 @@ public static class Program
 		WH = Console.WindowHeight;
 		ScriptExecutor_implementation______.ScriptExecutor_implementation______.DeleteLogFiles();
 		StmParser_implementation______.StmParser_implementation______.LoadParsingLocale();
-		// Mono maps "\\" in a file name only when the path is rooted, so the library is named by its full path.
+		// Mono maps a backslash in a file name only when the path is rooted, so the library is named by its full path.
 		object a = new ScriptLibrary.Lib(System.IO.Path.GetFullPath("lib"), null);
 		while (a is ScriptLibrary.Lib l)
 			a = l.AskUser();
