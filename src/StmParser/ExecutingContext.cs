@@ -95,7 +95,8 @@ namespace StmParser
             // next is saved before Execute runs, so that a statement can replace it through the
             // context to jump or call.
             next = curr.next;
-            curr.Execute(this);
+            // A block left empty by optimization (one that held only Return) runs nothing.
+            curr.Execute?.Invoke(this);
             curr = next;
             return true;
         }

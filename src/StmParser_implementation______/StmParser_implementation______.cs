@@ -47,13 +47,21 @@ namespace StmParser_implementation______
 				var residual_stm = stm_lst.Count > 0 ? stm_lst[stm_lst.Count - 1] : null;
 				if (residual_stm is StmParser.OperConstCall oc_res)
 				{
+					// The statements and the callee's next are kept to be put back if the callee
+					// cannot be joined.
+					var kept_stm = stm_lst.ToArray();
+					var called_next = oc_res.CalledBlock.next;
 					PABCSystem_implementation______.PABCSystem_implementation______.RemoveLast(stm_lst);
 					// ind_lst records where each block's statements end in stm_lst.
 					ind_lst.Add(stm_lst.Count);
 					if (!GetBlockChain(oc_res.CalledBlock, bl_lst, stm_lst, ind_lst))
 					{
-						b = false;
-						break;
+						// The callee does not come back straight (it jumps or loops): the call stays,
+						// and the branch below leads this block to the call's return point.
+						oc_res.CalledBlock.next = called_next;
+						stm_lst.Clear();
+						stm_lst.AddRange(kept_stm);
+						oc_res.OwnerBlock = cur_bl;
 					}
 				}
 				else

@@ -21,6 +21,23 @@ public class ScriptTests
     }
 
     [Fact]
+    public void CallIntoALoopComesBack()
+    {
+        var lines = Files.Run("i=0\nCall \"#loop\"\nOutput \"back i=\"+Str(i)\nCall \"#loop\"\nOutput \"again i=\"+Str(i)\nJump \"#end\"\n#loop\ni=i+1\nOutput \"i=\"+Str(i)\nJumpIf i < 3 \"#loop\" \"#out\"\n#out\nOutput \"out\"\nReturn\n#end\n");
+        Assert.Equal(new[] { "i=1", "i=2", "i=3", "out", "back i=3", "i=4", "out", "again i=4", "<end>" }, lines);
+        // A callee that falls through into a block ending in a jump keeps its way to that block.
+        lines = Files.Run("x=1\nCall \"#f\"\nOutput \"back\"\nJump \"#end\"\n#f\nOutput \"f\"\n#g\nOutput \"g\"\nJumpIf x < 2 \"#h\" \"#h\"\n#h\nOutput \"h\"\nReturn\n#end\n");
+        Assert.Equal(new[] { "f", "g", "h", "back", "<end>" }, lines);
+    }
+
+    [Fact]
+    public void ReturnIntoABlockThatOnlyReturns()
+    {
+        var lines = Files.Run("x=Num(\"3\")\nCall \"#a\"\nOutput \"back x=\"+Str(x)\nJump \"#end\"\n#a\nx=x-1\nOutput \"a x=\"+Str(x)\nCallIf x > 0 \"#a\" \"#z\"\nReturn\n#z\nOutput \"z\"\nReturn\n#end\n");
+        Assert.Equal(new[] { "a x=2", "a x=1", "a x=0", "z", "back x=0", "<end>" }, lines);
+    }
+
+    [Fact]
     public void ComputedJumpTargetPicksTheLabel()
     {
         var lines = Files.Run("i=0\n#l0\ni=i+1\nJump \"#l\"+Str(i)\n#l1\nOutput \"one\"\nJump \"#l0\"\n#l2\nOutput \"two\"\n");
