@@ -106,6 +106,14 @@ namespace StmParser
                 .Split(new char[] { '\\', '/' })
                 .Last();
             main_path = Path.GetDirectoryName(main_path);
+            // Every block of every file is created before any block is loaded. Then s.Load can
+            // resolve references by index to blocks that appear later, in this file or another.
+            var sb = new StmBlock[br.ReadInt32()];
+            for (var j = 0; j < sb.Length; j++)
+            {
+                sb[j] = new StmBlock(this);
+            }
+            var k = 0;
             int file_count = br.ReadInt32();
             for (var i = 1; i <= file_count; i++)
             {
@@ -114,16 +122,9 @@ namespace StmParser
                     fpath = cfname;
                 fpath = CombinePaths(main_path, fpath);
                 var bl_ct = br.ReadInt32();
-                // Every block in the file is created before any block is loaded. Then s.Load can
-                // resolve references by index to blocks of the same file that appear later.
-                var sb = new StmBlock[bl_ct];
-                for (var j = 0; j < sb.Length; j++)
+                for (var j = 0; j < bl_ct; j++)
                 {
-                    sb[j] = new StmBlock(this);
-                }
-                for (var j = 0; j < sb.Length; j++)
-                {
-                    var s = sb[j];
+                    var s = sb[k++];
                     s.fname = fpath;
                     s.lbl = "#" + br.ReadString();
                     // Add throws on a duplicate key, so a file that repeats a label stops loading.
@@ -447,6 +448,8 @@ namespace StmParser
                 .Select(SplitLabelKey)
                 .GroupBy(GetFilePart, GetLabelPart)
                 .ToList();
+            // Block ids index all blocks in the order they are written, whichever file holds them.
+            bw.Write(Blocks.Count);
             bw.Write(fsm.Count);
             foreach (var fg in fsm)
             {

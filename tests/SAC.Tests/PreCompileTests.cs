@@ -29,6 +29,22 @@ public class PreCompileTests
         Assert.Equal(expected, Files.Run(new Script(saved)));
     }
 
+    [Theory]
+    [InlineData("i=0\nOutput \"start\"\nJump \"parts\\u.sac#loop\"\n", "", "start", "i=1", "i=2", "i=3", "out", "<end>")]
+    [InlineData("i=0\nCall \"parts\\u.sac#loop\"\nOutput \"back i=\"+Str(i)\nCall \"parts\\u.sac#loop\"\nOutput \"again i=\"+Str(i)\n", "Return\n",
+        "i=1", "i=2", "i=3", "out", "back i=3", "i=4", "out", "again i=4", "<end>")]
+    public void ScriptOfTwoFilesLoadsAndRunsTheSame(string main, string end, params string[] expected)
+    {
+        var folder = Files.Folder("main.sac", "!FRef=parts\\u.sac\n" + main,
+            "parts/u.sac", "#loop\ni=i+1\nOutput \"i=\"+Str(i)\nJumpIf i < 3 \"#loop\" \"#out\"\n#out\nOutput \"out\"\n" + end);
+        var text = new Script(Path.Combine(folder, "main.sac"));
+        var saved = Path.Combine(Files.Folder(), "main.sac");
+        text.Save(File.Create(saved));
+
+        Assert.Equal(expected, Files.Run(text));
+        Assert.Equal(expected, Files.Run(new Script(saved)));
+    }
+
     // One block holding one statement whose bytes are given in hex.
     static Exception LoadError(string statement, string next = "FFFFFFFF")
     {
@@ -37,6 +53,7 @@ public class PreCompileTests
         {
             bw.Write("!PreComp=".ToCharArray());
             bw.Write("main.sac");
+            bw.Write(1);
             bw.Write(1);
             bw.Write("main.sac");
             bw.Write(1);
