@@ -211,7 +211,7 @@ namespace StmParser
       if (LeftExpr.GetMain() is IOptLiteralExpr && RightExpr.GetMain() is IOptLiteralExpr)
       {
         StmBlockRef next = comp_obj(LeftExpr.GetMain().GetRes(),RightExpr.GetMain().GetRes())?CalledBlock1:CalledBlock2;
-        return new OperJump(next).Optimize(nvn,svn);
+        return new OperJump(next) { OwnerBlock = OwnerBlock, scr = scr }.Optimize(nvn,svn);
       }
       else
       {
@@ -492,7 +492,7 @@ namespace StmParser
       {
         StmBlockRef next = comp_obj(LeftExpr.GetMain().GetRes(),RightExpr.GetMain().GetRes())?CalledBlock1:CalledBlock2;
         // Folding yields an OperCall, which may itself become an OperConstCall once optimized.
-        return new OperCall(next).Optimize(nvn,svn);
+        return new OperCall(next) { OwnerBlock = OwnerBlock, scr = scr }.Optimize(nvn,svn);
       }
       else
       {

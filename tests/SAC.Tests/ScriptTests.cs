@@ -38,6 +38,13 @@ public class ScriptTests
     }
 
     [Fact]
+    public void ConstantConditionsPickTheirBranchWhenRead()
+    {
+        var lines = Files.Run("JumpIf 1 < Num(\"2\") \"#a\" \"#b\"\n#a\nCallIf \"x\" = \"y\" \"#f\" \"#g\"\nOutput \"back\"\nJump \"#end\"\n#b\nOutput \"b\"\n#f\nOutput \"f\"\nReturn\n#g\nOutput \"g\"\nReturn\n#end\n");
+        Assert.Equal(new[] { "g", "back", "<end>" }, lines);
+    }
+
+    [Fact]
     public void ComputedJumpTargetPicksTheLabel()
     {
         var lines = Files.Run("i=0\n#l0\ni=i+1\nJump \"#l\"+Str(i)\n#l1\nOutput \"one\"\nJump \"#l0\"\n#l2\nOutput \"two\"\n");
