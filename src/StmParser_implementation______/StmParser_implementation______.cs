@@ -20,11 +20,12 @@ namespace StmParser_implementation______
 				if (j != -1)
 				{
 					//Обнаружена бесконечная рекурсия
+					// Links back to the repeated block (bl itself when the whole loop was gathered).
+					bl.next = bl_lst[j];
 					if (j != 0)
 					{
-						// Links back to the repeated block and drops statements and blocks
-						// gathered after it, so the loop is expressed once.
-						bl.next = bl_lst[j];
+						// Drops statements and blocks gathered after the repeated block, so the
+						// loop is expressed once.
 						var k = ind_lst[j - 1];
 						stm_lst.RemoveRange(k, stm_lst.Count - k);
 						bl_lst.RemoveRange(j, bl_lst.Count - j);

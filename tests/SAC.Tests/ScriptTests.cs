@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using StmParser;
 using Xunit;
 
@@ -42,6 +43,17 @@ public class ScriptTests
     {
         var lines = Files.Run("JumpIf 1 < Num(\"2\") \"#a\" \"#b\"\n#a\nCallIf \"x\" = \"y\" \"#f\" \"#g\"\nOutput \"back\"\nJump \"#end\"\n#b\nOutput \"b\"\n#f\nOutput \"f\"\nReturn\n#g\nOutput \"g\"\nReturn\n#end\n");
         Assert.Equal(new[] { "g", "back", "<end>" }, lines);
+    }
+
+    [Fact]
+    public void EndlessLoopThroughTwoBlocksRunsEachOnceALap()
+    {
+        var s = new Script(Path.Combine(Files.Folder("main.sac", "Output \"s\"\n#a\nOutput \"a\"\n#b\nOutput \"b\"\nJump \"#a\"\n"), "main.sac"));
+        var lines = new List<string>();
+        s.Output += lines.Add;
+        var ec = new ExecutingContext(s, s.Blocks[s.read_start_lbl_name + "#"], 10);
+        for (int i = 0; i < 3; i++) ec.ExecuteNext();
+        Assert.Equal(new[] { "s", "a", "b", "a", "b" }, lines);
     }
 
     [Fact]
