@@ -204,8 +204,8 @@ namespace ExprParser
         {
             var res = "";
             // Added terms are joined with + and subtracted terms with -, so Positive [a, b] and
-            // Negative [c] print as (a+b-c).
-            res = string.Format("({0}-{1})", PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Positive, "+"), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Negative, "-"));
+            // Negative [c] print as (a+b-c), and with no subtracted terms as (a+b).
+            res = string.Format(Negative.Count == 0 ? "({0})" : "({0}-{1})", PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Positive, "+"), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Negative, "-"));
             return res;
         }
     }
@@ -219,8 +219,8 @@ namespace ExprParser
         {
             var res = "";
             // Factors are joined with * and divisors with /, so Positive [a, b] and Negative [c]
-            // print as (a*b/c).
-            res = string.Format("({0}/{1})", PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Positive, "*"), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Negative, "/"));
+            // print as (a*b/c), and with no divisors as (a*b).
+            res = string.Format(Negative.Count == 0 ? "({0})" : "({0}/{1})", PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Positive, "*"), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Negative, "/"));
             return res;
         }
     }

@@ -216,32 +216,25 @@ namespace ExprParser
           else
           {
             
-            // With a non-literal base, literal exponents are combined by multiplying, since
-            // (x^a)^b = x^(a*b). For example x^2^3 becomes x^6, with the product placed after any
-            // non-literal exponents.
+            // With a non-literal base, whole literal exponents that follow each other are combined
+            // by multiplying, since (x^a)^b = x^(a*b) for whole a and b. For example x^2^3 becomes
+            // x^6, while x^2^0.5 stays, as (x^2)^0.5 is the absolute value of x.
             OptNPowExpr restPow = new OptNPowExpr();
             double clit = 1d;
             restPow.Positive.Add(this.Positive[0]);
             foreach (OptNExprBase e in System.Linq.Enumerable.Skip<OptNExprBase>(this.Positive, 1))
             {
-              if (e is IOptLiteralExpr) 
+              // Infinite exponents are left as they are rather than multiplied in, so a product
+              // such as 0*inf never has to be formed.
+              if (e is IOptLiteralExpr && !double.IsInfinity(e.res) && e.res == System.Math.Floor(e.res)) 
               {
-                // Infinite exponents are left as they are rather than multiplied in, so a product
-                // such as 0*inf never has to be formed.
-                if (!double.IsInfinity(e.res)) 
-                {
-                  clit *= e.res;
-                }
-                else
-                {
-                  
-                  restPow.Positive.Add(e);
-                }
-                
+                clit *= e.res;
               }
               else
               {
-                
+                // Any other exponent keeps its place, after the product of those before it.
+                if (clit != 1d) restPow.Positive.Add(new OptNLiteralExpr(clit));
+                clit = 1d;
                 restPow.Positive.Add(e);
               }
               

@@ -369,16 +369,16 @@ namespace ExprParser
                     num *= (double)(ress);
                 }
                 if (double.IsNaN(num) || double.IsInfinity(num)) throw new CannotConvertToIntException(this, num);
-                // Adding 0.5 before truncating rounds half up: 2.5 gives 3 repeats, and 2.4 gives
-                // 2.
-                var cnt = new BigInteger(num + 0.5);
+                // Adding 0.5 before rounding down rounds half up: 2.5 gives 3 repeats, 2.4 gives
+                // 2 and -1 gives -1.
+                var cnt = new BigInteger(Math.Floor(num + 0.5));
                 if (cnt < 0) throw new CanNotMltNegStringException(this, cnt);
                 var len = cnt * str.Length;
                 // The length is checked as a BigInteger before the int-sized StringBuilder
                 // capacity is allocated.
                 if (len > int.MaxValue) throw new TooBigStringException(this, len);
                 var sb = new StringBuilder((int)len);
-                for (int i = 1, loopTo1 = (int)cnt; i <= loopTo1; i += 1)
+                for (int i = 1, loopTo1 = str.Length == 0 ? 0 : (int)cnt; i <= loopTo1; i += 1)
                 sb.Append(str);
 
                 res = sb.ToString();

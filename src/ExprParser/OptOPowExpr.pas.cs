@@ -197,8 +197,8 @@ namespace ExprParser
       else
       {
         
-        // Literal exponents multiply together, since (x^a)^b = x^(a*b). Infinite ones stay in
-        // place, as in the numeric chain.
+        // Whole literal exponents that follow each other multiply together, since
+        // (x^a)^b = x^(a*b) for whole a and b. Other ones stay in place, as in the numeric chain.
         OptOPowExpr restPow = new OptOPowExpr();
         double clit = 1d;
         restPow.Positive.Add(this.Positive[0]);
@@ -208,14 +208,17 @@ namespace ExprParser
           {
             IOptLiteralExpr lit = null;
             PABCSystem_implementation______.PABCSystem_implementation______.Deconstruct<IOptLiteralExpr>(litMatch, ref lit);
-            if (!double.IsInfinity(OptExprBase.ObjToNumUnsafe(lit.GetRes()))) 
+            var v = OptExprBase.ObjToNumUnsafe(lit.GetRes());
+            if (!double.IsInfinity(v) && v == System.Math.Floor(v)) 
             {
-              clit *= OptExprBase.ObjToNumUnsafe(lit.GetRes());
+              clit *= v;
               continue;
             }
             
           }
           
+          if (clit != 1d) restPow.Positive.Add(new OptNLiteralExpr(clit));
+          clit = 1d;
           restPow.Positive.Add(e);
         }
         
@@ -226,7 +229,7 @@ namespace ExprParser
         
         if (restPow.Positive.Count == 1) 
         {
-          return restPow.Positive[0];
+          return OptExprBase.AsDefinitelyNumExpr(restPow.Positive[0], null);
         }
         else
         {

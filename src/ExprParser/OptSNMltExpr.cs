@@ -165,8 +165,8 @@ namespace ExprParser
 				// NaN or infinity cannot become a repeat count.
 				if(double.IsNaN(d) || double.IsInfinity(d)) throw new CannotConvertToIntException(this, d);
 				
-				// Rounds half up to a whole count; for example 2.5 gives 3 and 2.4 gives 2.
-				var c = (BigInteger)(d+0.5);
+				// Rounds half up to a whole count; for example 2.5 gives 3, 2.4 gives 2 and -1 gives -1.
+				var c = (BigInteger)Math.Floor(d+0.5);
 				if(c < 0) throw new CanNotMltNegStringException(this, c);
 				
 				// The length is computed as a BigInteger, so the size check happens before any int
@@ -176,7 +176,7 @@ namespace ExprParser
 				
 				var ans = new StringBuilder((int)len);
 				
-				var cnt = (int)c;
+				var cnt = x.Length == 0 ? 0 : (int)c;
 				for(int i = 1; i <= cnt; i++)
 					ans.Append(x);
 				return new OptSLiteralExpr(ans.ToString());
@@ -230,7 +230,7 @@ namespace ExprParser
 			
 			// Follows the same rounding and range rules as the constant folding in Optimize, so
 			// both paths give the same result.
-			var c = (BigInteger)(d+0.5);
+			var c = (BigInteger)Math.Floor(d+0.5);
 			if(c < 0) throw new CanNotMltNegStringException(this, c);
 			
 			var len = c*x.Length;
@@ -239,7 +239,7 @@ namespace ExprParser
 			var ans = new StringBuilder((int)len);
 			
 			
-			var cnt = (int)c;
+			var cnt = x.Length == 0 ? 0 : (int)c;
 			for(int i = 1; i <= cnt; i++)
 				ans.Append(x);
 			

@@ -269,9 +269,9 @@ namespace ExprParser
             if (double.IsNaN(d) || double.IsInfinity(d))
                 throw new CannotConvertToIntException(this, d);
 
-            // Adds 0.5 before truncation, so 2.5 gives 3 and 2.4 gives 2; a count of -0.3 becomes
-            // 0 and is accepted.
-            var bigint = new BigInteger(d + 0.5); // Округление к ближайшему integer 
+            // Adds 0.5 before rounding down, so 2.5 gives 3 and 2.4 gives 2; a count of -0.3 becomes
+            // 0 and is accepted, -1 stays -1.
+            var bigint = new BigInteger(Math.Floor(d + 0.5)); // Округление к ближайшему integer 
             if (bigint < 0)
                 throw new CanNotMltNegStringException(this, bigint);
             // Length is checked as a BigInteger before allocating, so "abc" repeated 1e9 times
@@ -280,9 +280,9 @@ namespace ExprParser
             if (total >= int.MaxValue)
                 throw new TooBigStringException(this, total);
             var sb = new StringBuilder((int)total);
-            // The cast is safe only because total passed the check; an empty Base with a huge
-            // count still reaches here and can throw on the cast.
-            int repeats = (int)bigint;
+            // The cast is safe only because total passed the check; an empty Base repeats nothing,
+            // whatever its count.
+            int repeats = str.Length == 0 ? 0 : (int)bigint;
             for (int i = 1; i <= repeats; i++)
             {
                 sb.Append(str);

@@ -64,11 +64,10 @@ namespace ExprParser_implementation______
 	  // conversion.
 	  if(double.IsNaN(a)||double.IsInfinity(a))throw new CannotConvertToIntException(this,a);
 	  if(double.IsNaN(b)||double.IsInfinity(b))throw new CannotConvertToIntException(this,b);
-	  // Adding 0.5 before truncation rounds non-negative bounds to nearest, e.g. 2.5 becomes 3 and
-	  // 2.4 becomes 2; negative bounds are truncated toward zero and are then caught by the range
-	  // check.
-	  var a0=new BigInteger(a+0.5);
-	  var b0=new BigInteger(b+0.5);
+	  // Adding 0.5 before rounding down rounds bounds to nearest, e.g. 2.5 becomes 3 and 2.4
+	  // becomes 2; a negative bound such as -1 stays negative and is caught by the range check.
+	  var a0=new BigInteger(Math.Floor(a+0.5));
+	  var b0=new BigInteger(Math.Floor(b+0.5));
 	  // Reversed bounds are accepted: CutStr(s,4,1) gives the same result as CutStr(s,1,4).
 	  if(b0<a0)Swap(ref a0,ref b0);
       

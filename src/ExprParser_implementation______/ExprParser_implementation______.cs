@@ -289,6 +289,7 @@ namespace ExprParser_implementation______ {
     
     public OptFunc_DeflyNum(System.IO.BinaryReader br, double[] nvn, string[] svn, object[] ovn) : base(br, "DeflyNum", nvn, svn, ovn)
     {
+      this.ifnot = new Action(DefaultIfNot);
     }
     
     /// <summary>

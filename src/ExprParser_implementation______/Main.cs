@@ -73,7 +73,7 @@ namespace ExprParser_implementation______
 					res[0] = self.Substring(0, str_ind_lst[0] - 1);
 					var str_ind_lst_count_less_2 = str_ind_lst.Count - 2;
 					for (var i = 0; i <= str_ind_lst_count_less_2; i++)
-						res[i+1] = self.Substring(str_ind_lst[i] + str.Length - 1, str_ind_lst[i + 1] - str_ind_lst[i] - 1);
+						res[i+1] = self.Substring(str_ind_lst[i] + str.Length - 1, str_ind_lst[i + 1] - str_ind_lst[i] - str.Length);
 					res[res.Length - 1] = self.Substring(str_ind_lst[str_ind_lst.Count - 1] + str.Length - 1);
 					return res;
 				}
@@ -301,8 +301,7 @@ namespace ExprParser_implementation______
 		{
 			var b = false;
 			var res = true;
-			// The last character is never tested, since the loop stops at Length-1.
-			for (var i = 1; i < self.Length; i++)
+			for (var i = 1; i <= self.Length; i++)
 			{
 				if (!(f(self[i - 1]) || b || allowed_chars.Contains(self[i - 1])))
 				{

@@ -11,6 +11,15 @@ public class ExprTests
     // As ExprStm joins an expression: parsed, converted, calculated with the script's variables.
     static object Calc(string text) => OptExprWrapper.FromExpr(Expr.FromString(text), null).Calc(Nums(), Strs());
 
+    // As an input value of a statement joins it: optimized first, knowing nothing, or that x holds
+    // a number and s a string.
+    static object Optimized(string text, bool typed)
+    {
+        var w = OptExprWrapper.FromExpr(Expr.FromString(text), null);
+        w.Optimize(typed ? new List<string> { "x" } : new List<string>(), typed ? new List<string> { "s" } : new List<string>());
+        return w.Calc(Nums(), Strs());
+    }
+
     [Fact]
     public void AssignmentExpressionUsesVariablesAndPrecedence()
     {
@@ -41,9 +50,25 @@ public class ExprTests
     [InlineData("null+1", "1")]
     [InlineData("nan", "NaN")]
     [InlineData("inf", "Infinity")]
+    [InlineData("(0-x)^2^0.5", "7")]
+    [InlineData("DeflyNum(0-x)^2^0.5", "7")]
+    [InlineData("(0-x)^(0-1)^(0-1)", "-7")]
+    [InlineData("\"\"*10000000000", "")]
     public void FormsGiveTheirValue(string text, string expected)
     {
         Assert.Equal(expected, OptExprBase.ObjToStr(Calc(text)));
+        Assert.Equal(expected, OptExprBase.ObjToStr(Optimized(text, false)));
+        Assert.Equal(expected, OptExprBase.ObjToStr(Optimized(text, true)));
+    }
+
+    [Theory]
+    [InlineData("a+b", "(a+b)")]
+    [InlineData("a*b", "(a*b)")]
+    [InlineData("a+b-c*d/e", "(a+b-(c*d/e))")]
+    public void PrintedExpressionReadsBackTheSame(string text, string printed)
+    {
+        Assert.Equal(printed, Expr.FromString(text).ToString());
+        Assert.Equal(printed, Expr.FromString(printed).ToString());
     }
 
     [Fact]
@@ -71,13 +96,18 @@ public class ExprTests
     [InlineData("Length(1)", typeof(InvalidFuncParamTypesException), "Length")]
     [InlineData("\"a\"-\"b\"", typeof(CannotSubStringExprException), "subtract")]
     [InlineData("s/2", typeof(CannotDivStringExprException), "divide")]
-    [InlineData("\"ab\"*(0-2)", typeof(CanNotMltNegStringException), "-1")]
+    [InlineData("\"ab\"*(0-2)", typeof(CanNotMltNegStringException), "-2")]
+    [InlineData("s*(1-x)", typeof(CanNotMltNegStringException), "-6")]
+    [InlineData("\"ab\"*(0-1)", typeof(CanNotMltNegStringException), "-1")]
+    [InlineData("s[0-1..1]", typeof(CutOutOfRangeException), "-1..1")]
     [InlineData("s[1..9]", typeof(CutOutOfRangeException), "1..9")]
     [InlineData("Num(\"x\")", typeof(InvalidFuncParamTypesException), "Num")]
     public void MistakesRaiseTheirOwnError(string text, Type error, string named)
     {
-        var e = Record.Exception(() => Calc(text));
-        Assert.IsType(error, e);
-        Assert.Contains(named, e.Message);
+        foreach (var e in new[] { Record.Exception(() => Calc(text)), Record.Exception(() => Optimized(text, false)), Record.Exception(() => Optimized(text, true)) })
+        {
+            Assert.IsType(error, e);
+            Assert.Contains(named, e.Message);
+        }
     }
 }

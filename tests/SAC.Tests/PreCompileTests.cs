@@ -45,6 +45,18 @@ public class PreCompileTests
         Assert.Equal(expected, Files.Run(new Script(saved)));
     }
 
+    [Fact]
+    public void LoadedDeflyNumStillRejectsText()
+    {
+        var text = new Script(Path.Combine(Files.Folder("main.sac",
+            "Random r\nJumpIf r < 2 \"#a\" \"#b\"\n#a\nv=\"t\"\nJump \"#c\"\n#b\nv=1\n#c\nOutput Str(DeflyNum(v))\n"), "main.sac"));
+        var saved = Path.Combine(Files.Folder(), "main.sac");
+        text.Save(File.Create(saved));
+
+        Assert.IsType<ExpectedNumValueException>(Record.Exception(() => Files.Run(text)));
+        Assert.IsType<ExpectedNumValueException>(Record.Exception(() => Files.Run(new Script(saved))));
+    }
+
     // One block holding one statement whose bytes are given in hex.
     static Exception LoadError(string statement, string next = "FFFFFFFF")
     {
