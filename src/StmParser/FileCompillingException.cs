@@ -26,7 +26,7 @@ namespace StmParser
             : base(String.Format(@"Precompiling error in block {0}: ", Sender) + text)
         {
             ResetExtraInfo();
-            Source = Source;
+            this.Sender = Sender as StmBlock;
         }
 
         protected internal FileCompilingException()

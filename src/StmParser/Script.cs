@@ -76,14 +76,14 @@ namespace StmParser
 
         /// <summary>
         /// Each leading "..\" in p2 takes one directory off p1 before the two are joined. For
-        /// example, "C:\a\b" with "..\c.txt" gives "C:\a\c.txt".
+        /// example, "C:\a\b" or "C:\a\b\" with "..\c.txt" gives "C:\a\c.txt".
         /// </summary>
         internal static string CombinePaths(string p1, string p2)
         {
             string res = "";
             while(p2.StartsWith("..\\"))
             {
-                p1 = Path.GetDirectoryName(p1);
+                p1 = Path.GetDirectoryName(p1.TrimEnd('\\', '/'));
                 p2 = p2.Remove(0, 3);
             }
             res = Path.Combine(p1, p2);
@@ -163,6 +163,7 @@ namespace StmParser
                 fs.Position = cc.Length;
                 BinaryReader br = new BinaryReader(fs);
                 Load(block_lbl, br);
+                fs.Close();
             }
             else
             {
@@ -267,6 +268,7 @@ namespace StmParser
                             ReadFile(null, Script.CombinePaths(session_bl_lbl, fn.Split(new[] {'#'}, 2)[0]), add_files);
                         }
                 }
+                batch = add_files.Count != 0;
             }
         }
 
@@ -413,9 +415,8 @@ namespace StmParser
             string res = "";
             var np1 = p1.Split(new[] { '\\', '/' });
             var p2n = p2.Split(new[] { '\\', '/' });
-            // This counts the positions where both paths have the same segment. p2n is indexed by
-            // p1's positions, so p2 must have at least as many segments as p1.
-            var p2c = np1.Numerate(0).Count(a => p2n[a.Item1] == np1[a.Item1]);
+            // This counts the leading segments both paths share, up to the first difference.
+            var p2c = np1.Numerate(0).TakeWhile(a => a.Item1 < p2n.Length && p2n[a.Item1] == np1[a.Item1]).Count();
             var sb = new StringBuilder();
             for (int i = 1; i <= np1.Length - p2c; i++)
                 sb.Append(@"..\");

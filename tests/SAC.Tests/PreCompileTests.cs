@@ -46,6 +46,19 @@ public class PreCompileTests
     }
 
     [Fact]
+    public void ScriptReachingIntoParentFoldersLoadsAndRunsTheSame()
+    {
+        var folder = Files.Folder("a/c/main.sac", "!FRef=..\\..\\b\\c\\u.sac,..\\..\\o.sac\nCall \"..\\..\\b\\c\\u.sac#f\"\nCall \"..\\..\\o.sac#g\"\n",
+            "b/c/u.sac", "#f\nOutput \"f\"\nReturn\n", "o.sac", "#g\nOutput \"g\"\nReturn\n");
+        var text = new Script(Path.Combine(folder, "a", "c", "main.sac"));
+        var saved = Path.Combine(Files.Folder(), "main.sac");
+        text.Save(File.Create(saved));
+
+        Assert.Equal(new[] { "f", "g", "<end>" }, Files.Run(text));
+        Assert.Equal(new[] { "f", "g", "<end>" }, Files.Run(new Script(saved)));
+    }
+
+    [Fact]
     public void LoadedDeflyNumStillRejectsText()
     {
         var text = new Script(Path.Combine(Files.Folder("main.sac",

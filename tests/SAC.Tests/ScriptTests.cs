@@ -79,6 +79,14 @@ public class ScriptTests
     }
 
     [Fact]
+    public void FileReadByAReadFileIsReadToo()
+    {
+        var lines = Files.Run("!FRef=a.sac\nCall \"a.sac#g\"\nOutput \"back\"\n",
+            "a.sac", "!FRef=b.sac\n#g\nOutput \"g\"\nCall \"b.sac#f\"\nReturn\n", "b.sac", "#f\nOutput \"f\"\nReturn\n");
+        Assert.Equal(new[] { "g", "f", "back", "<end>" }, lines);
+    }
+
+    [Fact]
     public void EmptyBlocksDoNotStopTheChain()
     {
         Assert.Equal(new[] { "a", "y", "<end>" }, Files.Run("Output \"a\"\n#x\n#y\nOutput \"y\"\n"));
