@@ -97,7 +97,7 @@ if (!d)
 PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.ahd('-',Program.WW));
 PABCSystem.PABCSystem.Writeln(LocaleData.LocaleData.Translate("LibView|LibBack"));
 // Typing -1 selects the parent, so its line is counted along with the optional separator.
-b.Row += (!d?3:2);
+b.Row += (!d?2:1);
 d=false;
 }
 if (!d)
