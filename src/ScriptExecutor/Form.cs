@@ -129,7 +129,8 @@ namespace ScriptExecutor
 				Output.Multiline = true;
 				// Output box is sized for 80 columns by 30 rows of the monospaced font, measured
 				// from one space character.
-				Output.Bounds = new Rectangle(10, 10, PABCSystem.PABCSystem.Ceil(exfrm.CreateGraphics().MeasureString(" ", Output.Font).Width * 80), PABCSystem.PABCSystem.Ceil(exfrm.CreateGraphics().MeasureString(" ", Output.Font).Height * 30));
+				using (var g = exfrm.CreateGraphics())
+					Output.Bounds = new Rectangle(10, 10, PABCSystem.PABCSystem.Ceil(g.MeasureString(" ", Output.Font).Width * 80), PABCSystem.PABCSystem.Ceil(g.MeasureString(" ", Output.Font).Height * 30));
 				
 				var Running = new CheckBox();
 				exfrm.Controls.Add(Running);
@@ -279,13 +280,20 @@ namespace ScriptExecutor
 								if (!SetKey.Enabled) return;
 								// Only one recording runs at a time; the hotkey watcher is
 								// suspended so partial combinations cannot toggle the script.
+								// The controls belong to the UI thread, so they are changed
+								// through Invoke.
 								lock (n_pause_keys)
 								{
-									SetKey.Enabled = false;
-									Running.Enabled = false;
-									Running.AutoCheck = false;
-									
-									KeyList.Focus();
+									exfrm.Invoke(
+										new Action(
+											delegate()
+											{
+												SetKey.Enabled = false;
+												Running.Enabled = false;
+												Running.AutoCheck = false;
+												
+												KeyList.Focus();
+											}));
 									
 									exfrm.pause_thr.Suspend();
 									
@@ -306,7 +314,7 @@ namespace ScriptExecutor
 										
 										n_pause_keys.Clear();
 										n_pause_keys.AddRange(current_keys.Sorted());
-										UpdateKeyList();
+										exfrm.Invoke(UpdateKeyList);
 										
 										PABCSystem.PABCSystem.Sleep(10);
 										
@@ -315,9 +323,14 @@ namespace ScriptExecutor
 									
 									exfrm.pause_thr.Resume();
 									
-									Running.AutoCheck = true;
-									SetKey.Enabled = true;
-									Running.Enabled = true;
+									exfrm.Invoke(
+										new Action(
+											delegate()
+											{
+												Running.AutoCheck = true;
+												SetKey.Enabled = true;
+												Running.Enabled = true;
+											}));
 								}
 							}).Start();
 					};
@@ -350,9 +363,10 @@ namespace ScriptExecutor
 									var source = new List<byte>();
 									// Each toggle waits for the full combination to be pressed and
 									// then released, so holding the keys fires once, not
-									// repeatedly.
-									while (exfrm.pause_keys.Any(n => !source.Contains(n)) & !Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
-									while (exfrm.pause_keys.Any(n => source.Contains(n)) & !Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
+									// repeatedly. The keys are copied before each look, as Set key
+									// may refill the list while this thread is suspended.
+									while (exfrm.pause_keys.ToArray().Any(n => !source.Contains(n)) & !Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
+									while (exfrm.pause_keys.ToArray().Any(n => source.Contains(n)) & !Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
 									if (!Running.Checked)
 									{
 										exfrm.ScriptThread.Resume();
@@ -365,8 +379,8 @@ namespace ScriptExecutor
 													Running.Checked = true;
 												}));
 									}
-									while (exfrm.pause_keys.Any(n => !source.Contains(n)) &  Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
-									while (exfrm.pause_keys.Any(n => source.Contains(n)) &  Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
+									while (exfrm.pause_keys.ToArray().Any(n => !source.Contains(n)) &  Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
+									while (exfrm.pause_keys.ToArray().Any(n => source.Contains(n)) &  Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
 									if (Running.Checked)
 									{
 										exfrm.ScriptThread.Suspend();
@@ -396,8 +410,8 @@ namespace ScriptExecutor
 					);
 				
 				// Raised on the script thread itself, so it suspends the current thread to pause
-				// execution.
-				ScriptInstance.susp_called += delegate { Running.Checked = false; Thread.CurrentThread.Suspend(); };
+				// execution; the checkbox is changed through Invoke.
+				ScriptInstance.susp_called += delegate { Running.Invoke(new Action(delegate() { Running.Checked = false; })); Thread.CurrentThread.Suspend(); };
 				ScriptInstance.stoped += PABCSystem.PABCSystem.Halt;
 				ScriptThread.Start();
 				pause_thr.Start();
