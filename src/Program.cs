@@ -8,19 +8,19 @@ public static class Program
 	/// <summary>
 	/// Width and height of the console window, read at start.
 	/// </summary>
-	public static int WW, WH;
+	public static int WindowWidth, WindowHeight;
 	
 	[STAThread]
 	public static void Main()
 	{
-		WW = Console.WindowWidth;
-		WH = Console.WindowHeight;
+		WindowWidth = Console.WindowWidth;
+		WindowHeight = Console.WindowHeight;
 		ScriptExecutor_implementation______.ScriptExecutor_implementation______.DeleteLogFiles();
 		StmParser_implementation______.StmParser_implementation______.LoadParsingLocale();
 		// Mono maps a backslash in a file name only when the path is rooted, so the library is named by its full path.
-		object a = new ScriptLibrary.Lib(System.IO.Path.GetFullPath("lib"), null);
-		while (a is ScriptLibrary.Lib l)
-			a = l.AskUser();
-		(a as ScriptLibrary.ScriptFile).Start();
+		object choice = new ScriptLibrary.Lib(System.IO.Path.GetFullPath("lib"), null);
+		while (choice is ScriptLibrary.Lib l)
+			choice = l.AskUser();
+		(choice as ScriptLibrary.ScriptFile).Start();
 	}
 }

@@ -24,7 +24,7 @@ namespace ScriptLibrary
 			System.Console.SetCursorPosition(0, Row);
 			// Writes spaces from this row to the end of the window, one less than the full count,
 			// e.g. a 25-row by 80-column window with Row 20 gives 399.
-			PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.ahd(' ', (Program.WH - Row) * Program.WW - 1));
+			PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.ahd(' ', (Program.WindowHeight - Row) * Program.WindowWidth - 1));
 			System.Console.SetCursorPosition(0, Row);
 		}
 		

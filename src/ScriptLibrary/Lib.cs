@@ -16,18 +16,16 @@ public void EnsureQuery()
 if (string.IsNullOrEmpty(Query)) Query = "";
 }
 
-public bool MatchesScript(ScriptFile a)
+public bool MatchesScript(ScriptFile script)
 
 {
-ScriptFile b=a;
-return(b.name.ToLower()==this.Query);
+return(script.name.ToLower()==this.Query);
 
 }
-public bool MatchesLib(Lib a)
+public bool MatchesLib(Lib lib)
 
 {
-Lib b=a;
-return(b.name.ToLower()==this.Query);
+return(lib.name.ToLower()==this.Query);
 
 }
 public LibrarySearch(){EnsureQuery();}static LibrarySearch(){}}
@@ -50,9 +48,9 @@ Scripts = new List<ScriptFile>();
 internal object AskUser()
 
 {
-object a=null;
+object choice=null;
 
-var b=new ConsoleLine();
+var line=new ConsoleLine();
 
 
 Console.Clear();
@@ -60,88 +58,87 @@ PABCSystem.PABCSystem.WritelnFormat(LocaleData.LocaleData.Translate("LibView|Cur
 
 if (root!=null) PABCSystem.PABCSystem.WritelnFormat(LocaleData.LocaleData.Translate("LibView|RootLib"),root.name);
 
-PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.ahd('=',Program.WW));
+PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.ahd('=',Program.WindowWidth));
 // Row counts lines printed so far: the current name, the optional parent name and the separator.
 // This gives 2 or 3.
-b.Row=(root!=null?3:2);
+line.Row=(root!=null?3:2);
 
-var d=true;
+var empty=true;
 if (SubLibs.Count>0)
 {
 PABCSystem.PABCSystem.Writeln(LocaleData.LocaleData.Translate("LibView|SubLibs"));
-for (int  o =0  ;o <= SubLibs.Count-1 ; o ++)
+for (int  i =0  ;i <= SubLibs.Count-1 ; i ++)
 
-PABCSystem.PABCSystem.WritelnFormat(LocaleData.LocaleData.Translate("LibView|LibElement"),o,SubLibs[o].name);
+PABCSystem.PABCSystem.WritelnFormat(LocaleData.LocaleData.Translate("LibView|LibElement"),i,SubLibs[i].name);
 // This adds one heading line plus one line per sub-library.
-b.Row += (1+SubLibs.Count);
-d=false;
+line.Row += (1+SubLibs.Count);
+empty=false;
 }
 if (Scripts.Count>0)
 {
-if (!d)
+if (!empty)
 
-PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.ahd('-',Program.WW));
+PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.ahd('-',Program.WindowWidth));
 PABCSystem.PABCSystem.Writeln(LocaleData.LocaleData.Translate("LibView|Scripts"));
-for (int  x =0  ;x <= Scripts.Count-1 ; x ++)
+for (int  i =0  ;i <= Scripts.Count-1 ; i ++)
 
-PABCSystem.PABCSystem.WritelnFormat(LocaleData.LocaleData.Translate("LibView|LibElement"),x+SubLibs.Count,Scripts[x].name);
+PABCSystem.PABCSystem.WritelnFormat(LocaleData.LocaleData.Translate("LibView|LibElement"),i+SubLibs.Count,Scripts[i].name);
 // This adds the heading and entries, plus one more for the dash separator when something was
 // printed above.
-b.Row += (Scripts.Count+(!d?2:1));
-d=false;
+line.Row += (Scripts.Count+(!empty?2:1));
+empty=false;
 }
 if (root!=null)
 {
-if (!d)
+if (!empty)
 
-PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.ahd('-',Program.WW));
+PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.ahd('-',Program.WindowWidth));
 PABCSystem.PABCSystem.Writeln(LocaleData.LocaleData.Translate("LibView|LibBack"));
 // Typing -1 selects the parent, so its line is counted along with the optional separator.
-b.Row += (!d?2:1);
-d=false;
+line.Row += (!empty?2:1);
+empty=false;
 }
-if (!d)
+if (!empty)
 {
-PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.ahd('=',Program.WW));
-b.Row++;
+PABCSystem.PABCSystem.Write(PABCSystem.PABCSystem.ahd('=',Program.WindowWidth));
+line.Row++;
 }
-var e=new Action(b.ClearRow);
 while(true){
 
-var bw=new LibrarySearch();
-bw.Query=PABCSystem.PABCSystem.ReadlnString(LocaleData.LocaleData.Translate("LibView|Read")).ToLower();
+var search=new LibrarySearch();
+search.Query=PABCSystem.PABCSystem.ReadlnString(LocaleData.LocaleData.Translate("LibView|Read")).ToLower();
 // When there is no parent, "back" finds nothing here and falls through to the name lookup.
-if (bw.Query=="back") a=root;
+if (search.Query=="back") choice=root;
 // Names are matched before numbers, so a folder named like a number wins over that index.
-if (a==null) a=SubLibs.Where(bw.MatchesLib).FirstOrDefault();
-if (a==null) a=Scripts.Where(bw.MatchesScript).FirstOrDefault();
-if (a!=null)break;
-var by=0;
-if (PABCSystem.PABCSystem.TryStrToInt(bw.Query, ref by))
+if (choice==null) choice=SubLibs.Where(search.MatchesLib).FirstOrDefault();
+if (choice==null) choice=Scripts.Where(search.MatchesScript).FirstOrDefault();
+if (choice!=null)break;
+var id=0;
+if (PABCSystem.PABCSystem.TryStrToInt(search.Query, ref id))
 {
 // -1 is accepted only when a parent exists.
-if (by< (root!=null?-1:0) || by>=SubLibs.Count+Scripts.Count)
+if (id< (root!=null?-1:0) || id>=SubLibs.Count+Scripts.Count)
 {
-e();
-PABCSystem.PABCSystem.WritelnFormat(LocaleData.LocaleData.Translate("LibView|InvalidId"),by);
+line.ClearRow();
+PABCSystem.PABCSystem.WritelnFormat(LocaleData.LocaleData.Translate("LibView|InvalidId"),id);
 }
 else
 {
-if (by==-1) a=root;
+if (id==-1) choice=root;
 else
- if (by>=SubLibs.Count) a=Scripts[by-SubLibs.Count];
-else a=SubLibs[by];
+ if (id>=SubLibs.Count) choice=Scripts[id-SubLibs.Count];
+else choice=SubLibs[id];
 break;
 }
 }
 else
 {
-e();
-PABCSystem.PABCSystem.WritelnFormat(LocaleData.LocaleData.Translate("LibView|AnsNotDef"),bw.Query);
+line.ClearRow();
+PABCSystem.PABCSystem.WritelnFormat(LocaleData.LocaleData.Translate("LibView|AnsNotDef"),search.Query);
 }
 }
 // The loop exits only on a match, so this returns a Lib or a ScriptFile and never null.
-return a;
+return choice;
 }
 
 internal Lib([System.Runtime.InteropServices.Optional][System.Runtime.InteropServices.DefaultParameterValue("lib")]string dir,Lib root){
@@ -150,15 +147,13 @@ InitializeCollections();
 path=dir;
 name=Path.GetFileName(dir);
 this.root=root;
-string dir2="";
 foreach (var sdir in Directory.EnumerateDirectories(dir))
 {
-dir2=sdir;
 // A folder holding main.sac is a script. Any other folder is loaded recursively as a sub-library,
 // so the whole tree is read here.
-if (File.Exists(dir2+"\\main.sac"))
-Scripts.Add(new ScriptFile(dir2));
-else SubLibs.Add(new Lib(dir2,this));
+if (File.Exists(sdir+"\\main.sac"))
+Scripts.Add(new ScriptFile(sdir));
+else SubLibs.Add(new Lib(sdir,this));
 }
 SubLibs.Capacity=SubLibs.Count;
 Scripts.Capacity=Scripts.Count;

@@ -34,7 +34,7 @@ namespace ScriptLibrary
 			// Detaches the console so only the window is shown while the script runs.
 			FreeConsole();
 			
-			var exfrm = new ScriptExecutionForm(path + @"\main.sac");
+			new ScriptExecutionForm(path + @"\main.sac");
 			
 			// The form constructor returns only when the window closes, so the process ends right
 			// after.
@@ -44,9 +44,9 @@ namespace ScriptLibrary
 		internal ScriptFile(string fname)
 		{
 			NormalizeFields();
-			var fs = new FileInfo(fname);
-			path = fs.FullName;
-			name = fs.Name;
+			var info = new FileInfo(fname);
+			path = info.FullName;
+			name = info.Name;
 		}
 		
 		protected internal ScriptFile()
