@@ -71,18 +71,19 @@ namespace ScriptExecutor
 			set{ pause_thr = value; }
 		}
 		
+		/// <summary>
+		/// Правый шифт = A2, левый = A1
+		/// </summary>
 		[DllImport("User32.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi, EntryPoint = "GetKeyState", ExactSpelling = false)]
 		public static extern byte GetKeyState(byte nVirtKey);
 		
 		internal static byte[] PauseKeyCodes;
 		public void InitPauseKeys()
 		{
-			var t = this;
-			
 			// Default pause combination is the single key with code 192, shown as "~" in the key
 			// list.
 			PauseKeyCodes = new byte[] { 192 };
-			t.pause_keys = PABCSystem.PABCSystem.Lst(PauseKeyCodes);
+			pause_keys = PABCSystem.PABCSystem.Lst(PauseKeyCodes);
 		}
 		
 		internal List<byte> pause_keys;
@@ -99,8 +100,6 @@ namespace ScriptExecutor
 			InitPauseKeys();
 			try
 			{
-				var exfrm = this;
-				
 				ScriptInstance = new Script(entry_point);
 				// The script thread suspends itself at once so the script only starts when the
 				// user checks Running or presses the pause combination.
@@ -109,8 +108,8 @@ namespace ScriptExecutor
 					{
 						try
 						{
-							exfrm.ScriptThread.Suspend();
-							exfrm.ScriptInstance.Execute();
+							this.ScriptThread.Suspend();
+							this.ScriptInstance.Execute();
 						}
 						catch (Exception e)
 						{
@@ -122,18 +121,18 @@ namespace ScriptExecutor
 				form_thr = Thread.CurrentThread;
 				
 				var Output = new RichTextBox();
-				exfrm.Controls.Add(Output);
+				this.Controls.Add(Output);
 				Output.ReadOnly = true;
 				Output.WordWrap = false;
 				Output.Font = new Font("Courier New", 8);
 				Output.Multiline = true;
 				// Output box is sized for 80 columns by 30 rows of the monospaced font, measured
 				// from one space character.
-				using (var g = exfrm.CreateGraphics())
+				using (var g = this.CreateGraphics())
 					Output.Bounds = new Rectangle(10, 10, PABCSystem.PABCSystem.Ceil(g.MeasureString(" ", Output.Font).Width * 80), PABCSystem.PABCSystem.Ceil(g.MeasureString(" ", Output.Font).Height * 30));
 				
 				var Running = new CheckBox();
-				exfrm.Controls.Add(Running);
+				this.Controls.Add(Running);
 				Running.AutoSize = true;
 				Running.Text = LocaleData.LocaleData.Translate("Running");
 				Running.Checked = false;
@@ -141,7 +140,7 @@ namespace ScriptExecutor
 				Running.Left = Output.Right + 10;
 				
 				var SetKey = new Button();
-				exfrm.Controls.Add(SetKey);
+				this.Controls.Add(SetKey);
 				SetKey.AutoSize = true;
 				SetKey.Text = LocaleData.LocaleData.Translate("SetKey");
 				SetKey.Top = 10;
@@ -151,7 +150,7 @@ namespace ScriptExecutor
 				Running.Top += (SetKey.Height - Running.Height) / 2;
 				
 				var PreComp = new Button();
-				exfrm.Controls.Add(PreComp);
+				this.Controls.Add(PreComp);
 				SetKey.AutoSize = true;
 				PreComp.Text = LocaleData.LocaleData.Translate("PreCompile");
 				PreComp.Top = SetKey.Bottom + 10;
@@ -167,7 +166,7 @@ namespace ScriptExecutor
 						};
 				
 				var KeyList = new RichTextBox();
-				exfrm.Controls.Add(KeyList);
+				this.Controls.Add(KeyList);
 				KeyList.Top = PreComp.Bottom + 10;
 				KeyList.Left = PreComp.Left;
 				KeyList.Width = PreComp.Width;
@@ -183,16 +182,11 @@ namespace ScriptExecutor
 						if (!Running.Enabled) return;
 						
 						if (Running.Checked)
-							exfrm.ScriptThread.Resume();
+							this.ScriptThread.Resume();
 						else
-							exfrm.ScriptThread.Suspend();
+							this.ScriptThread.Suspend();
 					};
 				
-				/// <summary>
-				/// Правый шифт = A2, левый = A1
-				/// </summary>
-				var NGetKeyState = new Func<byte, byte>(GetKeyState);
-				var n_pause_keys = pause_keys;
 				// Builds a readable list of the pause key codes; letters and digits use their ANSI
 				// character, numpad keys become NUMPAD0 to NUMPAD9, anything else becomes "?".
 				Action UpdateKeyList =
@@ -200,7 +194,7 @@ namespace ScriptExecutor
 					{
 						var result = "";
 						
-						foreach (var key in n_pause_keys)
+						foreach (var key in pause_keys)
 						{
 							result += key + " : ";
 							switch (key)
@@ -282,9 +276,9 @@ namespace ScriptExecutor
 								// suspended so partial combinations cannot toggle the script.
 								// The controls belong to the UI thread, so they are changed
 								// through Invoke.
-								lock (n_pause_keys)
+								lock (pause_keys)
 								{
-									exfrm.Invoke(
+									this.Invoke(
 										new Action(
 											delegate()
 											{
@@ -295,15 +289,15 @@ namespace ScriptExecutor
 												KeyList.Focus();
 											}));
 									
-									exfrm.pause_thr.Suspend();
+									this.pause_thr.Suspend();
 									
 									// High bit 128 of GetKeyState means the key is down. First
 									// wait for all keys to be released, then for any press.
-									var source = PABCSystem.PABCSystem.SeqGen(256, i => (byte)i).Where(k => (NGetKeyState(k) & 128) == 128);
-									while (source.Any()) PABCSystem.PABCSystem.Sleep(1);
-									while (!source.Any()) PABCSystem.PABCSystem.Sleep(1);
+									var down_keys = PABCSystem.PABCSystem.SeqGen(256, i => (byte)i).Where(k => (GetKeyState(k) & 128) == 128);
+									while (down_keys.Any()) PABCSystem.PABCSystem.Sleep(1);
+									while (!down_keys.Any()) PABCSystem.PABCSystem.Sleep(1);
 									
-									var last_keys = source.ToList();
+									var last_keys = down_keys.ToList();
 									var current_keys = new HashSet<byte>();
 									// Keeps adding every key seen down until all are released, so
 									// the combination is the union of all keys held, e.g. Ctrl
@@ -312,18 +306,18 @@ namespace ScriptExecutor
 									{
 										current_keys.UnionWith(last_keys);
 										
-										n_pause_keys.Clear();
-										n_pause_keys.AddRange(current_keys.Sorted());
-										exfrm.Invoke(UpdateKeyList);
+										pause_keys.Clear();
+										pause_keys.AddRange(current_keys.Sorted());
+										this.Invoke(UpdateKeyList);
 										
 										PABCSystem.PABCSystem.Sleep(10);
 										
-										last_keys = source.ToList();
+										last_keys = down_keys.ToList();
 									}
 									
-									exfrm.pause_thr.Resume();
+									this.pause_thr.Resume();
 									
-									exfrm.Invoke(
+									this.Invoke(
 										new Action(
 											delegate()
 											{
@@ -336,18 +330,18 @@ namespace ScriptExecutor
 					};
 				
 				#region Size&Text
-				exfrm.Width = SetKey.Right + 25;
-				exfrm.Height = Output.Bottom + 48;
+				this.Width = SetKey.Right + 25;
+				this.Height = Output.Bottom + 48;
 				
 				// Anything after '#' in the entry point is not part of the file path.
-				exfrm.Text = Path.GetFullPath(entry_point.Split('#')[0]).Replace('/', '\\');
+				this.Text = Path.GetFullPath(entry_point.Split('#')[0]).Replace('/', '\\');
 				
 				// Inside a lib folder the title keeps the path from "lib" onward; otherwise only
 				// the file name is shown.
-				if(exfrm.Text.ToLower().Contains(@"\lib\"))
-					exfrm.Text = "SAC: " + exfrm.Text.Split('\\').SkipWhile(IsNotLib).JoinIntoString(@"\");
+				if(this.Text.ToLower().Contains(@"\lib\"))
+					this.Text = "SAC: " + this.Text.Split('\\').SkipWhile(IsNotLib).JoinIntoString(@"\");
 				else
-					exfrm.Text = "SAC: " + exfrm.Text.Split('\\').Last();
+					this.Text = "SAC: " + this.Text.Split('\\').Last();
 				#endregion
 				
 				#region !pause_thr
@@ -359,17 +353,17 @@ namespace ScriptExecutor
 							{
 								try
 								{
-									var keys = PABCSystem.PABCSystem.SeqGen(256, i => (byte)i).Where(k => (NGetKeyState(k) & 128) == 128);
-									var source = new List<byte>();
+									var down_keys = PABCSystem.PABCSystem.SeqGen(256, i => (byte)i).Where(k => (GetKeyState(k) & 128) == 128);
+									var last_keys = new List<byte>();
 									// Each toggle waits for the full combination to be pressed and
 									// then released, so holding the keys fires once, not
 									// repeatedly. The keys are copied before each look, as Set key
 									// may refill the list while this thread is suspended.
-									while (exfrm.pause_keys.ToArray().Any(n => !source.Contains(n)) & !Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
-									while (exfrm.pause_keys.ToArray().Any(n => source.Contains(n)) & !Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
+									while (this.pause_keys.ToArray().Any(n => !last_keys.Contains(n)) & !Running.Checked) { PABCSystem.PABCSystem.Sleep(1); last_keys = down_keys.ToList(); }
+									while (this.pause_keys.ToArray().Any(n => last_keys.Contains(n)) & !Running.Checked) { PABCSystem.PABCSystem.Sleep(1); last_keys = down_keys.ToList(); }
 									if (!Running.Checked)
 									{
-										exfrm.ScriptThread.Resume();
+										this.ScriptThread.Resume();
 										// The checkbox belongs to the UI thread, so its state is
 										// changed through Invoke.
 										Running.Invoke(
@@ -379,11 +373,11 @@ namespace ScriptExecutor
 													Running.Checked = true;
 												}));
 									}
-									while (exfrm.pause_keys.ToArray().Any(n => !source.Contains(n)) &  Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
-									while (exfrm.pause_keys.ToArray().Any(n => source.Contains(n)) &  Running.Checked) { PABCSystem.PABCSystem.Sleep(1); source = keys.ToList(); }
+									while (this.pause_keys.ToArray().Any(n => !last_keys.Contains(n)) &  Running.Checked) { PABCSystem.PABCSystem.Sleep(1); last_keys = down_keys.ToList(); }
+									while (this.pause_keys.ToArray().Any(n => last_keys.Contains(n)) &  Running.Checked) { PABCSystem.PABCSystem.Sleep(1); last_keys = down_keys.ToList(); }
 									if (Running.Checked)
 									{
-										exfrm.ScriptThread.Suspend();
+										this.ScriptThread.Suspend();
 										Running.Invoke(
 											new Action(
 												delegate()
@@ -416,7 +410,7 @@ namespace ScriptExecutor
 				ScriptThread.Start();
 				pause_thr.Start();
 				// Blocks until the form closes; the constructor returns only then.
-				System.Windows.Forms.Application.Run(exfrm);
+				System.Windows.Forms.Application.Run(this);
 			}
 			
 			catch (Exception e)
