@@ -24,10 +24,10 @@ namespace StmParser
 			return res;
 		}
 		
-		public OperConstOutput(string otp)
+		public OperConstOutput(string text)
 		{
 			NormalizeText();
-			this.Text = otp;
+			this.Text = text;
 		}
 		
 		public override void Save(BinaryWriter bw)
@@ -45,9 +45,9 @@ namespace StmParser
 		{
 			// Read the handler into a local once so the null check and the call use the same
 			// delegate.
-			var lotp = ec.scr.Output;
-			if (lotp != null)
-				lotp(Text);
+			var output = ec.scr.Output;
+			if (output != null)
+				output(Text);
 		}
 		
 		public override IEnumerable<Action<ExecutingContext>> GetCalc()

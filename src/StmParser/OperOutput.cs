@@ -51,9 +51,9 @@ namespace StmParser
 		internal void Calc(ExecutingContext ec)
 		{
 			// Output is optional; with no subscriber the computed value is dropped.
-			var lotp = ec.scr.Output;
-			if (lotp != null)
-				lotp(Value.res);
+			var output = ec.scr.Output;
+			if (output != null)
+				output(Value.res);
 		}
 		
 		public override IEnumerable<Action<ExecutingContext>> GetCalc()

@@ -33,18 +33,16 @@ namespace StmParser
 		
 		public override StmBase Optimize(List<string> nvn, List<string> svn)
 		{
-			var t = this;
-			
 			// If the length folds to a constant, the sleep is replaced by a constant sleep and the
 			// negative check happens once, here, rather than on every run.
 			Length = Length.Optimize(nvn, svn);
 			if (Length is SInputNValue)
 			{
-				var i = t.NumToInt(Length.res);
+				var ms = NumToInt(Length.res);
 				// No script is attached at optimize time, so the exception carries null in place
 				// of the script.
-				if (i < 0) throw new InvalidSleepLengthException(null, i);
-				return new OperConstSleep(i);
+				if (ms < 0) throw new InvalidSleepLengthException(null, ms);
+				return new OperConstSleep(ms);
 			}
 			return this;			
 		}
@@ -60,13 +58,11 @@ namespace StmParser
 		
 		internal void Calc(ExecutingContext ec)
 		{
-			var t = this;
-			
-			var ot = t.NumToInt(Length.res);
+			var ms = NumToInt(Length.res);
 			// A negative length is checked again at run time because dynamic values are only known
 			// after their calc step runs.
-			if (ot < 0) throw new InvalidSleepLengthException(ec.scr, ot);
-			PABCSystem.PABCSystem.Sleep(ot);
+			if (ms < 0) throw new InvalidSleepLengthException(ec.scr, ms);
+			PABCSystem.PABCSystem.Sleep(ms);
 		}
 		
 		public override IEnumerable<Action<ExecutingContext>> GetCalc()

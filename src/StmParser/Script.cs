@@ -80,14 +80,12 @@ namespace StmParser
         /// </summary>
         internal static string CombinePaths(string p1, string p2)
         {
-            string res = "";
             while(p2.StartsWith("..\\"))
             {
                 p1 = Path.GetDirectoryName(p1.TrimEnd('\\', '/'));
                 p2 = p2.Remove(0, 3);
             }
-            res = Path.Combine(p1, p2);
-            return res;
+            return Path.Combine(p1, p2);
         }
 
         /// <summary>
@@ -100,36 +98,35 @@ namespace StmParser
             // This is the main file name as it was written by Save. A stored file path equal to it
             // is replaced by the current file name, so a renamed precompiled file still finds its
             // own blocks.
-            var nn = br.ReadString();
-            var fname = main_path;
-            var cfname = fname
+            var saved_main = br.ReadString();
+            var main_name = main_path
                 .Split(new char[] { '\\', '/' })
                 .Last();
             main_path = Path.GetDirectoryName(main_path);
             // Every block of every file is created before any block is loaded. Then s.Load can
             // resolve references by index to blocks that appear later, in this file or another.
-            var sb = new StmBlock[br.ReadInt32()];
-            for (var j = 0; j < sb.Length; j++)
+            var sbs = new StmBlock[br.ReadInt32()];
+            for (var j = 0; j < sbs.Length; j++)
             {
-                sb[j] = new StmBlock(this);
+                sbs[j] = new StmBlock(this);
             }
-            var k = 0;
+            var id = 0;
             int file_count = br.ReadInt32();
             for (var i = 1; i <= file_count; i++)
             {
                 string fpath = br.ReadString();
-                if (fpath == nn)
-                    fpath = cfname;
+                if (fpath == saved_main)
+                    fpath = main_name;
                 fpath = CombinePaths(main_path, fpath);
                 var bl_ct = br.ReadInt32();
                 for (var j = 0; j < bl_ct; j++)
                 {
-                    var s = sb[k++];
+                    var s = sbs[id++];
                     s.fname = fpath;
                     s.lbl = "#" + br.ReadString();
                     // Add throws on a duplicate key, so a file that repeats a label stops loading.
                     Blocks.Add(fpath + s.lbl, s);
-                    s.Load(br, sb);
+                    s.Load(br, sbs);
                     s.Seal();
                 }
             }
@@ -140,65 +137,65 @@ namespace StmParser
         /// </summary>
         /// <param name="context">Можно передать любое значение, возможно, пригодится для отображения контекста ошибки
         /// #Защита от зацикливания на добавлении файлов</param>
-        internal void ReadFile(object context, string lbl, List<StmBlock> add_files)
+        internal void ReadFile(object context, string path, List<StmBlock> new_blocks)
         {
             // Add returns false for a path that is already loaded. This is what ends the recursion
             // through ReadFile and ReadFileBatch.
-            if (!LoadedFiles.Add(lbl)) return;
+            if (!LoadedFiles.Add(path)) return;
 
-            FileInfo f_path = new FileInfo(lbl);
-            if (!f_path.Exists) throw new RefFileNotFound(context, f_path.FullName);
-            var block_lbl = f_path.FullName;
-            var fs = f_path.OpenRead();
+            FileInfo file = new FileInfo(path);
+            if (!file.Exists) throw new RefFileNotFound(context, file.FullName);
+            var full_path = file.FullName;
+            var fs = file.OpenRead();
             StreamReader sr = new StreamReader(fs);
             const string precomp_str = "!PreComp=";
-            var cc = new char[precomp_str.Length];
+            var marker = new char[precomp_str.Length];
             // The file is opened as binary only when its first characters exactly match the marker
             // that Save writes. Otherwise the text is read again from position 0.
-            sr.ReadBlock(cc, 0, cc.Length);
-            if (new String(cc) == precomp_str)
+            sr.ReadBlock(marker, 0, marker.Length);
+            if (new String(marker) == precomp_str)
             {
                 // Position is set to the marker length in characters. This works because the
                 // marker is ASCII and Save writes it without a byte order mark.
-                fs.Position = cc.Length;
+                fs.Position = marker.Length;
                 BinaryReader br = new BinaryReader(fs);
-                Load(block_lbl, br);
+                Load(full_path, br);
                 fs.Close();
             }
             else
             {
                 fs.Position = 0;
                 sr = new StreamReader(fs);
-                String lns = sr.ReadToEnd();
-                var lns_arr = lns.Remove(new String[] { "\r" }).Split(new char[] { '\n' });
+                String text = sr.ReadToEnd();
+                var lines = text.Remove(new String[] { "\r" }).Split(new char[] { '\n' });
                 sr.Close();
                 var current_bl = new StmBlock(this);
-                var bl_lbl_fn = block_lbl + @"#";
-                int b_lbl_c = 0;
-                bool direct = false;
-                foreach (var l in lns_arr)
+                var bl_key = full_path + @"#";
+                int ret_lbl_count = 0;
+                bool unreachable = false;
+                foreach (var l in lines)
                 {
                     if (l == "")
                         continue;
                     // A line whose first word starts with '#' begins a new labelled block. The
                     // block collected so far is stored under the previous label.
-                    var frst = l.SmartSplit(" ", 2)[0];
-                    if (frst.StartsWith("#"))
+                    var first_word = l.SmartSplit(" ", 2)[0];
+                    if (first_word.StartsWith("#"))
                     {
                         // '%' is not allowed in user labels because the labels made after call
                         // statements use "#%n".
-                        if (frst.Contains("%"))
-                            throw new InvalidLabelCharactersException(current_bl, frst, '%');
-                        Blocks.Add(bl_lbl_fn, current_bl);
-                        current_bl.fname = block_lbl;
-                        current_bl.lbl = bl_lbl_fn.Remove(0, bl_lbl_fn.IndexOf('#'));
+                        if (first_word.Contains("%"))
+                            throw new InvalidLabelCharactersException(current_bl, first_word, '%');
+                        Blocks.Add(bl_key, current_bl);
+                        current_bl.fname = full_path;
+                        current_bl.lbl = bl_key.Remove(0, bl_key.IndexOf('#'));
                         // If the closed block ended with a context jump, execution never falls
                         // through to the next label, so no next link is set.
-                        if (direct)
+                        if (unreachable)
                         {
                             current_bl.Seal();
                             current_bl = new StmBlock(this);
-                            direct = false;
+                            unreachable = false;
                         }
                         else
                         {
@@ -206,13 +203,13 @@ namespace StmParser
                             current_bl.next = new StmBlock(this);
                             current_bl = current_bl.next;
                         }
-                        bl_lbl_fn = block_lbl + frst;
+                        bl_key = full_path + first_word;
                         continue;
                     }
-                    var str = l.SmartSplit(" ", -1);
+                    var words = l.SmartSplit(" ", -1);
                     // Once a context jump has been read, the rest of the lines up to the next
                     // label are skipped, because they cannot be reached.
-                    if (frst != "" && !direct && StmBase.FromString(current_bl, frst, str) is var stm && stm != null)
+                    if (first_word != "" && !unreachable && StmBase.FromString(current_bl, first_word, words) is var stm && stm != null)
                     {
                         current_bl.Statements.Add(stm);
                         if (stm is ICallOper)
@@ -220,55 +217,55 @@ namespace StmParser
                             // A call statement ends its block. The statements after it go into a
                             // new block under the made-up label "#%0", "#%1" and so on, which then
                             // serves as the point to return to.
-                            Blocks.Add(bl_lbl_fn, current_bl);
-                            current_bl.fname = block_lbl;
-                            current_bl.lbl = bl_lbl_fn.Remove(0, bl_lbl_fn.IndexOf('#'));
+                            Blocks.Add(bl_key, current_bl);
+                            current_bl.fname = full_path;
+                            current_bl.lbl = bl_key.Remove(0, bl_key.IndexOf('#'));
                             current_bl.Seal();
                             current_bl.next = new StmBlock(this);
                             current_bl = current_bl.next;
-                            bl_lbl_fn = String.Format(@"{0}#%{1}", block_lbl, b_lbl_c);
-                            b_lbl_c++;
+                            bl_key = String.Format(@"{0}#%{1}", full_path, ret_lbl_count);
+                            ret_lbl_count++;
                         }
-                        else if (stm is IContextJumpOper) direct = true;
+                        else if (stm is IContextJumpOper) unreachable = true;
                     }
                 }
                 // The last block is stored even if it is empty, so every label that links to it
                 // through next has a target.
-                current_bl.fname = block_lbl;
-                current_bl.lbl = bl_lbl_fn.Remove(0, bl_lbl_fn.IndexOf('#'));
+                current_bl.fname = full_path;
+                current_bl.lbl = bl_key.Remove(0, bl_key.IndexOf('#'));
                 current_bl.Seal();
-                Blocks.Add(bl_lbl_fn, current_bl);
-                add_files.AddRange(Blocks.Values.Where(b => b.fname == block_lbl));
+                Blocks.Add(bl_key, current_bl);
+                new_blocks.AddRange(Blocks.Values.Where(b => b.fname == full_path));
             }
         }
 
-        internal void ReadFileBatch(object context, string lbl)
+        internal void ReadFileBatch(object context, string path)
         {
-            List<StmBlock> add_files = new List<StmBlock>();
-            ReadFile(context, lbl, add_files);
+            List<StmBlock> new_blocks = new List<StmBlock>();
+            ReadFile(context, path, new_blocks);
             // The loop ends once a pass finds no new files. The loop is a batch over the blocks
-            // that ReadFile placed in add_files.
+            // that ReadFile placed in new_blocks.
             bool batch = true;
             while(batch)
             {
                 batch = false;
-                var to_add = add_files.ToArray();
-                add_files.Clear();
+                var to_add = new_blocks.ToArray();
+                new_blocks.Clear();
                 foreach (var bl in to_add)
                 {
-                    var session_bl_lbl = Path.GetDirectoryName(bl.fname) + @"\";
+                    var folder = Path.GetDirectoryName(bl.fname) + @"\";
                     foreach(var r in bl.GetAllFRefs())
-                        if (r is StaticStmBlockRef sr)
+                        if (r is StaticStmBlockRef static_ref)
                         {
-                            var fn = sr.lbl;
+                            var fn = static_ref.lbl;
                             if (fn == "")
                                 continue;
                             // Only the file part, before '#', of a static reference is loaded. The
                             // path is taken relative to the folder of the block that refers to it.
-                            ReadFile(null, Script.CombinePaths(session_bl_lbl, fn.Split(new[] {'#'}, 2)[0]), add_files);
+                            ReadFile(null, Script.CombinePaths(folder, fn.Split(new[] {'#'}, 2)[0]), new_blocks);
                         }
                 }
-                batch = add_files.Count != 0;
+                batch = new_blocks.Count != 0;
             }
         }
 
@@ -289,23 +286,21 @@ namespace StmParser
         /// </summary>
         public void Optimize()
         {
-            bool res = true;
-
-            bool gl_res;
+            bool unchanged;
             do
             {
-                gl_res = true;
+                unchanged = true;
                 foreach (StmBlock b in Blocks.Values)
                 {
-                    var my_res = new List<StmBase>();
+                    var chain = new List<StmBase>();
                     // When GetBlockChain returns true, the block's statements have already taken
                     // in what follows, so the next link is dropped.
-                    if (StmParser_implementation______.StmParser_implementation______.GetBlockChain(b, new List<StmBlock>(), my_res, new List<int>())) b.next = null;
-                    gl_res = gl_res && res && b.Statements.SequenceEqual(my_res);
-                    b.Statements = my_res;
+                    if (StmParser_implementation______.StmParser_implementation______.GetBlockChain(b, new List<StmBlock>(), chain, new List<int>())) b.next = null;
+                    unchanged = unchanged && b.Statements.SequenceEqual(chain);
+                    b.Statements = chain;
                 }
             }
-            while (!gl_res);
+            while (!unchanged);
 
             // Pruning only happens when all targets are known statically. A dynamic reference
             // could reach any block.
@@ -316,36 +311,36 @@ namespace StmParser
 
                 #region Блоки связанные с начальным
 
-                var sabl = new HashSet<StmBlock>();
+                var reachable = new HashSet<StmBlock>();
                 foreach(var b in Blocks.Values)
                     if (b.StartPos || !start_pos_def)
                     {
-                        sabl.Add(b);
-                        sabl.UnionWith(b.GetAllFRefs().Select(ResolveStaticBlock));
-                        sabl.Add(b.next);
+                        reachable.Add(b);
+                        reachable.UnionWith(b.GetAllFRefs().Select(ResolveStaticBlock));
+                        reachable.Add(b.next);
                     }
 
-                int c_ct;
+                int count;
                 do
                 {
-                    c_ct = sabl.Count;
+                    count = reachable.Count;
                     // next is null for the last block, so null is removed before the next pass.
-                    sabl.Remove(null);
-                    foreach (var b in sabl.ToList())
+                    reachable.Remove(null);
+                    foreach (var b in reachable.ToList())
                         if (b.StartPos || !start_pos_def)
                         {
-                            sabl.Add(b);
-                            sabl.UnionWith(b.GetAllFRefs().Select(ResolveStaticBlockAlt));
-                            sabl.Add(b.next);
+                            reachable.Add(b);
+                            reachable.UnionWith(b.GetAllFRefs().Select(ResolveStaticBlockAlt));
+                            reachable.Add(b.next);
                         }
                 }
-                while (c_ct != sabl.Count);
+                while (count != reachable.Count);
 
                 #endregion
 
                 foreach (var k_v in Blocks.ToList())
                 {
-                    if (!sabl.Contains(k_v.Value)) Blocks.Remove(k_v.Key);
+                    if (!reachable.Contains(k_v.Value)) Blocks.Remove(k_v.Key);
                 }
             }
 
@@ -403,24 +398,21 @@ namespace StmParser
             => Tuple.Create(a.Key.Split(new[] { '#' }, 2), a.Value);
         protected internal string GetFilePart(Tuple<string[], StmBlock> a)
         {
-            string res = "";
-            res = a.Item1[0];
-            return res;
+            return a.Item1[0];
         }
         protected internal Tuple<string, StmBlock> GetLabelPart(Tuple<string[], StmBlock> a)
             => Tuple.Create(a.Item1[1], a.Item2);
 
         internal static string GetRelativePath(string p1, string p2)
         {
-            string res = "";
-            var np1 = p1.Split(new[] { '\\', '/' });
-            var p2n = p2.Split(new[] { '\\', '/' });
+            var p1_parts = p1.Split(new[] { '\\', '/' });
+            var p2_parts = p2.Split(new[] { '\\', '/' });
             // This counts the leading segments both paths share, up to the first difference.
-            var p2c = np1.Numerate(0).TakeWhile(a => a.Item1 < p2n.Length && p2n[a.Item1] == np1[a.Item1]).Count();
+            var shared = p1_parts.Numerate(0).TakeWhile(a => a.Item1 < p2_parts.Length && p2_parts[a.Item1] == p1_parts[a.Item1]).Count();
             var sb = new StringBuilder();
-            for (int i = 1; i <= np1.Length - p2c; i++)
+            for (int i = 1; i <= p1_parts.Length - shared; i++)
                 sb.Append(@"..\");
-            foreach (var s in p2n.Skip(p2c)) 
+            foreach (var s in p2_parts.Skip(shared)) 
             { 
                 sb.Append(s); 
                 sb.Append(@"\");  
@@ -428,8 +420,7 @@ namespace StmParser
             // This drops the trailing "\". When p2 has no segments after the shared ones, the last
             // "..\" loses its backslash instead.
             sb.Length--;
-            res = sb.ToString();
-            return res;
+            return sb.ToString();
         }
 
         public void Save(Stream str)
@@ -440,24 +431,24 @@ namespace StmParser
             sr.Write("!PreComp=");
             sr.Flush();
             BinaryWriter bw = new BinaryWriter(str);
-            var m_dir = read_start_lbl_name.Split(new[] { '#' })[0];
-            var np1 = m_dir.Split(new[] { '\\', '/' }).SkipLast(1).JoinIntoString("\\");
+            var main_path = read_start_lbl_name.Split(new[] { '#' })[0];
+            var main_dir = main_path.Split(new[] { '\\', '/' }).SkipLast(1).JoinIntoString("\\");
             // This name is the one Load compares with when it maps the main file to its current
             // name.
-            bw.Write(m_dir.Split(new[] { '\\', '/' }).Last());
-            var fsm = Blocks
+            bw.Write(main_path.Split(new[] { '\\', '/' }).Last());
+            var files = Blocks
                 .Select(SplitLabelKey)
                 .GroupBy(GetFilePart, GetLabelPart)
                 .ToList();
             // Block ids index all blocks in the order they are written, whichever file holds them.
             bw.Write(Blocks.Count);
-            bw.Write(fsm.Count);
-            foreach (var fg in fsm)
+            bw.Write(files.Count);
+            foreach (var file in files)
             {
-                bw.Write(GetRelativePath(np1, fg.Key));
-                var fg2 = fg.ToList();
-                bw.Write(fg2.Count);
-                foreach (var b in fg2)
+                bw.Write(GetRelativePath(main_dir, file.Key));
+                var blocks = file.ToList();
+                bw.Write(blocks.Count);
+                foreach (var b in blocks)
                 {
                     bw.Write(b.Item1);
                     b.Item2.Save(bw);

@@ -25,13 +25,13 @@ namespace StmParser
     public static StmBase Load(BinaryReader br,StmBlock[]sbs)
     {
       // Leading tag byte picks the statement kind and must match what each Save writes first.
-      var l_a=br.ReadByte();
-	  switch(l_a)
+      var tag=br.ReadByte();
+	  switch(tag)
 	  {
 	  	case 0:return ExprStm.Load(br,sbs);
 		case 1:return OperStmBase.Load(br,sbs);
 		case 2:return DrctStmBase.Load(br,sbs);
-		default:throw new InvalidStmTException(l_a);
+		default:throw new InvalidStmTException(tag);
 	  }
     }
     public static StmBase FromString(StmBlock sb,string s,string[]par)
@@ -43,8 +43,7 @@ namespace StmParser
       else if(par[0].Contains("="))res=new ExprStm(sb,s);
       else res=OperStmBase.FromString(sb,par);
       // A null result is passed back without setting owner block and script.
-      if (res==null){}
-      else
+      if (res!=null)
       {
         res.OwnerBlock=sb;res.scr=sb.OwnerScript;
       }
@@ -84,8 +83,8 @@ namespace StmParser
     
     public static StmBlockRef Load(BinaryReader br,StmBlock[]sbs)
     {
-      var l_a=br.ReadByte();
-      switch(l_a)
+      var tag=br.ReadByte();
+      switch(tag)
       {
       case 1:
         var res=new StaticStmBlockRef();
@@ -97,7 +96,7 @@ namespace StmParser
           else throw new InvalidStmBlIdException(id,sbs.Length);
         return res;
       case 2:return new DynamicStmBlockRef(InputSValue.Load(br));
-      default:throw new InvalidBlRefTException(l_a);
+      default:throw new InvalidBlRefTException(tag);
       }
     }
     
@@ -139,14 +138,14 @@ namespace StmParser
     public void Load(BinaryReader br,StmBlock[]sbs)
     {
       StartPos=br.ReadBoolean();
-      var l_a=br.ReadInt32();
-      Statements=new List<StmBase>(l_a);
-      for(int i=0;i<l_a;i++)
+      var count=br.ReadInt32();
+      Statements=new List<StmBase>(count);
+      for(int i=0;i<count;i++)
       {
-        var l_i=StmBase.Load(br,sbs);
-        l_i.OwnerBlock=this;
-        l_i.scr=OwnerScript;
-        Statements.Add(l_i);
+        var stm=StmBase.Load(br,sbs);
+        stm.OwnerBlock=this;
+        stm.scr=OwnerScript;
+        Statements.Add(stm);
       }
       var id=br.ReadInt32();
       // Id -1 means no following block, matching what Save writes when next is null.
@@ -204,9 +203,9 @@ namespace StmParser
     /// </summary>
     public static new OperStmBase Load(BinaryReader br,StmBlock[]sbs)
     {
-      var l_a=br.ReadByte();
-      var l_b=br.ReadByte();
-      switch(l_a*256+l_b)
+      var group=br.ReadByte();
+      var kind=br.ReadByte();
+      switch(group*256+kind)
       {
       case 3*256+1:return OperMousePos.Load(br);
       case 3*256+2:return OperGetKey.Load(br);
@@ -228,7 +227,7 @@ namespace StmParser
       case 6*256+3:return OperOutput.Load(br);
       case 6*256+129:return OperConstSleep.Load(br);
       case 6*256+131:return OperConstOutput.Load(br);
-      default:throw new InvalidOperTException(l_a,l_b);
+      default:throw new InvalidOperTException(group,kind);
       }
     }
     
@@ -275,10 +274,10 @@ namespace StmParser
     
     public static new DrctStmBase Load(BinaryReader br,StmBlock[]sbs)
     {
-      var l_a=br.ReadByte();
-      var l_b=br.ReadByte();
-      if(l_a==1&&l_b==1)return DrctFRef.Load(br);
-      throw new InvalidDrctTException(l_a,l_b);
+      var group=br.ReadByte();
+      var kind=br.ReadByte();
+      if(group==1&&kind==1)return DrctFRef.Load(br);
+      throw new InvalidDrctTException(group,kind);
     }
     
     /// <summary>
@@ -305,12 +304,12 @@ namespace StmParser
     
     public static InputNValue Load(BinaryReader br)
     {
-      var l_a=br.ReadByte();
-      switch(l_a)
+      var tag=br.ReadByte();
+      switch(tag)
       {
       case 1:return new SInputNValue(br.ReadDouble());
       case 2:return new DInputNValue(OptExprWrapper.Load(br));
-      default:throw new InvalidInpTException(l_a);
+      default:throw new InvalidInpTException(tag);
       }
     }
     
@@ -387,12 +386,12 @@ namespace StmParser
     
     public static InputSValue Load(BinaryReader br)
     {
-      var l_a=br.ReadByte();
-      switch(l_a)
+      var tag=br.ReadByte();
+      switch(tag)
       {
       case 1:return new SInputSValue(br.ReadString());
       case 2:return new DInputSValue(OptExprWrapper.Load(br));
-      default:throw new InvalidInpTException(l_a);
+      default:throw new InvalidInpTException(tag);
       }
     }
     

@@ -147,8 +147,7 @@ namespace StmParser
       {
         // The high bit (128) of the GetKeyState result means the key is held down right now; the
         // variable gets 1 or 0.
-        bool b = (GetKeyState((byte)k)&128)==128;
-        ec.SetVar(vname,b?1d:0d);
+        ec.SetVar(vname,(GetKeyState((byte)k)&128)==128?1d:0d);
       }
     }
     public override IEnumerable<Action<ExecutingContext>> GetCalc()
@@ -221,8 +220,7 @@ namespace StmParser
       {
         // The low bit (1) is the key's toggle state, as used by Caps Lock; it flips on each press
         // and so works as a trigger.
-        bool b = (GetKeyState((byte)k)&1)==1;
-        ec.SetVar(vname,b?1d:0d);
+        ec.SetVar(vname,(GetKeyState((byte)k)&1)==1?1d:0d);
       }
     }
     public override IEnumerable<Action<ExecutingContext>> GetCalc()

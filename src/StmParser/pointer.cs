@@ -136,16 +136,15 @@ namespace StmParser
       // The operator must be exactly one character: "=", "<" or ">". Combinations such as "<=" are
       // rejected.
       if (par[2].Length!=1) throw new InvalidCompNameException(sb.OwnerScript,par[2]);
-      int k=(int)par[2][0];
-      switch (k)
+      switch (par[2][0])
       {
-        case (int)'=':
+        case '=':
           compr = ComparisonKind.equ;
           break;
-        case (int)'<':
+        case '<':
           compr = ComparisonKind.less;
           break;
-        case (int)'>':
+        case '>':
           compr = ComparisonKind.more;
           break;
         default:
@@ -380,10 +379,10 @@ namespace StmParser
   public class OperCallIf: OperStmBase, ICallOper, IJumpCallOper, IContextJumpOper, IFileRefStm
   {
     public OptExprWrapper LeftExpr;
-    public const ComparisonMode equ = ComparisonMode.equ;
-    public const ComparisonMode less = ComparisonMode.less;
-    public const ComparisonMode more = ComparisonMode.more;
-    public ComparisonMode compr;
+    public const ComparisonKind equ = ComparisonKind.equ;
+    public const ComparisonKind less = ComparisonKind.less;
+    public const ComparisonKind more = ComparisonKind.more;
+    public ComparisonKind compr;
     public OptExprWrapper RightExpr;
     public StmBlockRef CalledBlock1;
     public StmBlockRef CalledBlock2;
@@ -402,13 +401,13 @@ namespace StmParser
       switch (b)
       {
         case 1:
-          res.compr = ComparisonMode.equ;
+          res.compr = ComparisonKind.equ;
           break;
         case 2:
-          res.compr = ComparisonMode.less;
+          res.compr = ComparisonKind.less;
           break;
         case 3:
-          res.compr = ComparisonMode.more;
+          res.compr = ComparisonKind.more;
           break;
         default:
           throw new InvalidComprTException(b);
@@ -423,17 +422,16 @@ namespace StmParser
     {
       if (par.Length<6) throw new InsufficientOperParamCount(sb.OwnerScript,6,par);
       if (par[2].Length!=1) throw new InvalidCompNameException(sb.OwnerScript,par[2]);
-      int k=(int)par[2][0];
-      switch (k)
+      switch (par[2][0])
       {
-        case (int)'=':
-          compr = ComparisonMode.equ;
+        case '=':
+          compr = ComparisonKind.equ;
           break;
-        case (int)'<':
-          compr = ComparisonMode.less;
+        case '<':
+          compr = ComparisonKind.less;
           break;
-        case (int)'>':
-          compr = ComparisonMode.more;
+        case '>':
+          compr = ComparisonKind.more;
           break;
         default:
           throw new InvalidCompNameException(sb.OwnerScript,par[2]);
@@ -456,27 +454,27 @@ namespace StmParser
       if (o1 is double && o2 is double)
         switch (this.compr)
         {
-          case ComparisonMode.equ:
+          case ComparisonKind.equ:
             // Plain == is used, so NaN never equals NaN here, which differs from OperJumpIf.
             res = (double)o1==(double)o2;
             break;
-          case ComparisonMode.less:
+          case ComparisonKind.less:
             res = (double)o1<(double)o2;
             break;
-          case ComparisonMode.more:
+          case ComparisonKind.more:
             res = (double)o1>(double)o2;
             break;
           default: return false;
         }
       else switch (this.compr)
       {
-        case ComparisonMode.equ:
+        case ComparisonKind.equ:
           res = ObjToStr(o1)==ObjToStr(o2);
           break;
-        case ComparisonMode.less:
+        case ComparisonKind.less:
           res = String.CompareOrdinal(ObjToStr(o1),ObjToStr(o2))<0;
           break;
-        case ComparisonMode.more:
+        case ComparisonKind.more:
           res = String.CompareOrdinal(ObjToStr(o1),ObjToStr(o2))>0;
           break;
         default: return false;

@@ -133,9 +133,9 @@ namespace StmParser
       return res;
     }
     
-    public OperConstSleep(int l): this()
+    public OperConstSleep(int Milliseconds): this()
     {
-      this.Milliseconds = l;
+      this.Milliseconds = Milliseconds;
     }
     
     public override void Save(BinaryWriter bw)

@@ -76,16 +76,14 @@ namespace StmParser_implementation______
     
     public IEnumerator<StmBlockRef> GetEnumerator()
     {
-      StmBlockRefEnumerator __loopVarParent = default(StmBlockRefEnumerator);
-      
       // An unstarted instance hands out itself; once a walk is under way a fresh copy sharing
       // Block is returned so each walk keeps its own position.
       if (state == 0)
         return this;
       
-      __loopVarParent = new StmBlockRefEnumerator();
-      __loopVarParent.Block = this.Block;
-      return __loopVarParent;
+      var copy = new StmBlockRefEnumerator();
+      copy.Block = this.Block;
+      return copy;
     }
     
     public void Dispose()

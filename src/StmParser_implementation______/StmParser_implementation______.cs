@@ -9,7 +9,7 @@ namespace StmParser_implementation______
 		/// </summary>
 		public static bool GetBlockChain(StmParser.StmBlock bl, System.Collections.Generic.List<StmParser.StmBlock> bl_lst, System.Collections.Generic.List<StmParser.StmBase> stm_lst, System.Collections.Generic.List<int> ind_lst)
 		{
-			var b = true;
+			var comes_back = true;
 			var cur_bl = bl;
 			var var_names_buf = new System.Collections.Generic.List<string>();
 			var load_names_buf = new System.Collections.Generic.List<string>();
@@ -30,7 +30,7 @@ namespace StmParser_implementation______
 						stm_lst.RemoveRange(k, stm_lst.Count - k);
 						bl_lst.RemoveRange(j, bl_lst.Count - j);
 					}
-					b = false;
+					comes_back = false;
 					break;
 				}
 				else
@@ -46,23 +46,23 @@ namespace StmParser_implementation______
 				// A block may add no statement (two labels in a row, a call on the last line), so
 				// stm_lst can still be empty here.
 				var residual_stm = stm_lst.Count > 0 ? stm_lst[stm_lst.Count - 1] : null;
-				if (residual_stm is StmParser.OperConstCall oc_res)
+				if (residual_stm is StmParser.OperConstCall const_call)
 				{
 					// The statements and the callee's next are kept to be put back if the callee
 					// cannot be joined.
 					var kept_stm = stm_lst.ToArray();
-					var called_next = oc_res.CalledBlock.next;
+					var called_next = const_call.CalledBlock.next;
 					PABCSystem_implementation______.PABCSystem_implementation______.RemoveLast(stm_lst);
 					// ind_lst records where each block's statements end in stm_lst.
 					ind_lst.Add(stm_lst.Count);
-					if (!GetBlockChain(oc_res.CalledBlock, bl_lst, stm_lst, ind_lst))
+					if (!GetBlockChain(const_call.CalledBlock, bl_lst, stm_lst, ind_lst))
 					{
 						// The callee does not come back straight (it jumps or loops): the call stays,
 						// and the branch below leads this block to the call's return point.
-						oc_res.CalledBlock.next = called_next;
+						const_call.CalledBlock.next = called_next;
 						stm_lst.Clear();
 						stm_lst.AddRange(kept_stm);
-						oc_res.OwnerBlock = cur_bl;
+						const_call.OwnerBlock = cur_bl;
 					}
 				}
 				else
@@ -74,13 +74,13 @@ namespace StmParser_implementation______
 					// returns to its owner block's next, which this block then leads to as well.
 					var last_stm = stm_lst[stm_lst.Count - 1];
 					bl.next = last_stm is StmParser.ICallOper ? last_stm.OwnerBlock.next : null;
-					b = false;
+					comes_back = false;
 					break;
 				}
 				
 				cur_bl = cur_bl.next;
 			}
-			return b;
+			return comes_back;
 		}
 		
 		/// <summary>

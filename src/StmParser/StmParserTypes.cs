@@ -1,16 +1,9 @@
 namespace StmParser
 {
 	/// <summary>
-	/// Both enums share the values 1..3 and map one to one.
+	/// Comparison of JumpIf and CallIf; the values are what a pre-compiled script stores.
 	/// </summary>
 	public enum ComparisonKind
-	{
-		equ = 1,
-		less = 2,
-		more = 3
-	}
-	
-	public enum ComparisonMode
 	{
 		equ = 1,
 		less = 2,
