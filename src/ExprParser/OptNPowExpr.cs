@@ -172,7 +172,7 @@ namespace ExprParser
         OptNLiteralExpr folded = new OptNLiteralExpr(this.Positive[0].res);
         foreach (OptNExprBase e in System.Linq.Enumerable.Skip<OptNExprBase>(this.Positive, 1))
         {
-          folded.res = PABCSystem_implementation______.PABCSystem_implementation______.aho(folded.res, e.res);
+          folded.res = System.Math.Pow(folded.res, e.res);
         }
         
         return folded;
@@ -201,7 +201,7 @@ namespace ExprParser
               {
                 // The base literal is changed in place, and it may be shared with the original
                 // chain.
-                firstLit.res = PABCSystem_implementation______.PABCSystem_implementation______.aho(firstLit.res, e.res);
+                firstLit.res = System.Math.Pow(firstLit.res, e.res);
               }
               else
               {
@@ -315,7 +315,7 @@ namespace ExprParser
       int c3 = this.Positive.Count - 1;
       for (int i = 1; i <= c3; i += 1)
       {
-        this.res = PABCSystem_implementation______.PABCSystem_implementation______.aho(this.res, this.Positive[i].res);
+        this.res = System.Math.Pow(this.res, this.Positive[i].res);
       }
       
     }

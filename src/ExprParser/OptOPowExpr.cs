@@ -183,7 +183,7 @@ namespace ExprParser
           {
             IOptLiteralExpr lit = null;
             PABCSystem_implementation______.PABCSystem_implementation______.Deconstruct<IOptLiteralExpr>(litMatch, ref lit);
-            folded.res = PABCSystem_implementation______.PABCSystem_implementation______.aho(folded.res, OptExprBase.ObjToNumUnsafe(lit.GetRes()));
+            folded.res = System.Math.Pow(folded.res, OptExprBase.ObjToNumUnsafe(lit.GetRes()));
           }
           else
           {
@@ -306,11 +306,11 @@ namespace ExprParser
         if (tmp0 == null) 
         {
           // A null exponent counts as 0 as well.
-          this.res = PABCSystem_implementation______.PABCSystem_implementation______.aho(this.res, 0d);
+          this.res = System.Math.Pow(this.res, 0d);
         }
         else
         {
-          this.res = PABCSystem_implementation______.PABCSystem_implementation______.aho(this.res, ((double)tmp0));
+          this.res = System.Math.Pow(this.res, ((double)tmp0));
         }
         
       }

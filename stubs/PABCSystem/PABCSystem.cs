@@ -81,8 +81,6 @@ namespace PABCSystem_implementation______
 {
     public static class PABCSystem_implementation______
     {
-        public static double aho(double a, double b) => Math.Pow(a, b);
-
         public static bool IsDigit(char c) => char.IsDigit(c);
 
         public static bool IsLetter(char c) => char.IsLetter(c);
