@@ -30,43 +30,43 @@ namespace ExprParser
 	
 	public class ConcatOptNExprCalcIterator : ExprCalcSequence
 	{
-		public OptNNPlusExpr vf;
-		protected override IEnumerable<OptExprBase> Operands() { return System.Linq.Enumerable.Concat<OptExprBase>(vf.Positive, vf.Negative); }
-		protected override Action NodeCalc() { return vf.Calc; }
+		public OptNNPlusExpr node;
+		protected override IEnumerable<OptExprBase> Operands() { return System.Linq.Enumerable.Concat<OptExprBase>(node.Positive, node.Negative); }
+		protected override Action NodeCalc() { return node.Calc; }
 	}
 	
 	public class PositiveExprCalcEnumerator : ExprCalcSequence
 	{
-		public OptSSPlusExpr ut;
-		protected override IEnumerable<OptExprBase> Operands() { return ut.Positive; }
-		protected override Action NodeCalc() { return ut.Calc; }
+		public OptSSPlusExpr node;
+		protected override IEnumerable<OptExprBase> Operands() { return node.Positive; }
+		protected override Action NodeCalc() { return node.Calc; }
 	}
 	
 	public class ConcatExprCalcEnumerator : ExprCalcSequence
 	{
-		public OptOMltExpr rr;
-		protected override IEnumerable<OptExprBase> Operands() { return System.Linq.Enumerable.Concat(rr.Positive, rr.Negative); }
-		protected override Action NodeCalc() { return rr.Calc; }
+		public OptOMltExpr node;
+		protected override IEnumerable<OptExprBase> Operands() { return System.Linq.Enumerable.Concat(node.Positive, node.Negative); }
+		protected override Action NodeCalc() { return node.Calc; }
 	}
 	
 	public class BaseAndPositiveCalcEnumerator : ExprCalcSequence
 	{
-		public OptSOMltExpr se;
-		protected override IEnumerable<OptExprBase> Operands() { return new OptExprBase[] { se.Base, se.Positive }; }
-		protected override Action NodeCalc() { return se.Calc; }
+		public OptSOMltExpr node;
+		protected override IEnumerable<OptExprBase> Operands() { return new OptExprBase[] { node.Base, node.Positive }; }
+		protected override Action NodeCalc() { return node.Calc; }
 	}
 	
 	public class PositiveActionEnumerator : ExprCalcSequence
 	{
-		public OptNPowExpr rf;
-		protected override IEnumerable<OptExprBase> Operands() { return rf.Positive; }
-		protected override Action NodeCalc() { return rf.Calc; }
+		public OptNPowExpr node;
+		protected override IEnumerable<OptExprBase> Operands() { return node.Positive; }
+		protected override Action NodeCalc() { return node.Calc; }
 	}
 	
 	public class PositiveCalcEnumerator : ExprCalcSequence
 	{
-		public OptOPowExpr qt;
-		protected override IEnumerable<OptExprBase> Operands() { return qt.Positive; }
-		protected override Action NodeCalc() { return qt.Calc; }
+		public OptOPowExpr node;
+		protected override IEnumerable<OptExprBase> Operands() { return node.Positive; }
+		protected override Action NodeCalc() { return node.Calc; }
 	}
 }

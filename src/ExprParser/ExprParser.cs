@@ -66,7 +66,7 @@ namespace ExprParser
                 // position.
                 default: if (PABCSystem_implementation______.PABCSystem_implementation______.IsDigit(text[cb.Counter.Value - 1]) || rr || PABCSystem_implementation______.PABCSystem_implementation______.IsLetter(text[cb.Counter.Value - 1]) || text[cb.Counter.Value - 1] == '_' || text[cb.Counter.Value - 1] == '(' || text[cb.Counter.Value - 1] == ')') { cb.curr.Op = ArithOp.none; cb.curr.StartPos = cb.Counter.Value; } else throw new InvalidCharException(text, cb.Counter.Value); break;
             }
-            var fi_add = new OpAccumulator(cb.PushOperator);
+            var push_op = new OpAccumulator(cb.PushOperator);
             while (true)
             {
                 if (cb.Counter.Value == i2 + 1)
@@ -86,11 +86,11 @@ namespace ExprParser
                     // one through cb.PushOperator. The scan does not advance the counter itself in
                     // these cases, so the accumulator is relied on to move past the operator
                     // character.
-                    case '+': fi_add(ArithOp.plus); break;
-                    case '-': fi_add(ArithOp.minus); break;
-                    case '*': fi_add(ArithOp.Multiply); break;
-                    case '/': fi_add(ArithOp.divide); break;
-                    case '^': fi_add(ArithOp.pow); break;
+                    case '+': push_op(ArithOp.plus); break;
+                    case '-': push_op(ArithOp.minus); break;
+                    case '*': push_op(ArithOp.Multiply); break;
+                    case '/': push_op(ArithOp.divide); break;
+                    case '^': push_op(ArithOp.pow); break;
                     default: cb.Counter.Value++; break;
                 }
             }
@@ -693,16 +693,16 @@ namespace ExprParser
     /// </summary>
     public class VarNameSet
     {
-        public string[] VarNames;
-        public string[] VarSlots;
-        public string[] VarKeys;
+        public string[] NumNames;
+        public string[] StrNames;
+        public string[] ObjNames;
 
         /// <summary>
         /// The arrays are stored as given and are not copied. Later changes to them are seen
         /// through this object.
         /// </summary>
         public VarNameSet(string[] _nn, string[] _ns, string[] _no)
-        { VarNames = _nn; VarSlots = _ns; VarKeys = _no; }
+        { NumNames = _nn; StrNames = _ns; ObjNames = _no; }
 
         protected internal VarNameSet() { }
 
@@ -710,10 +710,10 @@ namespace ExprParser
         /// Both methods forward to GetVarNames with the stored arrays and give the same result.
         /// </summary>
         public IEnumerable<string> GetNumExprVarNames(OptNExprBase a)
-        { return a.GetVarNames(VarNames, VarSlots, VarKeys); }
+        { return a.GetVarNames(NumNames, StrNames, ObjNames); }
 
         public IEnumerable<string> GetNumExprVarNamesCopy(OptNExprBase a)
-        { return a.GetVarNames(VarNames, VarSlots, VarKeys); }
+        { return a.GetVarNames(NumNames, StrNames, ObjNames); }
     }
 
     /// <summary>
@@ -724,21 +724,21 @@ namespace ExprParser
         public double[] NumValues;
         public string[] StrValues;
         public object[] ObjValues;
-        public string[] VarNames;
-        public string[] VarSlots;
-        public string[] VarKeys;
+        public string[] NumNames;
+        public string[] StrNames;
+        public string[] ObjNames;
 
         /// <summary>
         /// All six arrays are kept by reference, and FixExpr passes them to FixVarExprs in the same
         /// order.
         /// </summary>
         public FixVarExprsApplier(double[] _sn, string[] _ss, object[] _so, string[] _nn, string[] _ns, string[] _no)
-        { NumValues = _sn; StrValues = _ss; ObjValues = _so; VarNames = _nn; VarSlots = _ns; VarKeys = _no; }
+        { NumValues = _sn; StrValues = _ss; ObjValues = _so; NumNames = _nn; StrNames = _ns; ObjNames = _no; }
 
         protected internal FixVarExprsApplier() { }
 
         public IOptExpr FixExpr(IOptExpr a)
-        { return a.FixVarExprs(NumValues, StrValues, ObjValues, VarNames, VarSlots, VarKeys); }
+        { return a.FixVarExprs(NumValues, StrValues, ObjValues, NumNames, StrNames, ObjNames); }
     }
 
     /// <summary>
@@ -746,20 +746,20 @@ namespace ExprParser
     /// </summary>
     public class UnFixVarExprsApplier
     {
-        public string[] VarNames;
-        public string[] VarSlots;
-        public string[] VarKeys;
+        public string[] NumNames;
+        public string[] StrNames;
+        public string[] ObjNames;
 
         /// <summary>
         /// The arrays are kept by reference and passed unchanged to UnFixVarExprs.
         /// </summary>
         public UnFixVarExprsApplier(string[] _nn, string[] _ns, string[] _no)
-        { VarNames = _nn; VarSlots = _ns; VarKeys = _no; }
+        { NumNames = _nn; StrNames = _ns; ObjNames = _no; }
 
         protected internal UnFixVarExprsApplier() { }
 
         public IOptExpr UnFixExpr(IOptExpr a)
-        { return a.UnFixVarExprs(VarNames, VarSlots, VarKeys); }
+        { return a.UnFixVarExprs(NumNames, StrNames, ObjNames); }
     }
 
     /// <summary>
@@ -770,20 +770,20 @@ namespace ExprParser
         public double[] NumValues;
         public string[] StrValues;
         public object[] ObjValues;
-        public string[] VarNames;
-        public string[] VarSlots;
-        public string[] VarKeys;
+        public string[] NumNames;
+        public string[] StrNames;
+        public string[] ObjNames;
 
         /// <summary>
         /// The arrays are kept by reference and passed unchanged to FinalFixVarExprs.
         /// </summary>
         public FinalFixVarExprsApplier(double[] _sn, string[] _ss, object[] _so, string[] _nn, string[] _ns, string[] _no)
-        { NumValues = _sn; StrValues = _ss; ObjValues = _so; VarNames = _nn; VarSlots = _ns; VarKeys = _no; }
+        { NumValues = _sn; StrValues = _ss; ObjValues = _so; NumNames = _nn; StrNames = _ns; ObjNames = _no; }
 
         protected internal FinalFixVarExprsApplier() { }
 
         public IOptExpr FinalFixExpr(IOptExpr a)
-        { return a.FinalFixVarExprs(NumValues, StrValues, ObjValues, VarNames, VarSlots, VarKeys); }
+        { return a.FinalFixVarExprs(NumValues, StrValues, ObjValues, NumNames, StrNames, ObjNames); }
     }
     #endregion
     #endregion

@@ -8,23 +8,23 @@ namespace ExprParser
         public double[] SourceNums;
         public string[] SourceStrings;
         public object[] SourceObjects;
-        public string[] VarNames;
-        public string[] SymbolNames;
-        public string[] ObjectNames;
+        public string[] NumNames;
+        public string[] StrNames;
+        public string[] ObjNames;
 
         public void Init()
         {
         }
 
-        public FinalFixVarMapper(double[] sourceNums, string[] sourceStrings, object[] sourceObjects, string[] varNames, string[] symbolNames, string[] objectNames)
+        public FinalFixVarMapper(double[] sourceNums, string[] sourceStrings, object[] sourceObjects, string[] numNames, string[] strNames, string[] objNames)
         {
             Init();
             SourceNums = sourceNums;
             SourceStrings = sourceStrings;
             SourceObjects = sourceObjects;
-            VarNames = varNames;
-            SymbolNames = symbolNames;
-            ObjectNames = objectNames;
+            NumNames = numNames;
+            StrNames = strNames;
+            ObjNames = objNames;
             return;
         } // end constructor
 
@@ -40,7 +40,7 @@ namespace ExprParser
         public IOptExpr FinalFixOperand(IOptExpr expr)
         {
             var b = expr;
-            return b.FinalFixVarExprs(SourceNums, SourceStrings, SourceObjects, VarNames, SymbolNames, ObjectNames);
+            return b.FinalFixVarExprs(SourceNums, SourceStrings, SourceObjects, NumNames, StrNames, ObjNames);
         } // end FinalFixOperand
 
     } // end FinalFixVarMapper

@@ -8,23 +8,23 @@ namespace ExprParser
         public double[] SourceNums;
         public string[] SourceStrings;
         public object[] SourceObjects;
-        public string[] VarNames;
-        public string[] SymbolNames;
-        public string[] ObjectNames;
+        public string[] NumNames;
+        public string[] StrNames;
+        public string[] ObjNames;
 
         public void Init()
         {
         }
 
-        public FixVarMapper(double[] sourceNums, string[] sourceStrings, object[] sourceObjects, string[] varNames, string[] symbolNames, string[] objectNames)
+        public FixVarMapper(double[] sourceNums, string[] sourceStrings, object[] sourceObjects, string[] numNames, string[] strNames, string[] objNames)
         {
             Init();
             SourceNums = sourceNums;
             SourceStrings = sourceStrings;
             SourceObjects = sourceObjects;
-            VarNames = varNames;
-            SymbolNames = symbolNames;
-            ObjectNames = objectNames;
+            NumNames = numNames;
+            StrNames = strNames;
+            ObjNames = objNames;
             return;
         } // end constructor
 
@@ -40,7 +40,7 @@ namespace ExprParser
         public IOptExpr FixOperand(IOptExpr expr)
         {
             var b = expr;
-            return b.FixVarExprs(SourceNums, SourceStrings, SourceObjects, VarNames, SymbolNames, ObjectNames);
+            return b.FixVarExprs(SourceNums, SourceStrings, SourceObjects, NumNames, StrNames, ObjNames);
         } // end FixOperand
 
     } // end FixVarMapper

@@ -12,20 +12,20 @@ namespace ExprParser
         public double[] NumValues;
         public string[] StrValues;
         public object[] ObjValues;
-        public string[] VarNames;
-        public string[] VarSubNames;
-        public string[] VarOtherNames;
+        public string[] NumNames;
+        public string[] StrNames;
+        public string[] ObjNames;
         
         public void Init() { }
         
-        public FixVarsTransformer(double[] numValues, string[] strValues, object[] objValues, string[] varNames, string[] varSubNames, string[] varOtherNames) : this()
+        public FixVarsTransformer(double[] numValues, string[] strValues, object[] objValues, string[] numNames, string[] strNames, string[] objNames) : this()
         {
             NumValues = numValues;
             StrValues = strValues;
             ObjValues = objValues;
-            VarNames = varNames;
-            VarSubNames = varSubNames;
-            VarOtherNames = varOtherNames;
+            NumNames = numNames;
+            StrNames = strNames;
+            ObjNames = objNames;
         }
         
         /// <summary>
@@ -34,7 +34,7 @@ namespace ExprParser
         public IOptExpr FixVarExpr(IOptExpr a)
         {
             IOptExpr expr = a;
-            return expr.FixVarExprs(NumValues, StrValues, ObjValues, VarNames, VarSubNames, VarOtherNames);
+            return expr.FixVarExprs(NumValues, StrValues, ObjValues, NumNames, StrNames, ObjNames);
         }
         
         /// <summary>

@@ -7,9 +7,9 @@ namespace ExprParser
   /// </summary>
   public class NPowVarNamesHolder
   {
-    public string[] VarNames;
-    public string[] VarScopes;
-    public string[] VarOwners;
+    public string[] NumNames;
+    public string[] StrNames;
+    public string[] ObjNames;
     
     public void InitVarNamesHolder()
     {
@@ -18,15 +18,15 @@ namespace ExprParser
     public NPowVarNamesHolder(string[] _nn, string[] _ns, string[] _no)
     {
       InitVarNamesHolder();
-      VarNames = _nn;
-      VarScopes = _ns;
-      VarOwners = _no;
+      NumNames = _nn;
+      StrNames = _ns;
+      ObjNames = _no;
     }
     
     public System.Collections.Generic.IEnumerable<string> GetVarNamesFor(OptExprBase a)
     {
       OptExprBase x = a;
-      return x.GetVarNames(VarNames, VarScopes, VarOwners);
+      return x.GetVarNames(NumNames, StrNames, ObjNames);
     }
     
     protected internal NPowVarNamesHolder()
@@ -45,9 +45,9 @@ namespace ExprParser
     public double[] Numbers;
     public string[] Strings;
     public object[] Objects;
-    public string[] VarNames;
-    public string[] VarScopes;
-    public string[] VarOwners;
+    public string[] NumNames;
+    public string[] StrNames;
+    public string[] ObjNames;
     
     public void InitFixVarState()
     {
@@ -59,15 +59,15 @@ namespace ExprParser
       Numbers = _sn;
       Strings = _ss;
       Objects = _so;
-      VarNames = _nn;
-      VarScopes = _ns;
-      VarOwners = _no;
+      NumNames = _nn;
+      StrNames = _ns;
+      ObjNames = _no;
     }
     
     public IOptExpr FixSubExpr(IOptExpr a)
     {
       IOptExpr x = a;
-      return x.FixVarExprs(Numbers, Strings, Objects, VarNames, VarScopes, VarOwners);
+      return x.FixVarExprs(Numbers, Strings, Objects, NumNames, StrNames, ObjNames);
     }
     
     protected internal NPowFixMapper()
@@ -82,9 +82,9 @@ namespace ExprParser
   /// </summary>
   public class NPowUnFixMapper
   {
-    public string[] VarNames;
-    public string[] VarScopes;
-    public string[] VarOwners;
+    public string[] NumNames;
+    public string[] StrNames;
+    public string[] ObjNames;
     
     public void InitUnFixVarState()
     {
@@ -93,15 +93,15 @@ namespace ExprParser
     public NPowUnFixMapper(string[] _nn, string[] _ns, string[] _no)
     {
       InitUnFixVarState();
-      VarNames = _nn;
-      VarScopes = _ns;
-      VarOwners = _no;
+      NumNames = _nn;
+      StrNames = _ns;
+      ObjNames = _no;
     }
     
     public IOptExpr UnFixSubExpr(IOptExpr a)
     {
       IOptExpr x = a;
-      return x.UnFixVarExprs(VarNames, VarScopes, VarOwners);
+      return x.UnFixVarExprs(NumNames, StrNames, ObjNames);
     }
     
     protected internal NPowUnFixMapper()
@@ -119,9 +119,9 @@ namespace ExprParser
     public double[] Numbers;
     public string[] Strings;
     public object[] Objects;
-    public string[] VarNames;
-    public string[] VarScopes;
-    public string[] VarOwners;
+    public string[] NumNames;
+    public string[] StrNames;
+    public string[] ObjNames;
     
     public void InitFinalFixVarState()
     {
@@ -133,15 +133,15 @@ namespace ExprParser
       Numbers = _sn;
       Strings = _ss;
       Objects = _so;
-      VarNames = _nn;
-      VarScopes = _ns;
-      VarOwners = _no;
+      NumNames = _nn;
+      StrNames = _ns;
+      ObjNames = _no;
     }
     
     public IOptExpr FinalFixSubExpr(IOptExpr a)
     {
       IOptExpr x = a;
-      return x.FinalFixVarExprs(Numbers, Strings, Objects, VarNames, VarScopes, VarOwners);
+      return x.FinalFixVarExprs(Numbers, Strings, Objects, NumNames, StrNames, ObjNames);
     }
     
     protected internal NPowFinalFixMapper()

@@ -77,11 +77,11 @@ namespace ExprParser
 			string[] nn, string[] ns, string[] no
 			)
 		{
-			VarNameSet clz = new VarNameSet(nn, ns, no);
+			VarNameSet names = new VarNameSet(nn, ns, no);
 			
 				// Variable names from Positive factors come first, then those from Negative
 				// factors.
-				return Positive.SelectMany(clz.GetNumExprVarNames).Concat(Negative.SelectMany(clz.GetNumExprVarNamesCopy));
+				return Positive.SelectMany(names.GetNumExprVarNames).Concat(Negative.SelectMany(names.GetNumExprVarNamesCopy));
 			
 		}
 		
@@ -137,11 +137,11 @@ namespace ExprParser
 				
 				foreach(var a in Positive)
 				{
-					if(a is OptNNMltExpr v24)
+					if(a is OptNNMltExpr nested)
 					{
 						
-						res.Positive.AddRange(v24.Positive);
-						res.Negative.AddRange(v24.Negative);
+						res.Positive.AddRange(nested.Positive);
+						res.Negative.AddRange(nested.Negative);
 					}
 					else
 					res.Positive.Add(a);
@@ -149,13 +149,13 @@ namespace ExprParser
 				
 				foreach(var a in Negative)
 				{
-					if(a is OptNNMltExpr  v25)
+					if(a is OptNNMltExpr  nested)
 					{
 						
 						// A product in the denominator swaps sides: its numerator goes to Negative
 						// and its denominator to Positive, so a/(b/c) becomes a*c/b.
-						res.Negative.AddRange(v25.Positive);
-						res.Positive.AddRange(v25.Negative);
+						res.Negative.AddRange(nested.Positive);
+						res.Positive.AddRange(nested.Negative);
 					}
 					else
 					res.Negative.Add(a);

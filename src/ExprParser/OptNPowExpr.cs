@@ -21,8 +21,8 @@ namespace ExprParser
     public OptNPowExpr(System.IO.BinaryReader br, double[] nvn, string[] svn, object[] ovn)
     {
       this.InitPositive();
-      int c1 = br.ReadInt32();
-      for (int i = 1; i <= c1; i += 1)
+      int count = br.ReadInt32();
+      for (int i = 1; i <= count; i += 1)
       {
         // The cast throws if the stream holds a non-numeric operand here, since this type only
         // keeps numeric sub-expressions.
@@ -100,12 +100,12 @@ namespace ExprParser
     public override IOptExpr Openup()
     {
       this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(OpenupSub));
-      if (this.Positive[0] is IOptPowExpr b1) 
+      if (this.Positive[0] is IOptPowExpr innerMatch) 
       {
-        IOptPowExpr b2 = null;
-        PABCSystem_implementation______.PABCSystem_implementation______.Deconstruct<IOptPowExpr>(b1, ref b2);
+        IOptPowExpr inner = null;
+        PABCSystem_implementation______.PABCSystem_implementation______.Deconstruct<IOptPowExpr>(innerMatch, ref inner);
         OptNPowExpr opened = new OptNPowExpr();
-        foreach (OptExprBase o in b2.GetPositive())
+        foreach (OptExprBase o in inner.GetPositive())
         {
           if (o is OptNExprBase) 
           {
@@ -164,8 +164,8 @@ namespace ExprParser
         return this.Positive[0];
       }
       
-      int lc_cnt = System.Linq.Enumerable.Count<OptNExprBase>(this.Positive, new System.Func<OptNExprBase, bool>(IsLiteral));
-      if (lc_cnt == this.Positive.Count) 
+      int lit_count = System.Linq.Enumerable.Count<OptNExprBase>(this.Positive, new System.Func<OptNExprBase, bool>(IsLiteral));
+      if (lit_count == this.Positive.Count) 
       {
         // All operands are literals, so the whole chain is folded into one constant, e.g. (2,3,2)
         // gives 64.
@@ -181,7 +181,7 @@ namespace ExprParser
       {
         
         // With fewer than two literals there is nothing to combine.
-        if (lc_cnt < 2) 
+        if (lit_count < 2) 
         {
           return this;
         }
@@ -270,7 +270,7 @@ namespace ExprParser
     public override System.Collections.Generic.IEnumerable<System.Action> GetCalc()
     {
       PositiveActionEnumerator calc = new PositiveActionEnumerator();
-      calc.rf = this;
+      calc.node = this;
       return calc;
     }
     

@@ -91,20 +91,20 @@ namespace ExprParser
                 var res = new OptOMltExpr();
                 foreach (OptExprBase e in Positive)
                 {
-                    if (e is IOptMltExpr i1_)
+                    if (e is IOptMltExpr nested)
                     {
-                        res.Positive.AddRange(i1_.GetPositive());
-                        res.Negative.AddRange(i1_.GetNegative());
+                        res.Positive.AddRange(nested.GetPositive());
+                        res.Negative.AddRange(nested.GetNegative());
                     }
                     else
                     res.Positive.Add(e);
                 }
                 foreach (OptExprBase e in Negative)
                 {
-                    if (e is IOptMltExpr i1_)
+                    if (e is IOptMltExpr nested)
                     {
-                        res.Negative.AddRange(i1_.GetPositive());
-                        res.Positive.AddRange(i1_.GetNegative());
+                        res.Negative.AddRange(nested.GetPositive());
+                        res.Positive.AddRange(nested.GetNegative());
                     }
                     else
                     res.Negative.Add(e);
@@ -195,28 +195,28 @@ namespace ExprParser
             // unit factors were removed.
             var all = Positive.Concat(Negative);
             {
-                var zp0 = all.Count(new Func<OptExprBase, bool>(IsStringExpr));
+                var str_count = all.Count(new Func<OptExprBase, bool>(IsStringExpr));
                 // A product can repeat only one string, so two or more string factors are an
                 // error.
-                if (zp0 > 1) throw new CannotMltALotStringsException(this, all.Where(new Func<OptExprBase, bool>(IsStringExprForError)));
-                if (zp0 == 1)
+                if (str_count > 1) throw new CannotMltALotStringsException(this, all.Where(new Func<OptExprBase, bool>(IsStringExprForError)));
+                if (str_count == 1)
                 {
                     if (Negative.Any()) throw new CannotDivStringExprException(this, Positive, Negative);
                     // A single string factor becomes the Base of a string-repeat node, and the
                     // remaining factors become its repeat count.
-                    var lit = new OptSOMltExpr();
-                    var po = new OptOMltExpr();
+                    var repeat = new OptSOMltExpr();
+                    var count = new OptOMltExpr();
                     foreach (OptExprBase e in Positive)
                     {
-                        if (e is OptSExprBase i1_)
+                        if (e is OptSExprBase str)
                         {
-                            lit.Base = i1_;
+                            repeat.Base = str;
                         }
                         else
-                        po.Positive.Add(e);
+                        count.Positive.Add(e);
                     }
-                    lit.Positive = po;
-                    return lit.Optimize();
+                    repeat.Positive = count;
+                    return repeat.Optimize();
                 }
             }
             if (all.All(new Func<OptExprBase, bool>(IsNumericExpr)))
@@ -232,9 +232,9 @@ namespace ExprParser
             double num = 1;
             foreach (OptExprBase e in Positive)
             {
-                if (e is OptNLiteralExpr i1_)
+                if (e is OptNLiteralExpr num_lit)
                 {
-                    num *= (i1_).res;
+                    num *= (num_lit).res;
                 }
                 else
                 if (e is OptNullLiteralExpr)
@@ -248,9 +248,9 @@ namespace ExprParser
             }
             foreach (OptExprBase e in Negative)
             {
-                if (e is OptNLiteralExpr i1_)
+                if (e is OptNLiteralExpr num_lit)
                 {
-                    num /= (i1_).res;
+                    num /= (num_lit).res;
                 }
                 else
                 if (e is OptNullLiteralExpr)
@@ -274,7 +274,7 @@ namespace ExprParser
             return pos;
         }
         
-        public override IEnumerable<Action> GetCalc() => new ConcatExprCalcEnumerator { rr = this };
+        public override IEnumerable<Action> GetCalc() => new ConcatExprCalcEnumerator { node = this };
         
         public override void Save(BinaryWriter bw)
         {
@@ -345,12 +345,12 @@ namespace ExprParser
                 string str = null;
                 for (int i = 0, loopTo = Positive.Count - 1; i <= loopTo; i += 1)
                 {
-                    var ress = Positive[i].GetRes();
-                    if (ress is string s_)
+                    var value = Positive[i].GetRes();
+                    if (value is string s)
                     {
                         if (str == null)
                         {
-                            str = (string)(s_);
+                            str = (string)(s);
                         }
                         else
                         {
@@ -358,7 +358,7 @@ namespace ExprParser
                         }
                     }
                     else
-                    if (ress is null)
+                    if (value is null)
                     {
                         // A null factor makes the repeat count zero, so the result is the empty
                         // string.
@@ -366,7 +366,7 @@ namespace ExprParser
                         return;
                     }
                     else
-                    num *= (double)(ress);
+                    num *= (double)(value);
                 }
                 if (double.IsNaN(num) || double.IsInfinity(num)) throw new CannotConvertToIntException(this, num);
                 // Adding 0.5 before rounding down rounds half up: 2.5 gives 3 repeats, 2.4 gives
@@ -388,25 +388,25 @@ namespace ExprParser
                 double num = 1;
                 for (int i = 0, loopTo = Positive.Count - 1; i <= loopTo; i += 1)
                 {
-                    var ress = Positive[i].GetRes();
-                    if (ress is null)
+                    var value = Positive[i].GetRes();
+                    if (value is null)
                     {
                         // A null factor counts as 0 in the numeric product, and a null divisor
                         // divides by 0.
                         num *= 0;
                         continue;
                     }
-                    num *= (double)(ress);
+                    num *= (double)(value);
                 }
                 for (int i = 0, loopTo1 = Negative.Count - 1; i <= loopTo1; i += 1)
                 {
-                    var ress = Negative[i].GetRes();
-                    if (ress is null)
+                    var value = Negative[i].GetRes();
+                    if (value is null)
                     {
                         num /= 0;
                         continue;
                     }
-                    num /= (double)(ress);
+                    num /= (double)(value);
                 }
                 res = num;
             }

@@ -20,8 +20,8 @@ namespace ExprParser
     public OptOPowExpr(System.IO.BinaryReader br, double[] nvn, string[] svn, object[] ovn)
     {
       this.InitPositive();
-      int c4 = br.ReadInt32();
-      for (int i = 1; i <= c4; i += 1)
+      int count = br.ReadInt32();
+      for (int i = 1; i <= count; i += 1)
       {
         this.Positive.Add(OptExprBase.Load(br, nvn, svn, ovn));
       }
@@ -86,12 +86,12 @@ namespace ExprParser
     public override IOptExpr Openup()
     {
       this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(OpenupSub));
-      if (this.Positive[0] is IOptPowExpr b1) 
+      if (this.Positive[0] is IOptPowExpr innerMatch) 
       {
-        IOptPowExpr b2 = null;
-        PABCSystem_implementation______.PABCSystem_implementation______.Deconstruct<IOptPowExpr>(b1, ref b2);
+        IOptPowExpr inner = null;
+        PABCSystem_implementation______.PABCSystem_implementation______.Deconstruct<IOptPowExpr>(innerMatch, ref inner);
         OptOPowExpr opened = new OptOPowExpr();
-        opened.Positive.AddRange(b2.GetPositive());
+        opened.Positive.AddRange(inner.GetPositive());
         opened.Positive.AddRange(System.Linq.Enumerable.Skip<OptExprBase>(this.Positive, 1));
         return opened;
       }
@@ -243,7 +243,7 @@ namespace ExprParser
     public override System.Collections.Generic.IEnumerable<System.Action> GetCalc()
     {
       PositiveCalcEnumerator calc = new PositiveCalcEnumerator();
-      calc.qt = this;
+      calc.node = this;
       return calc;
     }
     
@@ -279,38 +279,38 @@ namespace ExprParser
     {
       // A null result counts as 0 and a string throws. Any other non-double value makes the
       // (double) unboxing cast throw.
-      object tmp0 = this.Positive[0].GetRes();
-      if (tmp0 == null) 
+      object value = this.Positive[0].GetRes();
+      if (value == null) 
       {
-        tmp0 = 0d;
+        value = 0d;
       }
       else
       {
-        if (tmp0 is string) 
+        if (value is string) 
         {
           throw new ExprParser.CannotPowStringException(this);
         }
         
       }
       
-      this.res = ((double)tmp0);
+      this.res = ((double)value);
       int c6 = this.Positive.Count - 1;
       for (int i = 1; i <= c6; i += 1)
       {
-        tmp0 = this.Positive[i].GetRes();
-        if (tmp0 is string) 
+        value = this.Positive[i].GetRes();
+        if (value is string) 
         {
           throw new ExprParser.CannotPowStringException(this);
         }
         
-        if (tmp0 == null) 
+        if (value == null) 
         {
           // A null exponent counts as 0 as well.
           this.res = System.Math.Pow(this.res, 0d);
         }
         else
         {
-          this.res = System.Math.Pow(this.res, ((double)tmp0));
+          this.res = System.Math.Pow(this.res, ((double)value));
         }
         
       }

@@ -200,12 +200,12 @@ namespace ExprParser
         }
 
         /// <summary>
-        /// The calc iterator is given this node through vf.
+        /// The calc iterator is given this node through its node field.
         /// </summary>
         public override IEnumerable<Action> GetCalc()
         {
             var calc = new ConcatOptNExprCalcIterator();
-            calc.vf = this;
+            calc.node = this;
             return calc;
         }
 

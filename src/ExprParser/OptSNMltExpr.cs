@@ -138,10 +138,10 @@ namespace ExprParser
 				
 				
 				// A product count is merged factor by factor, keeping its divisors as divisors.
-				if(this.Positive is OptNNMltExpr vneg)
+				if(this.Positive is OptNNMltExpr count_mlt)
 				{
-					posnew.Positive.AddRange(vneg.Positive);
-					posnew.Negative.AddRange(vneg.Negative);
+					posnew.Positive.AddRange(count_mlt.Positive);
+					posnew.Negative.AddRange(count_mlt.Negative);
 				}
 				else posnew.Positive.Add(this.Positive);
 				

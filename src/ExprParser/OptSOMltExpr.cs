@@ -87,34 +87,34 @@ namespace ExprParser
             this.TransformAllSubExprs(expr => expr.Openup());
             if (this.Base is IOptMltExpr)
             {
-                var _base = this.Base as IOptMltExpr;
+                var base_mlt = this.Base as IOptMltExpr;
                 {
-                    var pcb_ = _base;
-                    var _SOMltExpr1 = new OptSNMltExpr();
-                    var _NNMltExpr1 = new OptNNMltExpr();
-                    _SOMltExpr1.Positive = _NNMltExpr1;
+                    var pcb_ = base_mlt;
+                    var res = new OptSNMltExpr();
+                    var count = new OptNNMltExpr();
+                    res.Positive = count;
                     foreach (var mult in pcb_.GetPositive())
                     {
                         if (mult is OptSExprBase)
                         {
                             // Only one text factor is allowed; a second one makes the product
                             // meaningless and throws.
-                            if (_SOMltExpr1.Base == null)
+                            if (res.Base == null)
                             {
-                                _SOMltExpr1.Base = mult as OptSExprBase;
+                                res.Base = mult as OptSExprBase;
                             }
                             else
                             {
-                                throw new CannotMltALotStringsException(this, _SOMltExpr1.Base, mult);
+                                throw new CannotMltALotStringsException(this, res.Base, mult);
                             }
                         }
                         else if (mult is OptNExprBase)
                         {
-                            _NNMltExpr1.Positive.Add(mult as OptNExprBase);
+                            count.Positive.Add(mult as OptNExprBase);
                         }
                         else
                         {
-                            _NNMltExpr1.Positive.Add(OptExprBase.AsDefinitelyNumExpr(mult, () =>
+                            count.Positive.Add(OptExprBase.AsDefinitelyNumExpr(mult, () =>
                             {
                                 throw new CannotMltALotStringsException(null, null, null);
                             }) as OptNExprBase);
@@ -130,11 +130,11 @@ namespace ExprParser
                         }
                         else if (div is OptNExprBase)
                         {
-                            _NNMltExpr1.Negative.Add(div as OptNExprBase);
+                            count.Negative.Add(div as OptNExprBase);
                         }
                         else
                         {
-                            _NNMltExpr1.Negative.Add(OptExprBase.AsDefinitelyNumExpr(div, () =>
+                            count.Negative.Add(OptExprBase.AsDefinitelyNumExpr(div, () =>
                             {
                                 throw new CannotDivStringExprException(null, null, null);
                             }) as OptNExprBase);
@@ -145,15 +145,15 @@ namespace ExprParser
                     // product instead of nesting it.
                     if (this.Positive is IOptMltExpr)
                     {
-                        var _positive = this.Positive as IOptMltExpr;
-                        _NNMltExpr1.Positive.AddRange(_positive.GetPositive().Select(pc =>
+                        var count_mlt = this.Positive as IOptMltExpr;
+                        count.Positive.AddRange(count_mlt.GetPositive().Select(pc =>
                         {
                             return OptExprBase.AsDefinitelyNumExpr(pc, () =>
                             {
                                 throw new CannotMltALotStringsException(null, null);
                             }) as OptNExprBase;
                         }));
-                        _NNMltExpr1.Negative.AddRange(_positive.GetNegative().Select(pc =>
+                        count.Negative.AddRange(count_mlt.GetNegative().Select(pc =>
                         {
                             return OptExprBase.AsDefinitelyNumExpr(pc, () =>
                             {
@@ -163,13 +163,13 @@ namespace ExprParser
                     }
                     else
                     {
-                        _NNMltExpr1.Positive.Add(OptExprBase.AsDefinitelyNumExpr(this.Positive, () =>
+                        count.Positive.Add(OptExprBase.AsDefinitelyNumExpr(this.Positive, () =>
                         {
                             throw new CannotMltALotStringsException(null, null);
                         }) as OptNExprBase);
                     }
 
-                    return _SOMltExpr1;
+                    return res;
                 }
             }
             else
@@ -192,10 +192,10 @@ namespace ExprParser
                 throw new CannotMltALotStringsException(this, this.Base, this.Positive);
             else if (this.Positive is OptNExprBase)
             {
-                OptSNMltExpr add = new OptSNMltExpr();
-                add.Base = this.Base;
-                add.Positive = this.Positive as OptNExprBase;
-                return add.Optimize();
+                OptSNMltExpr repeat = new OptSNMltExpr();
+                repeat.Base = this.Base;
+                repeat.Positive = this.Positive as OptNExprBase;
+                return repeat.Optimize();
             }
             else if (this.Positive is IOptLiteralExpr)
             {
@@ -218,7 +218,7 @@ namespace ExprParser
         public override IEnumerable<Action> GetCalc()
         {
             var calc = new BaseAndPositiveCalcEnumerator();
-            calc.se = this;
+            calc.node = this;
             return calc;
         } // end GetCalc
 

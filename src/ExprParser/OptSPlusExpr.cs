@@ -181,12 +181,12 @@ namespace ExprParser
         }
 
         /// <summary>
-        /// The calc enumerator is given this node through ut.
+        /// The calc enumerator is given this node through its node field.
         /// </summary>
         public override IEnumerable<Action> GetCalc()
         {
             var calc = new PositiveExprCalcEnumerator();
-            calc.ut = this;
+            calc.node = this;
             return calc;
         }
 

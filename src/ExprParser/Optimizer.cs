@@ -368,9 +368,9 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr FixVarExprs(Double[] sn, String[] ss, Object[] so, String[] nn, String[] ns, String[] no)
         {
-            if (nn.Contains(name)) return new OptNVarExpr() { souce = sn, id = nn.IndexOf(name) };
-            else if (ns.Contains(name)) return new OptSVarExpr() { souce = ss, id = ns.IndexOf(name) };
-            else return new OptOVarExpr() { souce = so, id = no.IndexOf(name) };
+            if (nn.Contains(name)) return new OptNVarExpr() { source = sn, id = nn.IndexOf(name) };
+            else if (ns.Contains(name)) return new OptSVarExpr() { source = ss, id = ns.IndexOf(name) };
+            else return new OptOVarExpr() { source = so, id = no.IndexOf(name) };
         }
         /// <summary>
         /// Same lookup order as FixVarExprs. A name found in no table becomes a null literal
@@ -378,9 +378,9 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr FinalFixVarExprs(Double[] sn, String[] ss, Object[] so, String[] nn, String[] ns, String[] no)
         {
-            if (nn.Contains(name)) return new OptNVarExpr() { souce = sn, id = nn.IndexOf(name) };
-            else if (ns.Contains(name)) return new OptSVarExpr() { souce = ss, id = ns.IndexOf(name) };
-            else if (no.Contains(name)) return new OptOVarExpr() { souce = so, id = no.IndexOf(name) };
+            if (nn.Contains(name)) return new OptNVarExpr() { source = sn, id = nn.IndexOf(name) };
+            else if (ns.Contains(name)) return new OptSVarExpr() { source = ss, id = ns.IndexOf(name) };
+            else if (no.Contains(name)) return new OptOVarExpr() { source = so, id = no.IndexOf(name) };
             return new OptNullLiteralExpr();
         }
         protected internal UnOptVarExpr() { EnsureName(); }
@@ -400,10 +400,10 @@ namespace ExprParser
     public class OptNVarExpr : OptNExprBase, IOptVarExpr
     {
         /// <summary>
-        /// Shared value array, not a copy. Calc reads souce[id] each time it runs, so changes to
+        /// Shared value array, not a copy. Calc reads source[id] each time it runs, so changes to
         /// the array after fixing show up in the result.
         /// </summary>
-        public Double[] souce = null;
+        public Double[] source = null;
         public Int32 id = 0;
 
         public void Initialize()
@@ -415,7 +415,7 @@ namespace ExprParser
         /// been read by the caller.
         /// </summary>
         public OptNVarExpr(BinaryReader br, Double[] nvn)
-        { Initialize(); souce = nvn; id = br.ReadInt32(); }
+        { Initialize(); source = nvn; id = br.ReadInt32(); }
         public override IEnumerable<String> GetVarNames(String[] nn, String[] ns, String[] no)
         { return new[] { nn[id] }; }
         /// <summary>
@@ -424,7 +424,7 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr UnFixVarExprs(String[] nn, String[] ns, String[] no)
         { return OptExprBase.AsDefinitelyNumExpr(new UnOptVarExpr(nn[id]), null); }
-        public void Calc() { res = souce[id]; }
+        public void Calc() { res = source[id]; }
         public override IEnumerable<Action> GetCalc() { return new[] { new Action(Calc) }; }
         /// <summary>
         /// Tag 6 followed by kind 1 (number), then the Int32 index. String variables use kind 2 and
@@ -450,7 +450,7 @@ namespace ExprParser
     /// <summary>Оптимизированная строковая переменная</summary>
     public class OptSVarExpr : OptSExprBase, IOptVarExpr
     {
-        public String[] souce = null;
+        public String[] source = null;
         public Int32 id = 0;
 
         public void Initialize()
@@ -461,12 +461,12 @@ namespace ExprParser
         /// Loads only the index. Strings are read from svn when Calc runs, not at load time.
         /// </summary>
         public OptSVarExpr(BinaryReader br, String[] svn)
-        { Initialize(); souce = svn; id = br.ReadInt32(); }
+        { Initialize(); source = svn; id = br.ReadInt32(); }
         public override IEnumerable<String> GetVarNames(String[] nn, String[] ns, String[] no)
         { return new[] { ns[id] }; }
         public override IOptExpr UnFixVarExprs(String[] nn, String[] ns, String[] no)
         { return OptExprBase.AsStrExpr(new UnOptVarExpr(ns[id])); }
-        public void Calc() { res = souce[id]; }
+        public void Calc() { res = source[id]; }
         public override IEnumerable<Action> GetCalc() { return new[] { new Action(Calc) }; }
         public override void Save(BinaryWriter bw)
         { bw.Write((Byte)6); bw.Write((Byte)2); bw.Write(id); }
@@ -488,7 +488,7 @@ namespace ExprParser
     /// <summary>Оптимизированная ссылочная переменная</summary>
     public class OptOVarExpr : OptOExprBase, IOptVarExpr
     {
-        public Object[] souce = null;
+        public Object[] source = null;
         public Int32 id = 0;
 
         public void Initialize()
@@ -499,7 +499,7 @@ namespace ExprParser
         /// Loads only the index. Objects are read from ovn when Calc runs, not at load time.
         /// </summary>
         public OptOVarExpr(BinaryReader br, Object[] ovn)
-        { Initialize(); souce = ovn; id = br.ReadInt32(); }
+        { Initialize(); source = ovn; id = br.ReadInt32(); }
         public override IEnumerable<String> GetVarNames(String[] nn, String[] ns, String[] no)
         { return new[] { no[id] }; }
         /// <summary>
@@ -508,7 +508,7 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr UnFixVarExprs(String[] nn, String[] ns, String[] no)
         { return new UnOptVarExpr(no[id]); }
-        public void Calc() { res = souce[id]; }
+        public void Calc() { res = source[id]; }
         public override IEnumerable<Action> GetCalc() { return new[] { new Action(Calc) }; }
         public override void Save(BinaryWriter bw)
         { bw.Write((Byte)6); bw.Write((Byte)3); bw.Write(id); }

@@ -5,20 +5,20 @@ namespace ExprParser
     /// </summary>
     public class UnFixVarMapper
     {
-        public string[] VarNames;
-        public string[] SymbolNames;
-        public string[] ObjectNames;
+        public string[] NumNames;
+        public string[] StrNames;
+        public string[] ObjNames;
 
         public void Init()
         {
         }
 
-        public UnFixVarMapper(string[] varNames, string[] symbolNames, string[] objectNames)
+        public UnFixVarMapper(string[] numNames, string[] strNames, string[] objNames)
         {
             Init();
-            VarNames = varNames;
-            SymbolNames = symbolNames;
-            ObjectNames = objectNames;
+            NumNames = numNames;
+            StrNames = strNames;
+            ObjNames = objNames;
             return;
         } // end constructor
 
@@ -33,7 +33,7 @@ namespace ExprParser
         public IOptExpr UnFixOperand(IOptExpr expr)
         {
             var b = expr;
-            return b.UnFixVarExprs(VarNames, SymbolNames, ObjectNames);
+            return b.UnFixVarExprs(NumNames, StrNames, ObjNames);
         } // end UnFixOperand
 
     } // end UnFixVarMapper

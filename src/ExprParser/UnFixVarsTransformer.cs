@@ -8,17 +8,17 @@ namespace ExprParser
     /// </summary>
     public class UnFixVarsTransformer
     {
-        public string[] VarNames;
-        public string[] VarSubNames;
-        public string[] VarOtherNames;
+        public string[] NumNames;
+        public string[] StrNames;
+        public string[] ObjNames;
         
         public void Init() { }
         
-        public UnFixVarsTransformer(string[] varNames, string[] varSubNames, string[] varOtherNames) : this()
+        public UnFixVarsTransformer(string[] numNames, string[] strNames, string[] objNames) : this()
         {
-            VarNames = varNames;
-            VarSubNames = varSubNames;
-            VarOtherNames = varOtherNames;
+            NumNames = numNames;
+            StrNames = strNames;
+            ObjNames = objNames;
         }
         
         /// <summary>
@@ -27,7 +27,7 @@ namespace ExprParser
         public IOptExpr UnFixVarExpr(IOptExpr a)
         {
             IOptExpr expr = a;
-            return expr.UnFixVarExprs(VarNames, VarSubNames, VarOtherNames);
+            return expr.UnFixVarExprs(NumNames, StrNames, ObjNames);
         }
         
         protected internal UnFixVarsTransformer() { Init(); }

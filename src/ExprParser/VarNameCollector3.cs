@@ -7,20 +7,20 @@ namespace ExprParser
     /// </summary>
     public class VarNameCollector3
     {
-        public string[] VarNames;
-        public string[] SymbolNames;
-        public string[] ObjectNames;
+        public string[] NumNames;
+        public string[] StrNames;
+        public string[] ObjNames;
 
         public void Init()
         {
         }
 
-        public VarNameCollector3(string[] varNames, string[] symbolNames, string[] objectNames)
+        public VarNameCollector3(string[] numNames, string[] strNames, string[] objNames)
         {
             Init();
-            VarNames = varNames;
-            SymbolNames = symbolNames;
-            ObjectNames = objectNames;
+            NumNames = numNames;
+            StrNames = strNames;
+            ObjNames = objNames;
             return;
         } // end constructor
 
@@ -32,7 +32,7 @@ namespace ExprParser
         public System.Collections.Generic.IEnumerable<string> CollectVarNames(OptExprBase expr)
         {
             var b = expr;
-            return b.GetVarNames(VarNames, SymbolNames, ObjectNames);
+            return b.GetVarNames(NumNames, StrNames, ObjNames);
         } // end CollectVarNames
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace ExprParser
         public System.Collections.Generic.IEnumerable<string> CollectOtherVarNames(OptExprBase expr)
         {
             var b = expr;
-            return b.GetVarNames(VarNames, SymbolNames, ObjectNames);
+            return b.GetVarNames(NumNames, StrNames, ObjNames);
         } // end CollectOtherVarNames
 
     } // end VarNameCollector3

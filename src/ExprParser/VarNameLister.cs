@@ -10,23 +10,23 @@ namespace ExprParser
     /// </summary>
     public class VarNameLister
     {
-        public string[] VarNames;
-        public string[] VarSubNames;
-        public string[] VarOtherNames;
+        public string[] NumNames;
+        public string[] StrNames;
+        public string[] ObjNames;
         
         public void Init() { }
         
-        public VarNameLister(string[] varNames, string[] varSubNames, string[] varOtherNames) : this()
+        public VarNameLister(string[] numNames, string[] strNames, string[] objNames) : this()
         {
-            VarNames = varNames;
-            VarSubNames = varSubNames;
-            VarOtherNames = varOtherNames;
+            NumNames = numNames;
+            StrNames = strNames;
+            ObjNames = objNames;
         }
         
         public IEnumerable<string> GetVarNamesOf(OptNExprBase a)
         {
             OptNExprBase expr = a;
-            return expr.GetVarNames(VarNames, VarSubNames, VarOtherNames);
+            return expr.GetVarNames(NumNames, StrNames, ObjNames);
         }
         
         /// <summary>

@@ -131,9 +131,9 @@ namespace ExprParser_implementation______
     internal static IOptFuncExpr GetOptFuncExpr(FuncExpr e)
     {
       
-      var b=e.name.ToLower();
-      if(!FuncTypes.ContainsKey(b))throw new UnknownFunctionNameException(e,e.name);
-      return FuncTypes[b](e.par.ConvertAll(a=>GetOptExpr(a)as OptExprBase));
+      var name=e.name.ToLower();
+      if(!FuncTypes.ContainsKey(name))throw new UnknownFunctionNameException(e,e.name);
+      return FuncTypes[name](e.par.ConvertAll(a=>GetOptExpr(a)as OptExprBase));
     }
     internal static IOptExpr GetOptVarExpr(VarExpr e)
     {
@@ -143,33 +143,33 @@ namespace ExprParser_implementation______
       if(e.name.ToLower()=="nan")return new OptNLiteralExpr(double.NaN);
       if(e.name.ToLower()=="inf")return new OptNLiteralExpr(double.PositiveInfinity);
       
-      var a=new UnOptVarExpr(e.name);
-      IOptExpr b=a;
+      var var_expr=new UnOptVarExpr(e.name);
+      IOptExpr res=var_expr;
       
       // A name such as s[1..3] becomes CutStr over the variable s with the two bound expressions
       // parsed from the text between the brackets.
       if(e.name.Contains("["))
       {
-      	var d=ExprParser_implementation______.FindNext(e.name,1,'[');
-      	var d2=ExprParser_implementation______.FindNext(e.name,d+1,']');
+      	var open=ExprParser_implementation______.FindNext(e.name,1,'[');
+      	var close=ExprParser_implementation______.FindNext(e.name,open+1,']');
       	// The closing bracket must end the name; text after it is rejected.
-      	if(d2!=e.name.Length)throw new InvalidVarException(e.name,"Invalid use of indexing");
-      	var s=e.name.Substring(d,d2-1-d);
-		if(s.Contains(".."))
+      	if(close!=e.name.Length)throw new InvalidVarException(e.name,"Invalid use of indexing");
+      	var cut=e.name.Substring(open,close-1-open);
+		if(cut.Contains(".."))
 		{
-			var t=ExprParser_implementation______.SmartSplit(s,"..",-1);
+			var bounds=ExprParser_implementation______.SmartSplit(cut,"..",-1);
 			// Exactly one ".." separator is allowed between the bounds.
-			if(t.Length!=2)throw new InvalidVarException(e.name,"Invalid use of string cuting");
+			if(bounds.Length!=2)throw new InvalidVarException(e.name,"Invalid use of string cuting");
 			// The variable keeps only the part before the opening bracket.
-			a.name=a.name.Remove(d-1);
-			b=new OptFunc_CutStr(new OptExprBase[3]{a,GetOptExpr(Expr.FromString(t[0]))as OptExprBase,GetOptExpr(Expr.FromString(t[1]))as OptExprBase});
+			var_expr.name=var_expr.name.Remove(open-1);
+			res=new OptFunc_CutStr(new OptExprBase[3]{var_expr,GetOptExpr(Expr.FromString(bounds[0]))as OptExprBase,GetOptExpr(Expr.FromString(bounds[1]))as OptExprBase});
 		}
       }
       
       // Checked after bracket removal, so "[1..2]" with nothing before it is rejected too.
-      if(a.name.Length==0)throw new InvalidVarException(e.name,"Var name can't be empty");
+      if(var_expr.name.Length==0)throw new InvalidVarException(e.name,"Var name can't be empty");
       
-      return b;
+      return res;
     }
     internal static IOptExpr GetOptExpr(Expr e)
     {

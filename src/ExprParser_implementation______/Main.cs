@@ -113,17 +113,17 @@ namespace ExprParser_implementation______
 			// Each entry pairs a term with the operator before it; the first term usually carries
 			// none.
 			var res_lst = new System.Collections.Generic.LinkedList<System.Tuple<ArithOp, ExprParser.Expr>>(cl.Select(ec => System.Tuple.Create(ec.Op, GetSimpleExpr(text, ec))));
-			var b = false;
+			var in_run = false;
 			var buf_lst1 = new System.Collections.Generic.List<System.Tuple<ArithOp, ExprParser.Expr>>();
 			// Starts at the second node because an operator joins a term to the one before it.
 			for (var res_lst_enm = res_lst.First.Next; res_lst_enm != null; res_lst_enm = res_lst_enm.Next)
-				if (b)
+				if (in_run)
 				{
 					if (res_lst_enm.Value.Item1 == ArithOp.pow)
 						buf_lst1.Add(res_lst_enm.Value);
 					else
 					{
-						b = false;
+						in_run = false;
 						var buf_expr = new ExprParser.PowExpr();
 						buf_expr.Positive.AddRange(buf_lst1.Select(t => t.Item2));
 						// The merged node keeps the operator of the run's first term, so it joins
@@ -138,7 +138,7 @@ namespace ExprParser_implementation______
 				{
 					if (res_lst_enm.Value.Item1 == ArithOp.pow)
 					{
-						b = true;
+						in_run = true;
 						// The term before the first ^ is the base and belongs to the run.
 						buf_lst1.Add(res_lst_enm.Previous.Value);
 						buf_lst1.Add(res_lst_enm.Value);
@@ -146,9 +146,9 @@ namespace ExprParser_implementation______
 				}
 			
 			// A run still open at the end of the list is closed here.
-			if (b)
+			if (in_run)
 			{
-				b = false;
+				in_run = false;
 				var buf_expr = new ExprParser.PowExpr();
 				buf_expr.Positive.AddRange(buf_lst1.Select(t => t.Item2));
 				res_lst.AddLast(System.Tuple.Create(buf_lst1[0].Item1, (ExprParser.Expr)buf_expr));
@@ -158,13 +158,13 @@ namespace ExprParser_implementation______
 			}
 			
 			for (var res_lst_enm = res_lst.First.Next; res_lst_enm != null; res_lst_enm = res_lst_enm.Next)
-				if (b)
+				if (in_run)
 				{
 					if (res_lst_enm.Value.Item1 == ArithOp.Multiply || res_lst_enm.Value.Item1 == ArithOp.divide)
 						buf_lst1.Add(res_lst_enm.Value);
 					else
 					{
-						b = false;
+						in_run = false;
 						var buf_expr = new ExprParser.MltExpr();
 						// The first term of a run is always a numerator, whatever its own
 						// operator.
@@ -181,13 +181,13 @@ namespace ExprParser_implementation______
 				{
 					if (res_lst_enm.Value.Item1 == ArithOp.Multiply || res_lst_enm.Value.Item1 == ArithOp.divide)
 					{
-						b = true;
+						in_run = true;
 						buf_lst1.Add(res_lst_enm.Previous.Value);
 						buf_lst1.Add(res_lst_enm.Value);
 					}
 				}
 			
-			if (b)
+			if (in_run)
 			{
 				var buf_expr = new ExprParser.MltExpr();
 				buf_expr.Positive.Add(buf_lst1.First().Item2);
@@ -244,12 +244,12 @@ namespace ExprParser_implementation______
 				{
 					var j = FindNext(text, si1 + 1, ')');
 					
-					var self21 = text.Substring(si1 - 1, j - si1 + 1);
+					var source = text.Substring(si1 - 1, j - si1 + 1);
 					// The text between [ and ] must split on ".." into exactly two bounds.
-					var str = SmartSplit(text.Substring(j + 1, si2 - j - 2), "..");
-					if (str.Length != 2)
+					var bounds = SmartSplit(text.Substring(j + 1, si2 - j - 2), "..");
+					if (bounds.Length != 2)
 						throw new ExprParser.InvalidUseOfStrCut(text);
-					return new ExprParser.FuncExpr("cutstr", self21, str[0], str[1]);
+					return new ExprParser.FuncExpr("cutstr", source, bounds[0], bounds[1]);
 				}
 				else
 					return ExprParser.Expr.FromString(text, si1 + 1, si2 - 1);
@@ -261,11 +261,11 @@ namespace ExprParser_implementation______
 				{
 					if (FindNext(text, j + 2, ']') != si2)
 						throw new ExprParser.ExtraCharsException(text, si1, si2, FindNext(text, j + 2, ']'));
-					var self21 = text.Substring(si1 - 1, j - si1 + 1);
-					var str = SmartSplit(text.Substring(j + 1, si2 - j - 2), "..");
-					if (str.Length != 2)
+					var source = text.Substring(si1 - 1, j - si1 + 1);
+					var bounds = SmartSplit(text.Substring(j + 1, si2 - j - 2), "..");
+					if (bounds.Length != 2)
 						throw new ExprParser.InvalidUseOfStrCut(text);
-					return new ExprParser.FuncExpr("cutstr", self21, str[0], str[1]);
+					return new ExprParser.FuncExpr("cutstr", source, bounds[0], bounds[1]);
 				}
 				else
 				{
@@ -286,8 +286,8 @@ namespace ExprParser_implementation______
 					return new ExprParser.VarExpr(str);
 				else if (!SmartCheckAll(str, ch => ch != '(') && FindNext(str, FindNext(str, 1, '(') + 1, ')') == si2 - si1 + 1)
 				{
-					var var26 = FindNext(str, 1, '(');
-					return new ExprParser.FuncExpr(str.Substring(0, var26 - 1), SmartSplit(str.Substring(var26, str.Length - var26 - 1), ","));
+					var open = FindNext(str, 1, '(');
+					return new ExprParser.FuncExpr(str.Substring(0, open - 1), SmartSplit(str.Substring(open, str.Length - open - 1), ","));
 				}
 				else
 					throw new ExprParser.CanNotParseException(str);
