@@ -42,10 +42,8 @@ namespace ExprParser
         /// </summary>
         public static Expr FromString(string text, int i1, int i2)
         {
-            bool rr = false;
-            var ri = new CoordCounter(i1);
             var cb = new CoordBuilder();
-            cb.Counter = ri;
+            cb.Counter = new CoordCounter(i1);
             cb.Coords = new List<ExprCoord>();
             // An empty range, where i1 > i2, is reported as an empty expression rather than
             // parsed.
@@ -64,7 +62,7 @@ namespace ExprParser
                 // Any other first character must be a digit, a letter, an underscore or a
                 // parenthesis. Anything else, such as a leading * or ^, is rejected at this
                 // position.
-                default: if (PABCSystem_implementation______.PABCSystem_implementation______.IsDigit(text[cb.Counter.Value - 1]) || rr || PABCSystem_implementation______.PABCSystem_implementation______.IsLetter(text[cb.Counter.Value - 1]) || text[cb.Counter.Value - 1] == '_' || text[cb.Counter.Value - 1] == '(' || text[cb.Counter.Value - 1] == ')') { cb.curr.Op = ArithOp.none; cb.curr.StartPos = cb.Counter.Value; } else throw new InvalidCharException(text, cb.Counter.Value); break;
+                default: if (PABCSystem_implementation______.PABCSystem_implementation______.IsDigit(text[cb.Counter.Value - 1]) || PABCSystem_implementation______.PABCSystem_implementation______.IsLetter(text[cb.Counter.Value - 1]) || text[cb.Counter.Value - 1] == '_' || text[cb.Counter.Value - 1] == '(' || text[cb.Counter.Value - 1] == ')') { cb.curr.Op = ArithOp.none; cb.curr.StartPos = cb.Counter.Value; } else throw new InvalidCharException(text, cb.Counter.Value); break;
             }
             var push_op = new OpAccumulator(cb.PushOperator);
             while (true)
@@ -140,9 +138,7 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-            var res = "";
-            res = val.ToString(nfi);
-            return res;
+            return val.ToString(nfi);
         }
     }
 
@@ -168,9 +164,7 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-            var res = "";
-            res = string.Format("\"{0}\"", val);
-            return res;
+            return string.Format("\"{0}\"", val);
         }
     }
 
@@ -202,11 +196,9 @@ namespace ExprParser
     {
         public override string ToString()
         {
-            var res = "";
             // Added terms are joined with + and subtracted terms with -, so Positive [a, b] and
             // Negative [c] print as (a+b-c), and with no subtracted terms as (a+b).
-            res = string.Format(Negative.Count == 0 ? "({0})" : "({0}-{1})", PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Positive, "+"), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Negative, "-"));
-            return res;
+            return string.Format(Negative.Count == 0 ? "({0})" : "({0}-{1})", PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Positive, "+"), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Negative, "-"));
         }
     }
 
@@ -217,11 +209,9 @@ namespace ExprParser
     {
         public override string ToString()
         {
-            var res = "";
             // Factors are joined with * and divisors with /, so Positive [a, b] and Negative [c]
             // print as (a*b/c), and with no divisors as (a*b).
-            res = string.Format(Negative.Count == 0 ? "({0})" : "({0}/{1})", PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Positive, "*"), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Negative, "/"));
-            return res;
+            return string.Format(Negative.Count == 0 ? "({0})" : "({0}/{1})", PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Positive, "*"), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Negative, "/"));
         }
     }
 
@@ -232,11 +222,9 @@ namespace ExprParser
     {
         public override string ToString()
         {
-            var res = "";
             // Positive must hold at least the base. First() throws on an empty list, and the
             // remaining elements are joined as successive exponents, so a, b, c prints as (a^b^c).
-            res = string.Format("({0}^{1})", Positive.First(), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Positive.Skip(1), "^"));
-            return res;
+            return string.Format("({0}^{1})", Positive.First(), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(Positive.Skip(1), "^"));
         }
     }
 
@@ -254,8 +242,7 @@ namespace ExprParser
 
         protected internal Expr ParseArgument(string a)
         {
-            string tt = a;
-            return Expr.FromString(tt);
+            return Expr.FromString(a);
         }
 
         internal FuncExpr(string name, params string[] par)
@@ -273,9 +260,7 @@ namespace ExprParser
 
         public override string ToString()
         {
-            var res = "";
-            res = string.Format("{0}({1})", name, PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(par, ","));
-            return res;
+            return string.Format("{0}({1})", name, PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(par, ","));
         }
     }
 
@@ -296,9 +281,7 @@ namespace ExprParser
 
         public override string ToString()
         {
-            var res = "";
-            res = name;
-            return res;
+            return name;
         }
     }
 
@@ -619,9 +602,7 @@ namespace ExprParser
 
         public override string ToString()
         {
-            var res = "";
-            res = this.res.ToString(nfi);
-            return res;
+            return this.res.ToString(nfi);
         }
     }
 
@@ -650,12 +631,10 @@ namespace ExprParser
 
         public override string ToString()
         {
-            var res = "";
             // Strings of 100 characters or more show only their first 100 characters and the full
             // length. A 150-character string prints as "<first 100>..."[150]. A string of exactly
             // 100 characters also takes this form.
-            res = this.res.Length >= 100 ? string.Format("\"{0}...\"[{1}]", this.res.Substring(0, 100), this.res.Length) : string.Format("\"{0}\"", this.res);
-            return res;
+            return this.res.Length >= 100 ? string.Format("\"{0}...\"[{1}]", this.res.Substring(0, 100), this.res.Length) : string.Format("\"{0}\"", this.res);
         }
     }
 
@@ -678,9 +657,7 @@ namespace ExprParser
 
         public override string ToString()
         {
-            var res = "";
-            res = "null";
-            return res;
+            return "null";
         }
     }
     #endregion

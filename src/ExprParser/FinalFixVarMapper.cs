@@ -39,8 +39,7 @@ namespace ExprParser
         /// </summary>
         public IOptExpr FinalFixOperand(IOptExpr expr)
         {
-            var b = expr;
-            return b.FinalFixVarExprs(SourceNums, SourceStrings, SourceObjects, NumNames, StrNames, ObjNames);
+            return expr.FinalFixVarExprs(SourceNums, SourceStrings, SourceObjects, NumNames, StrNames, ObjNames);
         } // end FinalFixOperand
 
     } // end FinalFixVarMapper

@@ -32,9 +32,8 @@ namespace ExprParser
         /// Returns the node FinalFixVarExprs gives back. The caller should store this result rather
         /// than assume a is changed in place.
         /// </summary>
-        public IOptExpr FinalFixVarExpr(IOptExpr a)
+        public IOptExpr FinalFixVarExpr(IOptExpr expr)
         {
-            IOptExpr expr = a;
             return expr.FinalFixVarExprs(NumValues, StrValues, ObjValues, NumNames, StrNames, ObjNames);
         }
         

@@ -39,8 +39,7 @@ namespace ExprParser
         /// </summary>
         public IOptExpr FixOperand(IOptExpr expr)
         {
-            var b = expr;
-            return b.FixVarExprs(SourceNums, SourceStrings, SourceObjects, NumNames, StrNames, ObjNames);
+            return expr.FixVarExprs(SourceNums, SourceStrings, SourceObjects, NumNames, StrNames, ObjNames);
         } // end FixOperand
 
     } // end FixVarMapper

@@ -31,9 +31,8 @@ namespace ExprParser
         /// <summary>
         /// Returns the node FixVarExprs gives back, which may be a different object from a.
         /// </summary>
-        public IOptExpr FixVarExpr(IOptExpr a)
+        public IOptExpr FixVarExpr(IOptExpr expr)
         {
-            IOptExpr expr = a;
             return expr.FixVarExprs(NumValues, StrValues, ObjValues, NumNames, StrNames, ObjNames);
         }
         

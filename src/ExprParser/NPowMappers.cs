@@ -23,9 +23,8 @@ namespace ExprParser
       ObjNames = _no;
     }
     
-    public System.Collections.Generic.IEnumerable<string> GetVarNamesFor(OptExprBase a)
+    public System.Collections.Generic.IEnumerable<string> GetVarNamesFor(OptExprBase x)
     {
-      OptExprBase x = a;
       return x.GetVarNames(NumNames, StrNames, ObjNames);
     }
     
@@ -64,9 +63,8 @@ namespace ExprParser
       ObjNames = _no;
     }
     
-    public IOptExpr FixSubExpr(IOptExpr a)
+    public IOptExpr FixSubExpr(IOptExpr x)
     {
-      IOptExpr x = a;
       return x.FixVarExprs(Numbers, Strings, Objects, NumNames, StrNames, ObjNames);
     }
     
@@ -98,9 +96,8 @@ namespace ExprParser
       ObjNames = _no;
     }
     
-    public IOptExpr UnFixSubExpr(IOptExpr a)
+    public IOptExpr UnFixSubExpr(IOptExpr x)
     {
-      IOptExpr x = a;
       return x.UnFixVarExprs(NumNames, StrNames, ObjNames);
     }
     
@@ -138,9 +135,8 @@ namespace ExprParser
       ObjNames = _no;
     }
     
-    public IOptExpr FinalFixSubExpr(IOptExpr a)
+    public IOptExpr FinalFixSubExpr(IOptExpr x)
     {
-      IOptExpr x = a;
       return x.FinalFixVarExprs(Numbers, Strings, Objects, NumNames, StrNames, ObjNames);
     }
     

@@ -300,10 +300,7 @@ namespace ExprParser {
     }
     
     public override string ToString() {
-      string res;
-      res = "";
-      res = this.Main.ToString();
-      return res;
+      return this.Main.ToString();
     }
   }
   
@@ -331,10 +328,8 @@ namespace ExprParser {
     }
     
     public string CalcS(Dictionary<string, double> n_vars, Dictionary<string, string> s_vars) {
-      string res;
       this.StartCalc(n_vars, s_vars);
-      res = Main.res;
-      return res;
+      return Main.res;
     }
     
     public override object Calc(Dictionary<string, double> n_vars, Dictionary<string, string> s_vars) {
@@ -342,10 +337,7 @@ namespace ExprParser {
     }
     
     public override string ToString() {
-      string res;
-      res = "";
-      res = this.Main.ToString();
-      return res;
+      return this.Main.ToString();
     }
   }
   
@@ -378,10 +370,7 @@ namespace ExprParser {
     }
     
     public override string ToString() {
-      string res;
-      res = "";
-      res = this.Main.ToString();
-      return res;
+      return this.Main.ToString();
     }
   }
 }

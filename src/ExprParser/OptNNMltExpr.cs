@@ -256,11 +256,7 @@ namespace ExprParser
 		
 		string ToString()
 		{
-			var res = "";
-			
-			res+= Positive.Any() ? $"({Positive.JoinToString("*")}{Negative.Select(a=>$"/{a}").JoinToString("")})" : $"(1{Negative.Select(a=>$"/{a}").JoinToString("")})";
-			
-			return res;
+			return Positive.Any() ? $"({Positive.JoinToString("*")}{Negative.Select(a=>$"/{a}").JoinToString("")})" : $"(1{Negative.Select(a=>$"/{a}").JoinToString("")})";
 		}
 		
 		internal void Calc()

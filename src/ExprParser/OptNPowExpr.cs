@@ -31,9 +31,8 @@ namespace ExprParser
       
     }
     
-    protected internal OptExprBase AsOptExpr(OptNExprBase a)
+    protected internal OptExprBase AsOptExpr(OptNExprBase x)
     {
-      OptNExprBase x = a;
       return x as OptExprBase;
     }
     
@@ -54,8 +53,7 @@ namespace ExprParser
     /// </summary>
     internal IOptExpr TransformAllSubExprs(System.Func<IOptExpr, IOptExpr> f)
     {
-      int c2 = this.Positive.Count - 1;
-      for (int i = 0; i <= c2; i += 1)
+      for (int i = 0; i <= this.Positive.Count - 1; i += 1)
       {
         this.Positive[i] = f(this.Positive[i]) as OptNExprBase;
       }
@@ -81,9 +79,8 @@ namespace ExprParser
       return this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(transformer.FinalFixVarExpr));
     }
     
-    protected internal IOptExpr OpenupSub(IOptExpr a)
+    protected internal IOptExpr OpenupSub(IOptExpr x)
     {
-      IOptExpr x = a;
       return x.Openup();
     }
     
@@ -129,9 +126,8 @@ namespace ExprParser
       return this;
     }
     
-    protected internal IOptExpr OptimizeAndOpenup(IOptExpr a)
+    protected internal IOptExpr OptimizeAndOpenup(IOptExpr x)
     {
-      IOptExpr x = a;
       // The second Optimize folds literals that only became adjacent after Openup spliced a nested
       // chain into this one.
       return x.Optimize().Openup().Optimize();
@@ -141,15 +137,13 @@ namespace ExprParser
     /// A literal 1 in an exponent position changes nothing (x^1 = x), so it can be dropped. The
     /// base is never dropped, because 1^x is not x in general.
     /// </summary>
-    protected internal bool IsRedundantUnit(OptNExprBase a)
+    protected internal bool IsRedundantUnit(OptNExprBase x)
     {
-      OptNExprBase _p = a;
-      return ((_p != this.Positive[0]) && (_p is IOptLiteralExpr)) && (_p.res == 1d);
+      return ((x != this.Positive[0]) && (x is IOptLiteralExpr)) && (x.res == 1d);
     }
     
-    protected internal bool IsLiteral(OptNExprBase a)
+    protected internal bool IsLiteral(OptNExprBase x)
     {
-      OptNExprBase x = a;
       return x is IOptLiteralExpr;
     }
     
@@ -290,20 +284,15 @@ namespace ExprParser
       
     }
     
-    protected internal string FormatSubExpr(OptNExprBase a)
+    protected internal string FormatSubExpr(OptNExprBase x)
     {
-      string result = "";
-      OptNExprBase x = a;
-      result = "^" + x.ToString();
-      return result;
+      return "^" + x.ToString();
     }
     
     public override string ToString()
     {
-      string result = "";
       // Formats the chain as, e.g., "(x^2^y)". First throws on an empty chain.
-      result = string.Format("({0}{1})", System.Linq.Enumerable.First<OptNExprBase>(this.Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<string>(System.Linq.Enumerable.Select<OptNExprBase, string>(System.Linq.Enumerable.Skip<OptNExprBase>(this.Positive, 1), new System.Func<OptNExprBase, string>(FormatSubExpr)), ""));
-      return result;
+      return string.Format("({0}{1})", System.Linq.Enumerable.First<OptNExprBase>(this.Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<string>(System.Linq.Enumerable.Select<OptNExprBase, string>(System.Linq.Enumerable.Skip<OptNExprBase>(this.Positive, 1), new System.Func<OptNExprBase, string>(FormatSubExpr)), ""));
     }
     
     /// <summary>
@@ -312,8 +301,7 @@ namespace ExprParser
     internal void Calc()
     {
       this.res = this.Positive[0].res;
-      int c3 = this.Positive.Count - 1;
-      for (int i = 1; i <= c3; i += 1)
+      for (int i = 1; i <= this.Positive.Count - 1; i += 1)
       {
         this.res = System.Math.Pow(this.res, this.Positive[i].res);
       }

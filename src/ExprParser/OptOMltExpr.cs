@@ -64,15 +64,13 @@ namespace ExprParser
         
         public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no) => TransformAllSubExprs(new Func<IOptExpr, IOptExpr>((e) => e.FinalFixVarExprs(sn, ss, so, nn, ns, no)));
         
-        protected internal IOptExpr OpenupSubExpr(IOptExpr a)
+        protected internal IOptExpr OpenupSubExpr(IOptExpr expr)
         {
-            IOptExpr expr = a;
             return expr.Openup();
         }
         
-        protected internal bool IsMultiplyExpr(OptExprBase a)
+        protected internal bool IsMultiplyExpr(OptExprBase expr)
         {
-            OptExprBase expr = a;
             return expr is IOptMltExpr;
         }
         
@@ -82,10 +80,9 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Openup()
         {
-            var q = this;
             // Sub-products are opened first, so the single-level merge below is enough to flatten
             // any depth.
-            q.TransformAllSubExprs(new Func<IOptExpr, IOptExpr>(OpenupSubExpr));
+            TransformAllSubExprs(new Func<IOptExpr, IOptExpr>(OpenupSubExpr));
             if (Positive.Concat(Negative).Any(new Func<OptExprBase, bool>(IsMultiplyExpr)))
             {
                 var res = new OptOMltExpr();
@@ -117,9 +114,8 @@ namespace ExprParser
         /// <summary>
         /// Optimizing again after Openup lets factors that flattening brought together be folded.
         /// </summary>
-        protected internal IOptExpr OptimizeOpenupSubExpr(IOptExpr a)
+        protected internal IOptExpr OptimizeOpenupSubExpr(IOptExpr expr)
         {
-            IOptExpr expr = a;
             return expr.Optimize().Openup().Optimize();
         }
         
@@ -127,51 +123,43 @@ namespace ExprParser
         /// Only a non-string literal whose value is exactly 1 counts as a unit factor and can be
         /// dropped.
         /// </summary>
-        protected internal bool IsUnitPositive(OptExprBase a)
+        protected internal bool IsUnitPositive(OptExprBase expr)
         {
-            OptExprBase expr = a;
             return expr is OptSExprBase == false && expr is IOptLiteralExpr && ObjToNumUnsafe(expr.GetRes()) == 1;
         }
         
-        protected internal bool IsUnitNegative(OptExprBase a)
+        protected internal bool IsUnitNegative(OptExprBase expr)
         {
-            OptExprBase expr = a;
             return expr is OptSExprBase == false && expr is IOptLiteralExpr && ObjToNumUnsafe(expr.GetRes()) == 1;
         }
         
-        protected internal bool IsStringExpr(OptExprBase a)
+        protected internal bool IsStringExpr(OptExprBase expr)
         {
-            OptExprBase expr = a;
             return expr is OptSExprBase;
         }
         
-        protected internal bool IsStringExprForError(OptExprBase a)
+        protected internal bool IsStringExprForError(OptExprBase expr)
         {
-            OptExprBase expr = a;
             return expr is OptSExprBase;
         }
         
-        protected internal bool IsNumericExpr(OptExprBase a)
+        protected internal bool IsNumericExpr(OptExprBase expr)
         {
-            OptExprBase expr = a;
             return expr is OptNExprBase;
         }
         
-        protected internal OptNExprBase AsNumericExpr(OptExprBase a)
+        protected internal OptNExprBase AsNumericExpr(OptExprBase expr)
         {
-            OptExprBase expr = a;
             return expr as OptNExprBase;
         }
         
-        protected internal OptNExprBase AsNumericExprNegative(OptExprBase a)
+        protected internal OptNExprBase AsNumericExprNegative(OptExprBase expr)
         {
-            OptExprBase expr = a;
             return expr as OptNExprBase;
         }
         
-        protected internal bool IsLiteralExpr(OptExprBase a)
+        protected internal bool IsLiteralExpr(OptExprBase expr)
         {
-            OptExprBase expr = a;
             return expr is IOptLiteralExpr;
         }
         
@@ -182,8 +170,7 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Optimize()
         {
-            var zet0 = this;
-            zet0.TransformAllSubExprs(new Func<IOptExpr, IOptExpr>(OptimizeOpenupSubExpr));
+            TransformAllSubExprs(new Func<IOptExpr, IOptExpr>(OptimizeOpenupSubExpr));
             Positive.RemoveAll(new Predicate<OptExprBase>(IsUnitPositive));
             Negative.RemoveAll(new Predicate<OptExprBase>(IsUnitNegative));
             // With one factor left and no divisors, the product is that factor itself.
@@ -289,46 +276,34 @@ namespace ExprParser
             e.Save(bw);
         }
         
-        protected internal string FormatDivisor(OptExprBase a)
+        protected internal string FormatDivisor(OptExprBase g)
         {
-            var res = "";
-            OptExprBase g = a;
-            res = "/" + g.ToString();
-            return res;
+            return "/" + g.ToString();
         }
         
-        protected internal string FormatDivisorEmpty(OptExprBase a)
+        protected internal string FormatDivisorEmpty(OptExprBase g)
         {
-            var res = "";
-            OptExprBase g = a;
-            res = "/" + g.ToString();
-            return res;
+            return "/" + g.ToString();
         }
         
         public override string ToString()
         {
-            var res = "";
             // With no Positive factors it prints as (1/b/c). Otherwise it prints like (a*b/c).
-            res = !Positive.Any() ? string.Format("(1{0})", Negative.Select(new Func<OptExprBase, string>(FormatDivisorEmpty)).JoinIntoString<string>("")) : string.Format("({0}{1})", Positive.JoinIntoString("*"), Negative.Select(new Func<OptExprBase, string>(FormatDivisor)).JoinIntoString<string>(""));
-
-            return res;
+            return !Positive.Any() ? string.Format("(1{0})", Negative.Select(new Func<OptExprBase, string>(FormatDivisorEmpty)).JoinIntoString<string>("")) : string.Format("({0}{1})", Positive.JoinIntoString("*"), Negative.Select(new Func<OptExprBase, string>(FormatDivisor)).JoinIntoString<string>(""));
         }
         
-        protected internal bool IsStringResult(OptExprBase a)
+        protected internal bool IsStringResult(OptExprBase expr)
         {
-            OptExprBase expr = a;
             return expr.GetRes() is string;
         }
         
-        protected internal object GetResultObject(OptExprBase a)
+        protected internal object GetResultObject(OptExprBase expr)
         {
-            OptExprBase expr = a;
             return expr.GetRes();
         }
         
-        protected internal bool IsStringValue(object a)
+        protected internal bool IsStringValue(object value)
         {
-            object value = a;
             return value is string;
         }
         

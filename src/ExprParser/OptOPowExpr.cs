@@ -46,8 +46,7 @@ namespace ExprParser
     
     internal IOptExpr TransformAllSubExprs(System.Func<IOptExpr, IOptExpr> f)
     {
-      int c5 = this.Positive.Count - 1;
-      for (int i = 0; i <= c5; i += 1)
+      for (int i = 0; i <= this.Positive.Count - 1; i += 1)
       {
         this.Positive[i] = f(this.Positive[i]) as OptExprBase;
       }
@@ -73,9 +72,8 @@ namespace ExprParser
       return this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(mapper.FinalFixSubExpr));
     }
     
-    protected internal IOptExpr OpenupSub(IOptExpr a)
+    protected internal IOptExpr OpenupSub(IOptExpr x)
     {
-      IOptExpr x = a;
       return x.Openup();
     }
     
@@ -99,40 +97,34 @@ namespace ExprParser
       return this;
     }
     
-    protected internal IOptExpr OptimizeAndOpenup(IOptExpr a)
+    protected internal IOptExpr OptimizeAndOpenup(IOptExpr x)
     {
-      IOptExpr x = a;
       return x.Optimize().Openup().Optimize();
     }
     
-    protected internal bool IsStringOperand(OptExprBase a)
+    protected internal bool IsStringOperand(OptExprBase x)
     {
-      OptExprBase x = a;
       return x is OptSExprBase;
     }
     
-    protected internal bool IsRedundantUnit(OptExprBase a)
+    protected internal bool IsRedundantUnit(OptExprBase x)
     {
-      OptExprBase _p = a;
       // A literal whose value converts to 1 in an exponent position is a no-op. The base is kept.
-      return ((_p != this.Positive[0]) && (_p is IOptLiteralExpr)) && (OptExprBase.ObjToNumUnsafe(_p.GetRes()) == 1d);
+      return ((x != this.Positive[0]) && (x is IOptLiteralExpr)) && (OptExprBase.ObjToNumUnsafe(x.GetRes()) == 1d);
     }
     
-    protected internal bool IsNumExpr(OptExprBase a)
+    protected internal bool IsNumExpr(OptExprBase x)
     {
-      OptExprBase x = a;
       return x is OptNExprBase;
     }
     
-    protected internal OptNExprBase AsNumExpr(OptExprBase a)
+    protected internal OptNExprBase AsNumExpr(OptExprBase x)
     {
-      OptExprBase x = a;
       return x as OptNExprBase;
     }
     
-    protected internal bool IsLiteral(OptExprBase a)
+    protected internal bool IsLiteral(OptExprBase x)
     {
-      OptExprBase x = a;
       return x is IOptLiteralExpr;
     }
     
@@ -260,19 +252,14 @@ namespace ExprParser
       
     }
     
-    protected internal string FormatSubExpr(OptExprBase a)
+    protected internal string FormatSubExpr(OptExprBase x)
     {
-      string result = "";
-      OptExprBase x = a;
-      result = "^" + x.ToString();
-      return result;
+      return "^" + x.ToString();
     }
     
     public override string ToString()
     {
-      string result = "";
-      result = string.Format("({0}{1})", System.Linq.Enumerable.First<OptExprBase>(this.Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<string>(System.Linq.Enumerable.Select<OptExprBase, string>(System.Linq.Enumerable.Skip<OptExprBase>(this.Positive, 1), new System.Func<OptExprBase, string>(FormatSubExpr)), ""));
-      return result;
+      return string.Format("({0}{1})", System.Linq.Enumerable.First<OptExprBase>(this.Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<string>(System.Linq.Enumerable.Select<OptExprBase, string>(System.Linq.Enumerable.Skip<OptExprBase>(this.Positive, 1), new System.Func<OptExprBase, string>(FormatSubExpr)), ""));
     }
     
     internal void Calc()
@@ -294,8 +281,7 @@ namespace ExprParser
       }
       
       this.res = ((double)value);
-      int c6 = this.Positive.Count - 1;
-      for (int i = 1; i <= c6; i += 1)
+      for (int i = 1; i <= this.Positive.Count - 1; i += 1)
       {
         value = this.Positive[i].GetRes();
         if (value is string) 

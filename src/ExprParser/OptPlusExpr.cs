@@ -227,19 +227,14 @@ namespace ExprParser
 
         protected internal string NegatedString(OptNExprBase expr)
         {
-            var result = "";
-            var operand = expr;
-            result = "-" + operand;
-            return result;
+            return "-" + expr;
         }
 
         public override string ToString()
         {
-            var result = "";
             // Prints in the form (a+b-c-d). Each negative term takes a leading '-' with no
             // separator, so Negative {c} prints as (a+b-c).
-            result = $"({Positive.JoinIntoString("+")}{Negative.Select(NegatedString).JoinIntoString("")})";
-            return result;
+            return $"({Positive.JoinIntoString("+")}{Negative.Select(NegatedString).JoinIntoString("")})";
         }
 
         /// <summary>

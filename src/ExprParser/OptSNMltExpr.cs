@@ -212,12 +212,7 @@ namespace ExprParser
 		
 		string ToString()
 		{
-			var res = "";
-			
-			res+=$"({Base}*{Positive})";
-			
-			
-			return res;
+			return $"({Base}*{Positive})";
 		}
 		
 		

@@ -89,11 +89,10 @@ namespace ExprParser
             {
                 var base_mlt = this.Base as IOptMltExpr;
                 {
-                    var pcb_ = base_mlt;
                     var res = new OptSNMltExpr();
                     var count = new OptNNMltExpr();
                     res.Positive = count;
-                    foreach (var mult in pcb_.GetPositive())
+                    foreach (var mult in base_mlt.GetPositive())
                     {
                         if (mult is OptSExprBase)
                         {
@@ -121,12 +120,12 @@ namespace ExprParser
                         }
                     }
 
-                    foreach (var div in pcb_.GetNegative())
+                    foreach (var div in base_mlt.GetNegative())
                     {
                         // A text divisor cannot be turned into a number, so it throws at once.
                         if (div is OptSExprBase)
                         {
-                            throw new CannotDivStringExprException(this, pcb_.GetPositive(), pcb_.GetNegative());
+                            throw new CannotDivStringExprException(this, base_mlt.GetPositive(), base_mlt.GetNegative());
                         }
                         else if (div is OptNExprBase)
                         {
@@ -243,9 +242,7 @@ namespace ExprParser
 
         public override string ToString()
         {
-            string r = "";
-            r = $"({Base}*{Positive})";
-            return r;
+            return $"({Base}*{Positive})";
         }
 
         /// <summary>

@@ -204,9 +204,7 @@ namespace ExprParser
 
         public override string ToString()
         {
-            var result = "";
-            result = $"({Positive.JoinIntoString("+")})";
-            return result;
+            return $"({Positive.JoinIntoString("+")})";
         }
 
         /// <summary>

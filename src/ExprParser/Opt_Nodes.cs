@@ -43,25 +43,20 @@ public class OptSOPlusExpr : OptSExprBase, IOptPlusExpr
   }
   public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
   {
-    Func <OptExprBase, IEnumerable<string>> varNamesOf=a=>a.GetVarNames(nn,ns,no);
-    return Positive.SelectMany<OptExprBase, string>(varNamesOf);
+    return Positive.SelectMany<OptExprBase, string>(a=>a.GetVarNames(nn,ns,no));
   }
-  protected internal IOptExpr OpenupOperand(IOptExpr a)
+  protected internal IOptExpr OpenupOperand(IOptExpr e)
   {
-    IOptExpr e=a;
     return e.Openup();
   }
-  protected internal bool IsEmptyLiteral(OptExprBase a)
+  protected internal bool IsEmptyLiteral(OptExprBase e)
   {
-    bool d=true;
-    OptExprBase e=a;
     // True only for a literal whose text form is empty; such an operand adds nothing to a
     // concatenation and can be dropped.
-    return ((e is IOptLiteralExpr) && d & (OptExprBase.ObjToStr(e.GetRes()) == ""));
+    return ((e is IOptLiteralExpr) && (OptExprBase.ObjToStr(e.GetRes()) == ""));
   }
-  protected internal bool IsPlainSumTerm(OptExprBase a)
+  protected internal bool IsPlainSumTerm(OptExprBase e)
   {
-    OptExprBase e=a;
     // A text-typed sum nested inside this one; its operands can be spliced in directly because
     // text sums have no negative part.
     return (e is IOptPlusExpr && e is OptSExprBase);
@@ -76,18 +71,15 @@ public class OptSOPlusExpr : OptSExprBase, IOptPlusExpr
   }
   public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
   {
-    Func <IOptExpr, IOptExpr> fixVar=a=>a.FixVarExprs(sn,ss,so,nn,ns,no);
-    return TransformAllSubExprs(fixVar);
+    return TransformAllSubExprs(a=>a.FixVarExprs(sn,ss,so,nn,ns,no));
   }
   public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no)
   {
-    Func <IOptExpr, IOptExpr> unFixVar=a=>a.UnFixVarExprs(nn,ns,no);
-    return TransformAllSubExprs(unFixVar);
+    return TransformAllSubExprs(a=>a.UnFixVarExprs(nn,ns,no));
   }
   public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
   {
-    Func <IOptExpr, IOptExpr> finalFixVar=a=>a.FinalFixVarExprs(sn,ss,so,nn,ns,no);
-    return TransformAllSubExprs(finalFixVar);
+    return TransformAllSubExprs(a=>a.FinalFixVarExprs(sn,ss,so,nn,ns,no));
   }
   /// <summary>
   /// Flattens the sum. Operands are opened up first, so nested sums are already flat before they
@@ -95,12 +87,10 @@ public class OptSOPlusExpr : OptSExprBase, IOptPlusExpr
   /// </summary>
   public override IOptExpr Openup()
   {
-    Func <IOptExpr, IOptExpr> openupOperand=OpenupOperand;
-    TransformAllSubExprs(openupOperand);
-    Predicate <OptExprBase> isEmptyLiteral=IsEmptyLiteral;
+    TransformAllSubExprs(OpenupOperand);
     // Dropping empty literals first means a sum like ("" + x) reduces to the single operand x
     // below.
-    Positive.RemoveAll(isEmptyLiteral);
+    Positive.RemoveAll(IsEmptyLiteral);
     // With one operand left, it is turned into a text expression so the result type stays text. An
     // empty list after removal falls through and returns this unchanged.
     if (Positive.Count == 1)
@@ -128,32 +118,27 @@ public class OptSOPlusExpr : OptSExprBase, IOptPlusExpr
     else
     return this;
   }
-  protected internal IOptExpr OptimizeOpenupOptimize(IOptExpr a)
+  protected internal IOptExpr OptimizeOpenupOptimize(IOptExpr e)
   {
-    IOptExpr e=a;
     return e.Optimize().Openup().Optimize();
   }
-  protected internal bool IsLiteral(OptExprBase a)
+  protected internal bool IsLiteral(OptExprBase e)
   {
-    OptExprBase e=a;
     return e is IOptLiteralExpr;
   }
-  protected internal bool IsSimpleOperand(OptExprBase a)
+  protected internal bool IsSimpleOperand(OptExprBase e)
   {
-    OptExprBase e=a;
     return ((e is OptSExprBase ? 1 : 0) | (e is IOptLiteralExpr ? 1 : 0)) != 0;
   }
-  protected internal OptSExprBase ToSExprOperand(OptExprBase a)
+  protected internal OptSExprBase ToSExprOperand(OptExprBase e)
   {
-    OptExprBase e=a;
     return (e is OptSExprBase ? e as OptSExprBase : new OptSLiteralExpr(OptExprBase.ObjToStr(e.GetRes())));
   }
   public override IOptExpr Optimize()
   {
     // Each operand is optimized, opened up, then optimized again, so folding that becomes possible
     // after flattening is also applied.
-    Func <IOptExpr, IOptExpr> optimizeOperand=OptimizeOpenupOptimize;
-    TransformAllSubExprs(optimizeOperand);
+    TransformAllSubExprs(OptimizeOpenupOptimize);
     int sslitcount=Positive.Count<OptExprBase>(IsLiteral);
     // All operands are literals, so the whole sum folds to one text literal now. An empty sum also
     // takes this branch and yields the text of an empty StringBuilder.
@@ -167,8 +152,7 @@ public class OptSOPlusExpr : OptSExprBase, IOptPlusExpr
     else if (Positive.All<OptExprBase>(IsSimpleOperand))
     {
       var sspexpr=new OptSSPlusExpr();
-      Converter <OptExprBase, OptSExprBase> toSExprOperand=ToSExprOperand;
-      sspexpr.Positive = Positive.ConvertAll(toSExprOperand);
+      sspexpr.Positive = Positive.ConvertAll(ToSExprOperand);
       return sspexpr.Optimize();
     }
     else if (sslitcount < 2)
@@ -229,9 +213,7 @@ public class OptSOPlusExpr : OptSExprBase, IOptPlusExpr
   }
   public override string ToString()
   {
-    string res="";
-    res = $"({string.Join("+", Positive)})";
-    return res;
+    return $"({string.Join("+", Positive)})";
   }
   internal void Calc()
   {
@@ -281,9 +263,7 @@ public class OptOPlusExpr : OptOExprBase, IOptPlusExpr
   }
   public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
   {
-    Func <OptExprBase, IEnumerable<string>> varNamesOfPositive=a=>a.GetVarNames(nn,ns,no);
-    Func <OptExprBase, IEnumerable<string>> varNamesOfNegative=a=>a.GetVarNames(nn,ns,no);
-    return Positive.SelectMany<OptExprBase, string>(varNamesOfPositive).Concat<string>(Negative.SelectMany<OptExprBase, string>(varNamesOfNegative));
+    return Positive.SelectMany<OptExprBase, string>(a=>a.GetVarNames(nn,ns,no)).Concat<string>(Negative.SelectMany<OptExprBase, string>(a=>a.GetVarNames(nn,ns,no)));
   }
   internal IOptExpr TransformAllSubExprs(Func<IOptExpr, IOptExpr> f)
   {
@@ -295,72 +275,58 @@ public class OptOPlusExpr : OptOExprBase, IOptPlusExpr
   }
   public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
   {
-    Func <IOptExpr, IOptExpr> fixVar=a=>a.FixVarExprs(sn,ss,so,nn,ns,no);
-    return TransformAllSubExprs(fixVar);
+    return TransformAllSubExprs(a=>a.FixVarExprs(sn,ss,so,nn,ns,no));
   }
   public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no)
   {
-    Func <IOptExpr, IOptExpr> unFixVar=a=>a.UnFixVarExprs(nn,ns,no);
-    return TransformAllSubExprs(unFixVar);
+    return TransformAllSubExprs(a=>a.UnFixVarExprs(nn,ns,no));
   }
   public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
   {
-    Func <IOptExpr, IOptExpr> finalFixVar=a=>a.FinalFixVarExprs(sn,ss,so,nn,ns,no);
-    return TransformAllSubExprs(finalFixVar);
+    return TransformAllSubExprs(a=>a.FinalFixVarExprs(sn,ss,so,nn,ns,no));
   }
-  protected internal IOptExpr OpenupOperand(IOptExpr a)
+  protected internal IOptExpr OpenupOperand(IOptExpr e)
   {
-    IOptExpr e=a;
     return e.Openup();
   }
   public override IOptExpr Openup()
   {
-    Func <IOptExpr, IOptExpr> openupOperand=OpenupOperand;
-    return TransformAllSubExprs(openupOperand);
+    return TransformAllSubExprs(OpenupOperand);
   }
-  protected internal IOptExpr OptimizeOpenupOptimize(IOptExpr a)
+  protected internal IOptExpr OptimizeOpenupOptimize(IOptExpr e)
   {
-    IOptExpr e=a;
     return e.Optimize().Openup().Optimize();
   }
-  protected internal bool IsSExprOperand(OptExprBase a)
+  protected internal bool IsSExprOperand(OptExprBase e)
   {
-    OptExprBase e=a;
     return e is OptSExprBase;
   }
-  protected internal bool IsNullLiteral(OptExprBase a)
+  protected internal bool IsNullLiteral(OptExprBase e)
   {
-    OptExprBase e=a;
     return e is OptNullLiteralExpr;
   }
-  protected internal bool IsSExprTerm(OptExprBase a)
+  protected internal bool IsSExprTerm(OptExprBase e)
   {
-    OptExprBase e=a;
     return e is OptSExprBase;
   }
-  protected internal OptExprBase ToOptExprOperand(OptExprBase a)
+  protected internal OptExprBase ToOptExprOperand(OptExprBase e)
   {
-    OptExprBase e=a;
     return (e is IOptLiteralExpr ? new OptSLiteralExpr(OptExprBase.ObjToStr(e.GetRes())) : e);
   }
-  protected internal bool IsNExprTerm(OptExprBase a)
+  protected internal bool IsNExprTerm(OptExprBase e)
   {
-    OptExprBase e=a;
     return e is OptNExprBase;
   }
-  protected internal OptNExprBase AsNExprPositive(OptExprBase a)
+  protected internal OptNExprBase AsNExprPositive(OptExprBase e)
   {
-    OptExprBase e=a;
     return e as OptNExprBase;
   }
-  protected internal OptNExprBase AsNExprNegative(OptExprBase a)
+  protected internal OptNExprBase AsNExprNegative(OptExprBase e)
   {
-    OptExprBase e=a;
     return e as OptNExprBase;
   }
-  protected internal bool IsLiteral(OptExprBase a)
+  protected internal bool IsLiteral(OptExprBase e)
   {
-    OptExprBase e=a;
     return e is IOptLiteralExpr;
   }
   /// <summary>
@@ -368,14 +334,12 @@ public class OptOPlusExpr : OptOExprBase, IOptPlusExpr
   /// </summary>
   public override IOptExpr Optimize()
   {
-    Func <IOptExpr, IOptExpr> optimizeOperand=OptimizeOpenupOptimize;
-    TransformAllSubExprs(optimizeOperand);
+    TransformAllSubExprs(OptimizeOpenupOptimize);
     // Subtracting a text operand is rejected before any other rewriting.
     if (Negative.Any<OptExprBase>(IsSExprOperand))
     throw new CannotSubStringExprException(this,Negative);
-    Predicate <OptExprBase> isNullLiteral=IsNullLiteral;
     // Null literals are dropped from the added side only; the negative side keeps them.
-    Positive.RemoveAll(isNullLiteral);
+    Positive.RemoveAll(IsNullLiteral);
     // A single added operand with nothing subtracted is returned bare, whatever its type.
     if ((Positive.Count == 1) && Negative.Count == 0)
     {
@@ -386,8 +350,7 @@ public class OptOPlusExpr : OptOExprBase, IOptPlusExpr
       if (Negative.Any<OptExprBase>())
       throw new CannotSubStringExprException(this,Negative);
       var sspexpr=new OptSOPlusExpr();
-      Converter <OptExprBase, OptExprBase> toOperand=ToOptExprOperand;
-      sspexpr.Positive = Positive.ConvertAll(toOperand);
+      sspexpr.Positive = Positive.ConvertAll(ToOptExprOperand);
       return sspexpr.Optimize();
     }
     else
@@ -439,23 +402,18 @@ public class OptOPlusExpr : OptOExprBase, IOptPlusExpr
     foreach (OptExprBase item in Negative)
     item.Save(bw);
   }
-  protected internal string NegateToString(OptExprBase a)
+  protected internal string NegateToString(OptExprBase e)
   {
-    OptExprBase e=a;
     return ("-" + e.ToString());
   }
   public override string ToString()
   {
-    string res="";
-    Func <OptExprBase, string> negateToString=NegateToString;
     // Positive terms are joined with "+", and each negative term carries its own "-", e.g.
     // (a+b-c).
-    res = $"({string.Join("+", Positive)}{string.Join("", Negative.Select<OptExprBase, string>(negateToString))})";
-    return res;
+    return $"({string.Join("+", Positive)}{string.Join("", Negative.Select<OptExprBase, string>(NegateToString))})";
   }
-  protected internal bool IsStringResult(OptExprBase a)
+  protected internal bool IsStringResult(OptExprBase e)
   {
-    OptExprBase e=a;
     return e.GetRes() is string;
   }
   /// <summary>

@@ -101,18 +101,16 @@ namespace ExprParser
 
         public override String ToString()
         {
-            var sb = "";
-            sb = String.Format("{0}({1})", name, par.JoinIntoString(","));
-            return sb;
+            return String.Format("{0}({1})", name, par.JoinIntoString(","));
         }
 
         /// <summary>Проверяет 1) количество 2) типы параметров</summary>
         protected internal void CheckParamsBase()
-        { Boolean f = true; var ts = GetTps(); if (par.Length != ts.Length)
+        { var ts = GetTps(); if (par.Length != ts.Length)
             throw new InvalidFuncParamCountException(this, name, ts.Length, par.Length);
-        // f is always true, so an argument of type Object passes for any expected type. Any other
-        // mismatch throws, with the index of the first bad argument.
-        for (Int32 i = 0; i < ts.Length; i++) if (par[i].GetResType() != ts[i] && f & par[i].GetResType() != typeof(Object))
+        // An argument of type Object passes for any expected type. Any other mismatch throws, with
+        // the index of the first bad argument.
+        for (Int32 i = 0; i < ts.Length; i++) if (par[i].GetResType() != ts[i] && par[i].GetResType() != typeof(Object))
             throw new InvalidFuncParamTypesException(this, name, i, ts[i], par[i].GetResType()); }
 
         static OptNFuncExpr()
@@ -283,11 +281,11 @@ namespace ExprParser
         { EnsureName(); }
         /// <summary>Проверяет 1) количество 2) типы параметров</summary>
         protected internal void CheckParamsBase()
-        { Boolean f = true; var ts = GetTps(); if (par.Length != ts.Length)
+        { var ts = GetTps(); if (par.Length != ts.Length)
             throw new InvalidFuncParamCountException(this, name, ts.Length, par.Length);
-        // f is always true, so an argument of type Object passes for any expected type. Any other
-        // mismatch throws InvalidFuncParamTypesException.
-        for (Int32 i = 0; i < ts.Length; i++) if (par[i].GetResType() != ts[i] && f & par[i].GetResType() != typeof(Object))
+        // An argument of type Object passes for any expected type. Any other mismatch throws
+        // InvalidFuncParamTypesException.
+        for (Int32 i = 0; i < ts.Length; i++) if (par[i].GetResType() != ts[i] && par[i].GetResType() != typeof(Object))
             throw new InvalidFuncParamTypesException(this, name, i, ts[i], par[i].GetResType()); }
         public override IEnumerable<String> GetVarNames(String[] nn, String[] ns, String[] no)
         { return par.SelectMany(a => a.GetVarNames(nn, ns, no)); }
@@ -341,9 +339,7 @@ namespace ExprParser
 
         public override String ToString()
         {
-            var sb = "";
-            sb = String.Format("{0}({1})", name, par.JoinIntoString(","));
-            return sb;
+            return String.Format("{0}({1})", name, par.JoinIntoString(","));
         }
 
         static OptSFuncExpr()
@@ -386,9 +382,7 @@ namespace ExprParser
         protected internal UnOptVarExpr() { EnsureName(); }
         public override String ToString()
         {
-            var sb = "";
-            sb = "var#?";
-            return sb;
+            return "var#?";
         }
 
         static UnOptVarExpr()
@@ -438,9 +432,7 @@ namespace ExprParser
         }
         public override String ToString()
         {
-            var sb = "";
-            sb = String.Format("num_var#{0}", id);
-            return sb;
+            return String.Format("num_var#{0}", id);
         }
 
         static OptNVarExpr()
@@ -476,9 +468,7 @@ namespace ExprParser
         }
         public override String ToString()
         {
-            var sb = "";
-            sb = String.Format("str_var#{0}", id);
-            return sb;
+            return String.Format("str_var#{0}", id);
         }
 
         static OptSVarExpr()
@@ -518,9 +508,7 @@ namespace ExprParser
         }
         public override String ToString()
         {
-            var sb = "";
-            sb = String.Format("obj_var#{0}", id);
-            return sb;
+            return String.Format("obj_var#{0}", id);
         }
 
         static OptOVarExpr()

@@ -32,8 +32,7 @@ namespace ExprParser
         /// </summary>
         public IOptExpr UnFixOperand(IOptExpr expr)
         {
-            var b = expr;
-            return b.UnFixVarExprs(NumNames, StrNames, ObjNames);
+            return expr.UnFixVarExprs(NumNames, StrNames, ObjNames);
         } // end UnFixOperand
 
     } // end UnFixVarMapper

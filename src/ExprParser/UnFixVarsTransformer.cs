@@ -24,9 +24,8 @@ namespace ExprParser
         /// <summary>
         /// Returns the node UnFixVarExprs gives back, which may be a different object from a.
         /// </summary>
-        public IOptExpr UnFixVarExpr(IOptExpr a)
+        public IOptExpr UnFixVarExpr(IOptExpr expr)
         {
-            IOptExpr expr = a;
             return expr.UnFixVarExprs(NumNames, StrNames, ObjNames);
         }
         

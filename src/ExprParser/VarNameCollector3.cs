@@ -31,8 +31,7 @@ namespace ExprParser
 
         public System.Collections.Generic.IEnumerable<string> CollectVarNames(OptExprBase expr)
         {
-            var b = expr;
-            return b.GetVarNames(NumNames, StrNames, ObjNames);
+            return expr.GetVarNames(NumNames, StrNames, ObjNames);
         } // end CollectVarNames
 
         /// <summary>
@@ -41,8 +40,7 @@ namespace ExprParser
         /// </summary>
         public System.Collections.Generic.IEnumerable<string> CollectOtherVarNames(OptExprBase expr)
         {
-            var b = expr;
-            return b.GetVarNames(NumNames, StrNames, ObjNames);
+            return expr.GetVarNames(NumNames, StrNames, ObjNames);
         } // end CollectOtherVarNames
 
     } // end VarNameCollector3

@@ -23,9 +23,8 @@ namespace ExprParser
             ObjNames = objNames;
         }
         
-        public IEnumerable<string> GetVarNamesOf(OptNExprBase a)
+        public IEnumerable<string> GetVarNamesOf(OptNExprBase expr)
         {
-            OptNExprBase expr = a;
             return expr.GetVarNames(NumNames, StrNames, ObjNames);
         }
         

@@ -189,7 +189,7 @@ namespace ExprParser_implementation______
     }
     internal static OptExprWrapper GetOptExprWrapper(Expr e,Func<OptExprBase,OptExprBase>conv)
     {
-      var res=(OptExprWrapper)null;
+      OptExprWrapper res;
       IOptExpr a=GetOptExpr(e);
       if(conv!=null)a=conv(a as OptExprBase);
       
@@ -198,8 +198,7 @@ namespace ExprParser_implementation______
       case OptNExprBase oa:res=new OptNExprWrapper(oa);break;
       case OptSExprBase oa:res=new OptSExprWrapper(oa);break;
       default:
-      	var ob=a as OptOExprBase;
-      	res=new OptOExprWrapper(ob);
+      	res=new OptOExprWrapper(a as OptOExprBase);
       	break;
       }
       

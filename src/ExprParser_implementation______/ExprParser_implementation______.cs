@@ -30,12 +30,11 @@ namespace ExprParser_implementation______ {
     public string self_copy = "";
     
     /// <summary>
-    /// a is 1-based. The character at position Position + a - 2 of self_copy is compared with
-    /// Source.str[a - 1]. For example, with Position = 3 and a = 1, self_copy[2] is compared with
+    /// i is 1-based. The character at position Position + i - 2 of self_copy is compared with
+    /// Source.str[i - 1]. For example, with Position = 3 and i = 1, self_copy[2] is compared with
     /// Source.str[0].
     /// </summary>
-    public bool MatchAt(int a) {
-      var i = a;
+    public bool MatchAt(int i) {
       return self_copy[State.Position + i - 1 - 1] == State.Source.str[i - 1];
     }
   }
@@ -61,10 +60,7 @@ namespace ExprParser_implementation______ {
     }
     
     public System.Tuple<ArithOp, Expr> BuildOperand(ExprCoord p) {
-      ExprCoord c;
-      c = default(ExprCoord);
-      c = p;
-      return Tuple.Create<ArithOp, Expr>(c.Op, ExprParser_implementation______.GetSimpleExpr(text, c));
+      return Tuple.Create<ArithOp, Expr>(p.Op, ExprParser_implementation______.GetSimpleExpr(text, p));
     }
   }
   
@@ -128,8 +124,7 @@ namespace ExprParser_implementation______ {
       if (par0 is string) {
         res = (par0 as string).Length;
       } else {
-        var wrong = par0;
-        throw new InvalidFuncParamTypesException(this, name, 0, typeof(string), wrong != null ? wrong.GetType() : null);
+        throw new InvalidFuncParamTypesException(this, name, 0, typeof(string), par0 != null ? par0.GetType() : null);
       }
     }
     
@@ -189,8 +184,7 @@ namespace ExprParser_implementation______ {
           res = 0;
         } else {
           if (!PABCSystem.PABCSystem.TryStrToFloat(par0 as string, ref res)) {
-            var wrong = par0;
-            throw new InvalidFuncParamTypesException(this, name, 0, typeof(double), wrong != null ? wrong.GetType() : null);
+            throw new InvalidFuncParamTypesException(this, name, 0, typeof(double), par0 != null ? par0.GetType() : null);
           }
         }
       }
@@ -254,8 +248,7 @@ namespace ExprParser_implementation______ {
       if (matched && (val.Length == 1)) {
         res = (uint)val[0];
       } else {
-        var wrong = par0;
-        throw new InvalidFuncParamTypesException(this, name, 0, typeof(string), wrong != null ? wrong.GetType() : null);
+        throw new InvalidFuncParamTypesException(this, name, 0, typeof(string), par0 != null ? par0.GetType() : null);
       }
     }
     

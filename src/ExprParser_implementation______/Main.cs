@@ -71,8 +71,7 @@ namespace ExprParser_implementation______
 					// Positions are 1-based, so the first part holds the str_ind_lst[0]-1 chars
 					// before the first separator.
 					res[0] = self.Substring(0, str_ind_lst[0] - 1);
-					var str_ind_lst_count_less_2 = str_ind_lst.Count - 2;
-					for (var i = 0; i <= str_ind_lst_count_less_2; i++)
+					for (var i = 0; i <= str_ind_lst.Count - 2; i++)
 						res[i+1] = self.Substring(str_ind_lst[i] + str.Length - 1, str_ind_lst[i + 1] - str_ind_lst[i] - str.Length);
 					res[res.Length - 1] = self.Substring(str_ind_lst[str_ind_lst.Count - 1] + str.Length - 1);
 					return res;
@@ -299,11 +298,10 @@ namespace ExprParser_implementation______
 		/// </summary>
 		public static bool SmartCheckAll(string self, System.Func<char, bool> f, params char[] allowed_chars)
 		{
-			var b = false;
 			var res = true;
 			for (var i = 1; i <= self.Length; i++)
 			{
-				if (!(f(self[i - 1]) || b || allowed_chars.Contains(self[i - 1])))
+				if (!(f(self[i - 1]) || allowed_chars.Contains(self[i - 1])))
 				{
 					res = false;
 					break;
