@@ -250,7 +250,7 @@ namespace ExprParser
             this.name = name;
             // Each argument string is parsed fully as its own expression, so a bad argument raises
             // the same parsing errors as a top-level expression.
-            this.par = PABCSystem_implementation______.PABCSystem_implementation______.ConvertAll(par, new Func<string, Expr>(ParseArgument));
+            this.par = PABCSystem_implementation______.PABCSystem_implementation______.ConvertAll(par, ParseArgument);
         }
 
         /// <summary>
@@ -311,10 +311,10 @@ namespace ExprParser
             // power, function, variable), then the variant within that kind. These pairs must stay
             // in step with what each Save writes, or saved streams stop loading.
             byte a = br.ReadByte(), b = br.ReadByte();
-            switch ((int)a)
+            switch (a)
             {
                 case 1:
-                    switch ((int)b)
+                    switch (b)
                     {
                         // Tag 1/1 is followed by a double and tag 1/2 by a BinaryWriter
                         // length-prefixed string. Tag 1/3, null, carries no payload.
@@ -324,7 +324,7 @@ namespace ExprParser
                         default: throw new InvalidExprTException(a, b);
                     }
                 case 2:
-                    switch ((int)b)
+                    switch (b)
                     {
                         // Compound nodes read their own children from the same reader. The nvn,
                         // svn and ovn arrays are passed down so that variable nodes deeper in the
@@ -336,7 +336,7 @@ namespace ExprParser
                         default: throw new InvalidExprTException(a, b);
                     }
                 case 3:
-                    switch ((int)b)
+                    switch (b)
                     {
                         case 1: return new OptNNMltExpr(br, nvn, svn, ovn);
                         case 2: return new OptSNMltExpr(br, nvn, svn, ovn);
@@ -345,7 +345,7 @@ namespace ExprParser
                         default: throw new InvalidExprTException(a, b);
                     }
                 case 4:
-                    switch ((int)b)
+                    switch (b)
                     {
                         case 1: return new OptNPowExpr(br, nvn, svn, ovn);
                         case 2: return new OptOPowExpr(br, nvn, svn, ovn);
@@ -357,7 +357,7 @@ namespace ExprParser
                     // of failing here.
                     return ExprParser_implementation______.ExprParser_implementation______.LoadFunc(br, b, nvn, svn, ovn) as OptExprBase;
                 case 6:
-                    switch ((int)b)
+                    switch (b)
                     {
                         // Variables are bound to the array matching their result type: numbers to
                         // nvn, strings to svn, objects to ovn.

@@ -58,9 +58,9 @@ namespace ExprParser {
       // The value arrays get the same lengths as the name tables, so slot i of n_vars holds the
       // variable named n_vars_names[i]. Load hands these arrays to the tree, and StartCalc later
       // fills them in place.
-      n_vars = PABCSystem.PABCSystem.ArrFill<double>(((System.Array)n_vars_names).Length, 0d);
-      s_vars = PABCSystem.PABCSystem.ArrFill<string>(((System.Array)s_vars_names).Length, "");
-      o_vars = PABCSystem.PABCSystem.ArrFill<object>(((System.Array)o_vars_names).Length, null);
+      n_vars = PABCSystem.PABCSystem.ArrFill<double>(n_vars_names.Length, 0d);
+      s_vars = PABCSystem.PABCSystem.ArrFill<string>(s_vars_names.Length, "");
+      o_vars = PABCSystem.PABCSystem.ArrFill<object>(o_vars_names.Length, null);
       me = OptExprBase.Load(br, n_vars, s_vars, o_vars);
       // The wrapper kind follows the runtime type of the root. Anything that is neither numeric
       // nor text goes to OptOExprWrapper, and the cast there gives null if the root is not an
@@ -109,15 +109,13 @@ namespace ExprParser {
       string[] new_nvn_arr;
       string[] new_svn_arr;
       string[] new_ovn_arr;
-      string vn;
       // The tree must be unbound from the current slot arrays before names are reclassified,
       // because the slot indexes change once the new tables are built.
       fe = me.UnFixVarExprs(this.n_vars_names, this.s_vars_names, this.o_vars_names);
       new_nvn = new List<string>();
       new_svn = new List<string>();
       new_ovn = new List<string>();
-      foreach (var item in (System.Collections.IEnumerable)fe.GetVarNames(null, null, null)) {
-        vn = (string)item;
+      foreach (var vn in fe.GetVarNames(null, null, null)) {
         // nvn is checked first, so a name present in both lists is treated as numeric.
         if (nvn.Contains(vn)) {
           new_nvn.Add(vn);
@@ -169,13 +167,11 @@ namespace ExprParser {
       string[] new_nvn_arr;
       string[] new_svn_arr;
       string[] new_ovn_arr;
-      string vn;
       fe = me.UnFixVarExprs(this.n_vars_names, this.s_vars_names, this.o_vars_names);
       new_nvn = new List<string>();
       new_svn = new List<string>();
       new_ovn = new List<string>();
-      foreach (var item in (System.Collections.IEnumerable)fe.GetVarNames(null, null, null)) {
-        vn = (string)item;
+      foreach (var vn in fe.GetVarNames(null, null, null)) {
         if (nvn.Contains(vn)) {
           new_nvn.Add(vn);
         } else {

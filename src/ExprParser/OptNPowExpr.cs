@@ -38,13 +38,13 @@ namespace ExprParser
     
     public System.Collections.Generic.IEnumerable<OptExprBase> GetPositive()
     {
-      return System.Linq.Enumerable.Select<OptNExprBase, OptExprBase>(this.Positive, new System.Func<OptNExprBase, OptExprBase>(AsOptExpr));
+      return System.Linq.Enumerable.Select<OptNExprBase, OptExprBase>(this.Positive, AsOptExpr);
     }
     
     public override System.Collections.Generic.IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
     {
       var lister = new VarNameLister(nn, ns, no);
-      return System.Linq.Enumerable.SelectMany<OptNExprBase, string>(this.Positive, new System.Func<OptNExprBase, System.Collections.Generic.IEnumerable<string>>(lister.GetVarNamesOf));
+      return System.Linq.Enumerable.SelectMany<OptNExprBase, string>(this.Positive, lister.GetVarNamesOf);
     }
     
     /// <summary>
@@ -64,19 +64,19 @@ namespace ExprParser
     public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
     {
       var transformer = new FixVarsTransformer(sn, ss, so, nn, ns, no);
-      return this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(transformer.FixVarExpr));
+      return this.TransformAllSubExprs(transformer.FixVarExpr);
     }
     
     public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no)
     {
       var transformer = new UnFixVarsTransformer(nn, ns, no);
-      return this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(transformer.UnFixVarExpr));
+      return this.TransformAllSubExprs(transformer.UnFixVarExpr);
     }
     
     public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
     {
       var transformer = new FinalFixVarsTransformer(sn, ss, so, nn, ns, no);
-      return this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(transformer.FinalFixVarExpr));
+      return this.TransformAllSubExprs(transformer.FinalFixVarExpr);
     }
     
     protected internal IOptExpr OpenupSub(IOptExpr x)
@@ -96,7 +96,7 @@ namespace ExprParser
     /// </summary>
     public override IOptExpr Openup()
     {
-      this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(OpenupSub));
+      this.TransformAllSubExprs(OpenupSub);
       if (this.Positive[0] is IOptPowExpr innerMatch) 
       {
         IOptPowExpr inner = null;
@@ -149,16 +149,16 @@ namespace ExprParser
     
     public override IOptExpr Optimize()
     {
-      this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(OptimizeAndOpenup));
+      this.TransformAllSubExprs(OptimizeAndOpenup);
       // Removing the unit exponents can leave only the base, which is then returned by itself. The
       // base is never removed, so the list cannot become empty here.
-      this.Positive.RemoveAll(new System.Predicate<OptNExprBase>(IsRedundantUnit));
+      this.Positive.RemoveAll(IsRedundantUnit);
       if (this.Positive.Count == 1) 
       {
         return this.Positive[0];
       }
       
-      int lit_count = System.Linq.Enumerable.Count<OptNExprBase>(this.Positive, new System.Func<OptNExprBase, bool>(IsLiteral));
+      int lit_count = System.Linq.Enumerable.Count<OptNExprBase>(this.Positive, IsLiteral);
       if (lit_count == this.Positive.Count) 
       {
         // All operands are literals, so the whole chain is folded into one constant, e.g. (2,3,2)
@@ -274,8 +274,8 @@ namespace ExprParser
     /// </summary>
     public override void Save(System.IO.BinaryWriter bw)
     {
-      bw.Write((System.SByte)4);
-      bw.Write((System.SByte)1);
+      bw.Write((byte)4);
+      bw.Write((byte)1);
       bw.Write(this.Positive.Count);
       foreach (OptNExprBase x in this.Positive)
       {
@@ -292,7 +292,7 @@ namespace ExprParser
     public override string ToString()
     {
       // Formats the chain as, e.g., "(x^2^y)". First throws on an empty chain.
-      return string.Format("({0}{1})", System.Linq.Enumerable.First<OptNExprBase>(this.Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<string>(System.Linq.Enumerable.Select<OptNExprBase, string>(System.Linq.Enumerable.Skip<OptNExprBase>(this.Positive, 1), new System.Func<OptNExprBase, string>(FormatSubExpr)), ""));
+      return string.Format("({0}{1})", System.Linq.Enumerable.First<OptNExprBase>(this.Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<string>(System.Linq.Enumerable.Select<OptNExprBase, string>(System.Linq.Enumerable.Skip<OptNExprBase>(this.Positive, 1), FormatSubExpr), ""));
     }
     
     /// <summary>

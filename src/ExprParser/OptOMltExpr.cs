@@ -43,7 +43,7 @@ namespace ExprParser
         
         public IEnumerable<OptExprBase> GetNegative() => Negative;
         
-        public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no) => Positive.SelectMany(new Func<OptExprBase, IEnumerable<string>>((e) => e.GetVarNames(nn, ns, no))).Concat(Negative.SelectMany(new Func<OptExprBase, IEnumerable<string>>((e) => e.GetVarNames(nn, ns, no))));
+        public override IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no) => Positive.SelectMany((e) => e.GetVarNames(nn, ns, no)).Concat(Negative.SelectMany((e) => e.GetVarNames(nn, ns, no)));
         
         /// <summary>
         /// Replaces each factor in place with f's result and returns this same node. A result that
@@ -58,11 +58,11 @@ namespace ExprParser
             return this;
         }
         
-        public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no) => TransformAllSubExprs(new Func<IOptExpr, IOptExpr>((e) => e.FixVarExprs(sn, ss, so, nn, ns, no)));
+        public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no) => TransformAllSubExprs((e) => e.FixVarExprs(sn, ss, so, nn, ns, no));
         
-        public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no) => TransformAllSubExprs(new Func<IOptExpr, IOptExpr>((e) => e.UnFixVarExprs(nn, ns, no)));
+        public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no) => TransformAllSubExprs((e) => e.UnFixVarExprs(nn, ns, no));
         
-        public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no) => TransformAllSubExprs(new Func<IOptExpr, IOptExpr>((e) => e.FinalFixVarExprs(sn, ss, so, nn, ns, no)));
+        public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no) => TransformAllSubExprs((e) => e.FinalFixVarExprs(sn, ss, so, nn, ns, no));
         
         protected internal IOptExpr OpenupSubExpr(IOptExpr expr)
         {
@@ -82,8 +82,8 @@ namespace ExprParser
         {
             // Sub-products are opened first, so the single-level merge below is enough to flatten
             // any depth.
-            TransformAllSubExprs(new Func<IOptExpr, IOptExpr>(OpenupSubExpr));
-            if (Positive.Concat(Negative).Any(new Func<OptExprBase, bool>(IsMultiplyExpr)))
+            TransformAllSubExprs(OpenupSubExpr);
+            if (Positive.Concat(Negative).Any(IsMultiplyExpr))
             {
                 var res = new OptOMltExpr();
                 foreach (OptExprBase e in Positive)
@@ -170,9 +170,9 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Optimize()
         {
-            TransformAllSubExprs(new Func<IOptExpr, IOptExpr>(OptimizeOpenupSubExpr));
-            Positive.RemoveAll(new Predicate<OptExprBase>(IsUnitPositive));
-            Negative.RemoveAll(new Predicate<OptExprBase>(IsUnitNegative));
+            TransformAllSubExprs(OptimizeOpenupSubExpr);
+            Positive.RemoveAll(IsUnitPositive);
+            Negative.RemoveAll(IsUnitNegative);
             // With one factor left and no divisors, the product is that factor itself.
             if (Positive.Count == 1 && Negative.Count == 0)
             {
@@ -182,10 +182,10 @@ namespace ExprParser
             // unit factors were removed.
             var all = Positive.Concat(Negative);
             {
-                var str_count = all.Count(new Func<OptExprBase, bool>(IsStringExpr));
+                var str_count = all.Count(IsStringExpr);
                 // A product can repeat only one string, so two or more string factors are an
                 // error.
-                if (str_count > 1) throw new CannotMltALotStringsException(this, all.Where(new Func<OptExprBase, bool>(IsStringExprForError)));
+                if (str_count > 1) throw new CannotMltALotStringsException(this, all.Where(IsStringExprForError));
                 if (str_count == 1)
                 {
                     if (Negative.Any()) throw new CannotDivStringExprException(this, Positive, Negative);
@@ -206,22 +206,22 @@ namespace ExprParser
                     return repeat.Optimize();
                 }
             }
-            if (all.All(new Func<OptExprBase, bool>(IsNumericExpr)))
+            if (all.All(IsNumericExpr))
             {
                 var res = new OptNNMltExpr();
-                res.Positive = Positive.ConvertAll<OptNExprBase>(new Converter<OptExprBase, OptNExprBase>(AsNumericExpr));
-                res.Negative = Negative.ConvertAll<OptNExprBase>(new Converter<OptExprBase, OptNExprBase>(AsNumericExprNegative));
+                res.Positive = Positive.ConvertAll<OptNExprBase>(AsNumericExpr);
+                res.Negative = Negative.ConvertAll<OptNExprBase>(AsNumericExprNegative);
                 return res.Optimize();
             }
             // With fewer than two literals there is nothing to fold together.
-            if (all.Count(new Func<OptExprBase, bool>(IsLiteralExpr)) < 2) return this;
+            if (all.Count(IsLiteralExpr) < 2) return this;
             var pos = new OptOMltExpr();
             double num = 1;
             foreach (OptExprBase e in Positive)
             {
                 if (e is OptNLiteralExpr num_lit)
                 {
-                    num *= (num_lit).res;
+                    num *= num_lit.res;
                 }
                 else
                 if (e is OptNullLiteralExpr)
@@ -237,7 +237,7 @@ namespace ExprParser
             {
                 if (e is OptNLiteralExpr num_lit)
                 {
-                    num /= (num_lit).res;
+                    num /= num_lit.res;
                 }
                 else
                 if (e is OptNullLiteralExpr)
@@ -289,7 +289,7 @@ namespace ExprParser
         public override string ToString()
         {
             // With no Positive factors it prints as (1/b/c). Otherwise it prints like (a*b/c).
-            return !Positive.Any() ? string.Format("(1{0})", Negative.Select(new Func<OptExprBase, string>(FormatDivisorEmpty)).JoinIntoString<string>("")) : string.Format("({0}{1})", Positive.JoinIntoString("*"), Negative.Select(new Func<OptExprBase, string>(FormatDivisor)).JoinIntoString<string>(""));
+            return !Positive.Any() ? string.Format("(1{0})", Negative.Select(FormatDivisorEmpty).JoinIntoString<string>("")) : string.Format("({0}{1})", Positive.JoinIntoString("*"), Negative.Select(FormatDivisor).JoinIntoString<string>(""));
         }
         
         protected internal bool IsStringResult(OptExprBase expr)
@@ -313,7 +313,7 @@ namespace ExprParser
         /// </summary>
         internal void Calc()
         {
-            if (Positive.Concat(Negative).Any(new Func<OptExprBase, bool>(IsStringResult)))
+            if (Positive.Concat(Negative).Any(IsStringResult))
             {
                 if (Negative.Any()) throw new CannotDivStringExprException(this, Positive, Negative);
                 var num = 1.0;
@@ -325,11 +325,11 @@ namespace ExprParser
                     {
                         if (str == null)
                         {
-                            str = (string)(s);
+                            str = s;
                         }
                         else
                         {
-                            throw new CannotMltALotStringsException(this, Positive.Select(new Func<OptExprBase, object>(GetResultObject)).Where(new Func<object, bool>(IsStringValue)));
+                            throw new CannotMltALotStringsException(this, Positive.Select(GetResultObject).Where(IsStringValue));
                         }
                     }
                     else

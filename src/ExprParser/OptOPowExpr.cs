@@ -41,7 +41,7 @@ namespace ExprParser
     public override System.Collections.Generic.IEnumerable<string> GetVarNames(string[] nn, string[] ns, string[] no)
     {
       var varNames = new OPowVarNames(nn, ns, no);
-      return System.Linq.Enumerable.SelectMany<OptExprBase, string>(this.Positive, new System.Func<OptExprBase, System.Collections.Generic.IEnumerable<string>>(varNames.GetVarNamesOf));
+      return System.Linq.Enumerable.SelectMany<OptExprBase, string>(this.Positive, varNames.GetVarNamesOf);
     }
     
     internal IOptExpr TransformAllSubExprs(System.Func<IOptExpr, IOptExpr> f)
@@ -57,19 +57,19 @@ namespace ExprParser
     public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
     {
       var mapper = new OPowFixMapper(sn, ss, so, nn, ns, no);
-      return this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(mapper.FixSubExpr));
+      return this.TransformAllSubExprs(mapper.FixSubExpr);
     }
     
     public override IOptExpr UnFixVarExprs(string[] nn, string[] ns, string[] no)
     {
       var mapper = new OPowUnFixMapper(nn, ns, no);
-      return this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(mapper.UnFixSubExpr));
+      return this.TransformAllSubExprs(mapper.UnFixSubExpr);
     }
     
     public override IOptExpr FinalFixVarExprs(double[] sn, string[] ss, object[] so, string[] nn, string[] ns, string[] no)
     {
       var mapper = new OPowFinalFixMapper(sn, ss, so, nn, ns, no);
-      return this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(mapper.FinalFixSubExpr));
+      return this.TransformAllSubExprs(mapper.FinalFixSubExpr);
     }
     
     protected internal IOptExpr OpenupSub(IOptExpr x)
@@ -83,7 +83,7 @@ namespace ExprParser
     /// </summary>
     public override IOptExpr Openup()
     {
-      this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(OpenupSub));
+      this.TransformAllSubExprs(OpenupSub);
       if (this.Positive[0] is IOptPowExpr innerMatch) 
       {
         IOptPowExpr inner = null;
@@ -130,15 +130,15 @@ namespace ExprParser
     
     public override IOptExpr Optimize()
     {
-      this.TransformAllSubExprs(new System.Func<IOptExpr, IOptExpr>(OptimizeAndOpenup));
+      this.TransformAllSubExprs(OptimizeAndOpenup);
       // String operands are rejected before any folding, so a chain containing text always throws,
       // even when it could otherwise reduce.
-      if (System.Linq.Enumerable.Any<OptExprBase>(this.Positive, new System.Func<OptExprBase, bool>(IsStringOperand))) 
+      if (System.Linq.Enumerable.Any<OptExprBase>(this.Positive, IsStringOperand)) 
       {
         throw new ExprParser.CannotPowStringException(this);
       }
       
-      this.Positive.RemoveAll(new System.Predicate<OptExprBase>(IsRedundantUnit));
+      this.Positive.RemoveAll(IsRedundantUnit);
       if (this.Positive.Count == 1) 
       {
         // A lone base is still forced to numeric, because the result of a power is always a
@@ -148,14 +148,14 @@ namespace ExprParser
       
       // When every operand is numeric, the chain is handed over to the numeric chain type and its
       // optimizer.
-      if (System.Linq.Enumerable.All<OptExprBase>(this.Positive, new System.Func<OptExprBase, bool>(IsNumExpr))) 
+      if (System.Linq.Enumerable.All<OptExprBase>(this.Positive, IsNumExpr)) 
       {
         OptNPowExpr numPow = new OptNPowExpr();
-        numPow.Positive = this.Positive.ConvertAll<OptNExprBase>(new System.Converter<OptExprBase, OptNExprBase>(AsNumExpr));
+        numPow.Positive = this.Positive.ConvertAll<OptNExprBase>(AsNumExpr);
         return numPow.Optimize();
       }
       
-      if (System.Linq.Enumerable.Count<OptExprBase>(this.Positive, new System.Func<OptExprBase, bool>(IsLiteral)) < 2) 
+      if (System.Linq.Enumerable.Count<OptExprBase>(this.Positive, IsLiteral) < 2) 
       {
         return this;
       }
@@ -242,8 +242,8 @@ namespace ExprParser
     public override void Save(System.IO.BinaryWriter bw)
     {
       // The pair 4,2 marks this operand-of-any-kind chain, set apart from OptNPowExpr's 4,1.
-      bw.Write((System.SByte)4);
-      bw.Write((System.SByte)2);
+      bw.Write((byte)4);
+      bw.Write((byte)2);
       bw.Write(this.Positive.Count);
       foreach (OptExprBase x in this.Positive)
       {
@@ -259,7 +259,7 @@ namespace ExprParser
     
     public override string ToString()
     {
-      return string.Format("({0}{1})", System.Linq.Enumerable.First<OptExprBase>(this.Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<string>(System.Linq.Enumerable.Select<OptExprBase, string>(System.Linq.Enumerable.Skip<OptExprBase>(this.Positive, 1), new System.Func<OptExprBase, string>(FormatSubExpr)), ""));
+      return string.Format("({0}{1})", System.Linq.Enumerable.First<OptExprBase>(this.Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString<string>(System.Linq.Enumerable.Select<OptExprBase, string>(System.Linq.Enumerable.Skip<OptExprBase>(this.Positive, 1), FormatSubExpr), ""));
     }
     
     internal void Calc()
