@@ -26,7 +26,7 @@ namespace ExprParser
             StrNames = strNames;
             ObjNames = objNames;
             return;
-        } // end constructor
+        }
 
         protected internal FinalFixVarMapper()
         {
@@ -40,7 +40,7 @@ namespace ExprParser
         public IOptExpr FinalFixOperand(IOptExpr expr)
         {
             return expr.FinalFixVarExprs(SourceNums, SourceStrings, SourceObjects, NumNames, StrNames, ObjNames);
-        } // end FinalFixOperand
+        }
 
-    } // end FinalFixVarMapper
+    }
 }

@@ -26,7 +26,7 @@ namespace ExprParser
             StrNames = strNames;
             ObjNames = objNames;
             return;
-        } // end constructor
+        }
 
         protected internal FixVarMapper()
         {
@@ -40,7 +40,7 @@ namespace ExprParser
         public IOptExpr FixOperand(IOptExpr expr)
         {
             return expr.FixVarExprs(SourceNums, SourceStrings, SourceObjects, NumNames, StrNames, ObjNames);
-        } // end FixOperand
+        }
 
-    } // end FixVarMapper
+    }
 }

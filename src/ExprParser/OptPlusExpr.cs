@@ -5,10 +5,6 @@ using System.IO;
 
 namespace ExprParser
 {
-    // ---------------------
-    // OptNNPlusExpr
-    // ---------------------
-
     public class OptNNPlusExpr : OptNExprBase, IOptPlusExpr
     {
         

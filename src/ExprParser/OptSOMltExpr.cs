@@ -219,7 +219,7 @@ namespace ExprParser
             var calc = new BaseAndPositiveCalcEnumerator();
             calc.node = this;
             return calc;
-        } // end GetCalc
+        }
 
         #region Constructors
         public override void Save(BinaryWriter bw)

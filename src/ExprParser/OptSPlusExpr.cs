@@ -6,10 +6,6 @@ using System.IO;
 
 namespace ExprParser
 {
-    // ---------------------
-    // OptSSPlusExpr
-    // ---------------------
-
     public class OptSSPlusExpr : OptSExprBase, IOptPlusExpr
     {
         

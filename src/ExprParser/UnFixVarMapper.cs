@@ -20,7 +20,7 @@ namespace ExprParser
             StrNames = strNames;
             ObjNames = objNames;
             return;
-        } // end constructor
+        }
 
         protected internal UnFixVarMapper()
         {
@@ -33,7 +33,7 @@ namespace ExprParser
         public IOptExpr UnFixOperand(IOptExpr expr)
         {
             return expr.UnFixVarExprs(NumNames, StrNames, ObjNames);
-        } // end UnFixOperand
+        }
 
-    } // end UnFixVarMapper
+    }
 }

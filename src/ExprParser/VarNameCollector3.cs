@@ -22,7 +22,7 @@ namespace ExprParser
             StrNames = strNames;
             ObjNames = objNames;
             return;
-        } // end constructor
+        }
 
         protected internal VarNameCollector3()
         {
@@ -32,7 +32,7 @@ namespace ExprParser
         public System.Collections.Generic.IEnumerable<string> CollectVarNames(OptExprBase expr)
         {
             return expr.GetVarNames(NumNames, StrNames, ObjNames);
-        } // end CollectVarNames
+        }
 
         /// <summary>
         /// Runs the same lookup as CollectVarNames with the same arrays, so both return the same
@@ -41,7 +41,7 @@ namespace ExprParser
         public System.Collections.Generic.IEnumerable<string> CollectOtherVarNames(OptExprBase expr)
         {
             return expr.GetVarNames(NumNames, StrNames, ObjNames);
-        } // end CollectOtherVarNames
+        }
 
-    } // end VarNameCollector3
+    }
 }
