@@ -32,12 +32,12 @@ namespace ExprParser
 			
 			// The read order (count, Positive factors, count, Negative factors) must match Save
 			// after its two tag bytes.
-			var cnt1 = br.ReadInt32();
-			for (int i = 1; i <= cnt1; i++)
+			var posCount = br.ReadInt32();
+			for (int i = 1; i <= posCount; i++)
 				Positive.Add((OptNExprBase)OptExprBase.Load(br, nvn, svn, ovn));
 			
-			var cnt2 = br.ReadInt32();
-			for (int i = 1; i <= cnt2; i++)
+			var negCount = br.ReadInt32();
+			for (int i = 1; i <= negCount; i++)
 				Negative.Add((OptNExprBase)OptExprBase.Load(br, nvn, svn, ovn));
 			
 		}

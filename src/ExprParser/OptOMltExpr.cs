@@ -27,11 +27,11 @@ namespace ExprParser
         /// </summary>
         public OptOMltExpr(BinaryReader br, double[] nvn, string[] svn, object[] ovn) : this()
         {
-            var cnt = br.ReadInt32();
-            for (int i=1;i<=cnt;i++)
+            var posCount = br.ReadInt32();
+            for (int i=1;i<=posCount;i++)
             Positive.Add(Load(br,nvn,svn,ovn));
-            var cnt1 = br.ReadInt32();
-            for (int i=1;i<=cnt1;i++)
+            var negCount = br.ReadInt32();
+            for (int i=1;i<=negCount;i++)
             Negative.Add(Load(br,nvn,svn,ovn));
         }
         

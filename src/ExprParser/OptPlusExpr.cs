@@ -211,7 +211,7 @@ namespace ExprParser
         /// </summary>
         public override void Save(BinaryWriter bw)
         {
-            bw.Write((byte)2);
+            bw.Write((byte)ExprTreeKind.SExpr);
             bw.Write((byte)1);
             bw.Write(Positive.Count);
             foreach (var elem in Positive)

@@ -101,14 +101,14 @@ public class OptSOPlusExpr : OptSExprBase, IOptPlusExpr
       OptSOPlusExpr res=new OptSOPlusExpr();
       foreach (OptExprBase e in Positive)
       {
-        bool isnones=false;
+        bool is_plus=false;
         IOptPlusExpr plusopt = null;
         if (e is IOptPlusExpr)
         {
-          isnones=true;
+          is_plus=true;
           plusopt = (IOptPlusExpr)e;
         }
-        if ((e is OptSExprBase) && isnones)
+        if ((e is OptSExprBase) && is_plus)
         res.Positive.AddRange(plusopt.GetPositive());
         else
         res.Positive.Add(e);
@@ -139,10 +139,10 @@ public class OptSOPlusExpr : OptSExprBase, IOptPlusExpr
     // Each operand is optimized, opened up, then optimized again, so folding that becomes possible
     // after flattening is also applied.
     TransformAllSubExprs(OptimizeOpenupOptimize);
-    int sslitcount=Positive.Count<OptExprBase>(IsLiteral);
+    int lit_count=Positive.Count<OptExprBase>(IsLiteral);
     // All operands are literals, so the whole sum folds to one text literal now. An empty sum also
     // takes this branch and yields the text of an empty StringBuilder.
-    if (sslitcount == Positive.Count)
+    if (lit_count == Positive.Count)
     {
       var sb=new StringBuilder();
       foreach (OptExprBase e in Positive)
@@ -155,7 +155,7 @@ public class OptSOPlusExpr : OptSExprBase, IOptPlusExpr
       sspexpr.Positive = Positive.ConvertAll(ToSExprOperand);
       return sspexpr.Optimize();
     }
-    else if (sslitcount < 2)
+    else if (lit_count < 2)
     return this;
     else
     {
@@ -355,16 +355,16 @@ public class OptOPlusExpr : OptOExprBase, IOptPlusExpr
     }
     else
     {
-      var atvar=Positive.Concat(Negative);
+      var all=Positive.Concat(Negative);
       // All numeric operands: handed to the numeric sum node with signs kept.
-      if (atvar.All<OptExprBase>(IsNExprTerm))
+      if (all.All<OptExprBase>(IsNExprTerm))
       {
         var opt=new OptNNPlusExpr();
         opt.Positive = Positive.ConvertAll<OptNExprBase>(AsNExprPositive);
         opt.Negative = Negative.ConvertAll<OptNExprBase>(AsNExprNegative);
         return opt.Optimize();
       }
-      else if (atvar.All<OptExprBase>(IsLiteral))
+      else if (all.All<OptExprBase>(IsLiteral))
       {
         // All literals, so the result folds now. For example, 5+2-3 gives the numeric literal 4.
         double n=0d;

@@ -113,24 +113,24 @@ namespace ExprParser_implementation______
 			// none.
 			var res_lst = new System.Collections.Generic.LinkedList<System.Tuple<ArithOp, ExprParser.Expr>>(cl.Select(ec => System.Tuple.Create(ec.Op, GetSimpleExpr(text, ec))));
 			var in_run = false;
-			var buf_lst1 = new System.Collections.Generic.List<System.Tuple<ArithOp, ExprParser.Expr>>();
+			var buf_lst = new System.Collections.Generic.List<System.Tuple<ArithOp, ExprParser.Expr>>();
 			// Starts at the second node because an operator joins a term to the one before it.
 			for (var res_lst_enm = res_lst.First.Next; res_lst_enm != null; res_lst_enm = res_lst_enm.Next)
 				if (in_run)
 				{
 					if (res_lst_enm.Value.Item1 == ArithOp.pow)
-						buf_lst1.Add(res_lst_enm.Value);
+						buf_lst.Add(res_lst_enm.Value);
 					else
 					{
 						in_run = false;
 						var buf_expr = new ExprParser.PowExpr();
-						buf_expr.Positive.AddRange(buf_lst1.Select(t => t.Item2));
+						buf_expr.Positive.AddRange(buf_lst.Select(t => t.Item2));
 						// The merged node keeps the operator of the run's first term, so it joins
 						// the outer list the same way.
-						res_lst.AddBefore(res_lst_enm, System.Tuple.Create(buf_lst1[0].Item1, (ExprParser.Expr)buf_expr));
-						foreach (var el in buf_lst1)
+						res_lst.AddBefore(res_lst_enm, System.Tuple.Create(buf_lst[0].Item1, (ExprParser.Expr)buf_expr));
+						foreach (var el in buf_lst)
 							res_lst.Remove(el);
-						buf_lst1.Clear();
+						buf_lst.Clear();
 					}
 				}
 				else
@@ -139,8 +139,8 @@ namespace ExprParser_implementation______
 					{
 						in_run = true;
 						// The term before the first ^ is the base and belongs to the run.
-						buf_lst1.Add(res_lst_enm.Previous.Value);
-						buf_lst1.Add(res_lst_enm.Value);
+						buf_lst.Add(res_lst_enm.Previous.Value);
+						buf_lst.Add(res_lst_enm.Value);
 					}
 				}
 			
@@ -149,31 +149,31 @@ namespace ExprParser_implementation______
 			{
 				in_run = false;
 				var buf_expr = new ExprParser.PowExpr();
-				buf_expr.Positive.AddRange(buf_lst1.Select(t => t.Item2));
-				res_lst.AddLast(System.Tuple.Create(buf_lst1[0].Item1, (ExprParser.Expr)buf_expr));
-				foreach (var el in buf_lst1)
+				buf_expr.Positive.AddRange(buf_lst.Select(t => t.Item2));
+				res_lst.AddLast(System.Tuple.Create(buf_lst[0].Item1, (ExprParser.Expr)buf_expr));
+				foreach (var el in buf_lst)
 					res_lst.Remove(el);
-				buf_lst1.Clear();
+				buf_lst.Clear();
 			}
 			
 			for (var res_lst_enm = res_lst.First.Next; res_lst_enm != null; res_lst_enm = res_lst_enm.Next)
 				if (in_run)
 				{
 					if (res_lst_enm.Value.Item1 == ArithOp.Multiply || res_lst_enm.Value.Item1 == ArithOp.divide)
-						buf_lst1.Add(res_lst_enm.Value);
+						buf_lst.Add(res_lst_enm.Value);
 					else
 					{
 						in_run = false;
 						var buf_expr = new ExprParser.MltExpr();
 						// The first term of a run is always a numerator, whatever its own
 						// operator.
-						buf_expr.Positive.Add(buf_lst1.First().Item2);
-						buf_expr.Positive.AddRange(buf_lst1.Skip(1).Where(t => t.Item1 == ArithOp.Multiply).Select(t => t.Item2));
-						buf_expr.Negative.AddRange(buf_lst1.Skip(1).Where(t => t.Item1 == ArithOp.divide).Select(t => t.Item2));
-						res_lst.AddBefore(res_lst_enm, System.Tuple.Create(buf_lst1[0].Item1, (ExprParser.Expr)buf_expr));
-						foreach (var el in buf_lst1)
+						buf_expr.Positive.Add(buf_lst.First().Item2);
+						buf_expr.Positive.AddRange(buf_lst.Skip(1).Where(t => t.Item1 == ArithOp.Multiply).Select(t => t.Item2));
+						buf_expr.Negative.AddRange(buf_lst.Skip(1).Where(t => t.Item1 == ArithOp.divide).Select(t => t.Item2));
+						res_lst.AddBefore(res_lst_enm, System.Tuple.Create(buf_lst[0].Item1, (ExprParser.Expr)buf_expr));
+						foreach (var el in buf_lst)
 							res_lst.Remove(el);
-						buf_lst1.Clear();
+						buf_lst.Clear();
 					}
 				}
 				else
@@ -181,21 +181,21 @@ namespace ExprParser_implementation______
 					if (res_lst_enm.Value.Item1 == ArithOp.Multiply || res_lst_enm.Value.Item1 == ArithOp.divide)
 					{
 						in_run = true;
-						buf_lst1.Add(res_lst_enm.Previous.Value);
-						buf_lst1.Add(res_lst_enm.Value);
+						buf_lst.Add(res_lst_enm.Previous.Value);
+						buf_lst.Add(res_lst_enm.Value);
 					}
 				}
 			
 			if (in_run)
 			{
 				var buf_expr = new ExprParser.MltExpr();
-				buf_expr.Positive.Add(buf_lst1.First().Item2);
-				buf_expr.Positive.AddRange(buf_lst1.Skip(1).Where(t => t.Item1 == ArithOp.Multiply).Select(t => t.Item2));
-				buf_expr.Negative.AddRange(buf_lst1.Skip(1).Where(t => t.Item1 == ArithOp.divide).Select(t => t.Item2));
-				res_lst.AddLast(System.Tuple.Create(buf_lst1[0].Item1, (ExprParser.Expr)buf_expr));
-				foreach (var el in buf_lst1)
+				buf_expr.Positive.Add(buf_lst.First().Item2);
+				buf_expr.Positive.AddRange(buf_lst.Skip(1).Where(t => t.Item1 == ArithOp.Multiply).Select(t => t.Item2));
+				buf_expr.Negative.AddRange(buf_lst.Skip(1).Where(t => t.Item1 == ArithOp.divide).Select(t => t.Item2));
+				res_lst.AddLast(System.Tuple.Create(buf_lst[0].Item1, (ExprParser.Expr)buf_expr));
+				foreach (var el in buf_lst)
 					res_lst.Remove(el);
-				buf_lst1.Clear();
+				buf_lst.Clear();
 			}
 			
 			// A lone term is returned only if it is a ComplexExpr; a plain literal or variable
